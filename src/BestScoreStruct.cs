@@ -1,0 +1,13 @@
+using UnityEngine;
+
+public class BestScoreStruct {
+	public int bestScore;
+	public Army targetArmy;
+	public Vector3 targetPosition;
+
+	public BestScoreStruct () {
+		this.bestScore = 0;
+		this.targetArmy = new Army ();
+		this.targetPosition = Vector3.zero;
+	}
+}

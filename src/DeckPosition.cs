@@ -1,0 +1,6 @@
+using Newtonsoft.Json;
+
+public class DeckPosition {
+	public int x;
+	public int y;
+}

@@ -1,0 +1,318 @@
+using Newtonsoft.Json;
+using System;
+using System.Collections;
+using System.Collections.Generic;
+using System.Linq;
+using UnityEngine;
+
+/// <summary>
+/// Tower that powers up nearby units with slots and fires one aimed shot.
+/// </summary>
+public class TowerElectric : Army
+{
+    [SerializeField]
+    private Helper helper;
+
+    private Grid _myGrid;
+    private Snap _mySnap;
+
+    private SoldureBulletData soldureBulletData = new SoldureBulletData();
+
+    private GameObject lasCol;
+
+    private void Update()
+    {
+        CheckHealth();
+
+    }
+
+    /// <summary>
+    /// Waits half a second before scanning so neighbouring units can be placed on the grid first.
+    /// </summary>
+    private IEnumerator Start()
+    {
+        yield return new WaitForSeconds(.5f);
+        CheckAround();
+
+    }
+    /// <summary>
+    /// Scans the 3x3 grid cells around the tower's cell, the tower's own cell included. The parent
+    /// must carry a Snap.
+    /// </summary>
+    private void CheckAround()
+    {
+        _mySnap = this.transform.parent.GetComponent<Snap>();
+        _myGrid = _mySnap.grid;
+        for (int x = (_mySnap.x - 1); x < (_mySnap.x + 2); ++x)
+        {
+            for (int y = (_mySnap.y - 1); y < (_mySnap.y + 2); ++y)
+            {
+                Army armyClone = _myGrid.GetArmy(x, y);
+                // Support classes, Tesla and Terrorist never get a slot, and neither does the
+                // tower itself.
+                if (armyClone != null && armyClone != this && armyClone.ArmyClass != ArmyClass.DOCTOR && armyClone.ArmyClass != ArmyClass.CHEMICAL
+                    && armyClone.ArmyClass != ArmyClass.HEADSHOOTER && armyClone.ArmyClass != ArmyClass.ENGINEER && armyClone.ArmyClass != ArmyClass.TESLA
+                    && armyClone.ArmyClass != ArmyClass.TERRORIST)
+                {
+                    // Boost is half the tower damage, a quarter for machine gun and volley;
+                    // integer division, e.g. Damage 10 gives 5 or 2.
+                    int amount = Damage / 2;
+                    if (armyClone.ArmyClass == ArmyClass.MACHINE_GUN || armyClone.ArmyClass == ArmyClass.VOLLEY)
+                    {
+                        amount = Damage / 4;
+                    }
+                    Slot slotClone = new Slot()
+                    {
+                        id = ID,
+                        type = SlotType.TOWER_ELECTRIC,
+                        amount = amount
+                    };
+                    armyClone.AddSlot(slotClone);
+
+                    GameObject pc = Prefabs.GetParticle("towerElectric");
+                    GameObject pscClone = NGUITools.AddChild(armyClone.gameObject, pc);
+                    pscClone.GetComponent<SlotParticle>().Set(this, armyClone, 0);
+                }
+            }
+        }
+    }
+
+    /// <summary>
+    /// Plays the received aim on the helper, then runs onShowFakeEnd. Only the BLUE side shows the
+    /// animation; the other side just waits one frame.
+    /// </summary>
+    public IEnumerator ShowFakeHelper(SoldureBulletData data, Action onShowFakeEnd)
+    {
+        if (PlayerType == PlayerType.BLUE)
+        {
+            var endQuaternion = new Quaternion(0, 0, 0, 0);
+            helper.fakeMode = true;
+            NGUITools.SetActive(this.helper.gameObject, true);
+            endQuaternion = new Quaternion((float)data.x, (float)data.y, (float)data.z, (float)data.w);
+            var elapsedTime = 0f;
+            var etta = 1;
+            float rotate = 0;
+            // In rotate mode the angle is mirrored: base 180 and the received z angle taken
+            // negatively.
+            if (rotateMode)
+            {
+                rotate = 180;
+                etta = -1;
+            }
+            // The first sweep aims up to 20 degrees off target, then the second sweep settles on
+            // the exact angle.
+            float random = UnityEngine.Random.Range(rotate - 20, rotate + 20);
+            while (elapsedTime < GameConstants.ElapsedTimeFake1)
+            {
+                elapsedTime += Time.deltaTime;
+                helper.transform.rotation = Quaternion.Lerp(helper.transform.rotation, Quaternion.Euler(new Vector3(transform.rotation.eulerAngles.x, transform.rotation.eulerAngles.y, (random + (etta * endQuaternion.eulerAngles.z)))), elapsedTime / GameConstants.ElapsedTimeFake1);
+                yield return new WaitForEndOfFrame();
+            }
+            var elapsedTime2 = 0f;
+            while (elapsedTime2 < GameConstants.ElapsedTimeFake2)
+            {
+                elapsedTime2 += Time.deltaTime;
+                helper.transform.rotation = Quaternion.Lerp(helper.transform.rotation, Quaternion.Euler(new Vector3(transform.rotation.eulerAngles.x, transform.rotation.eulerAngles.y, rotate + (etta * endQuaternion.eulerAngles.z))), elapsedTime2 / GameConstants.ElapsedTimeFake2);
+                yield return new WaitForEndOfFrame();
+            }
+            yield return new WaitForSeconds(GameConstants.ElapsedTimeFake3);
+            NGUITools.SetActive(this.helper.gameObject, false);
+            onShowFakeEnd();
+        }
+        else
+        {
+            yield return new WaitForEndOfFrame();
+            onShowFakeEnd();
+        }
+    }
+    /// <summary>
+    /// Fires only after the aim replay ends, so the shot never leads the animation. Non-normal drag
+    /// types ignore received moves.
+    /// </summary>
+    public override void ShowOnline(string data)
+    {
+        if (DragType == DragType.NORMAL)
+        {
+            SoldureBulletData bData = JsonConvert.DeserializeObject<SoldureBulletData>(data);
+            StartCoroutine(ShowFakeHelper(bData, () =>
+            {
+                base.ShowOnline(data);
+                Bullet bulletClone = bullets[0];
+                ColliderManager.SetActiveColider(bulletClone.gameObject, true);
+                TrueSync.TSQuaternion quaternion = new TrueSync.TSQuaternion(bData.x, bData.y, bData.z, bData.w);
+                bulletClone.GetComponent<SoldureBullet>().Direction = quaternion;
+                // Set after the shot starts, so no further shot can be taken until it is set back.
+                MatchManager.CAN_SHOOT = false;
+            }));
+        }
+    }
+
+    public override void Cancel()
+    {
+        if (DragType == DragType.NORMAL)
+        {
+            NGUITools.SetActive(helper.gameObject, false);
+        }
+    }
+
+    public override void ShowHelper()
+    {
+        if (DragType == DragType.NORMAL)
+        {
+            if (!MatchManager.ONLINE)
+            {
+                this.helper.gameObject.SetActive(true);
+
+                Bullet bulletClone = bullets[0];
+                // Offline, releasing the helper fires at once in the chosen direction.
+                helper.onRelease = new Action<TrueSync.TSQuaternion>((quaternion) =>
+                {
+                    OnAttack();
+                    ColliderManager.SetActiveColider(bulletClone.gameObject, true);
+                    bulletClone.GetComponent<SoldureBullet>().Direction = quaternion;
+                    MatchManager.CAN_SHOOT = false;
+                });
+            }
+            else
+            {
+                this.helper.gameObject.SetActive(true);
+                var bulletClone = bullets[0];
+                // Online, release only sends the rotation; the shot is fired from ShowOnline when
+                // the move comes back.
+                helper.onRelease = new Action<TrueSync.TSQuaternion>((quaternion) =>
+                {
+
+                    SoldureBulletData cData = new SoldureBulletData()
+                    {
+                        x = quaternion.x,
+                        y = quaternion.y,
+                        z = quaternion.z,
+                        w = quaternion.w
+                    };
+                    BulletOnlineData bulletOnlineData = new BulletOnlineData()
+                    {
+                        id = Guid.NewGuid().ToString(),
+                        cardId = ID,
+                        data = JsonConvert.SerializeObject(cData)
+                    };
+                    sendData(bulletOnlineData);
+                });
+            }
+        }
+    }
+
+    private bool isCol()
+    {
+        foreach (OnCol col in cols)
+        {
+            foreach (OnCol col2 in cols)
+            {
+                if (col.lastCol.Intersect(col2.lastCol).Any())
+                {
+                    return true;
+                }
+            }
+        }
+        return false;
+    }
+    /// <summary>
+    /// Removes this tower's slot from the same 3x3 area and classes that CheckAround used. A unit
+    /// that moved out of the area keeps its slot.
+    /// </summary>
+    public override void OnDead()
+    {
+        base.OnDead();
+        for (int x = (_mySnap.x - 1); x < (_mySnap.x + 2); ++x)
+        {
+            for (int y = (_mySnap.y - 1); y < (_mySnap.y + 2); ++y)
+            {
+                Army armyClone = _myGrid.GetArmy(x, y);
+                if (armyClone != null && armyClone != this && armyClone.ArmyClass != ArmyClass.DOCTOR && armyClone.ArmyClass != ArmyClass.CHEMICAL
+                    && armyClone.ArmyClass != ArmyClass.HEADSHOOTER && armyClone.ArmyClass != ArmyClass.ENGINEER && armyClone.ArmyClass != ArmyClass.TESLA
+                    && armyClone.ArmyClass != ArmyClass.TERRORIST)
+                {
+                    // Matches by tower ID, so only this tower's boost is removed; other towers'
+                    // slots stay.
+                    int index = armyClone.Slots.FindIndex(t => t.id == ID);
+                    if (index > -1)
+                    {
+                        armyClone.Slots.RemoveAt(index);
+                    }
+                }
+            }
+        }
+    }
+    public override void OnCollision(GameObject go, string colName)
+    {
+        if (Dead)
+        {
+            return;
+        }
+        if (go.GetComponent<Bullet>() != null)
+        {
+            Bullet bulletClone = go.GetComponent<Bullet>();
+            if (bulletClone.BulletDamageType == BulletDamageType.ENGIN && ArmyType == ArmyType.VEHICLE && bulletClone.PlayerType == PlayerType)
+            {
+                this.CalculateHealth(bulletClone, false);
+            }
+            // A friendly TeslaBullet damages this tower unless its object is named "Tesla".
+            if (bulletClone.PlayerType == PlayerType && (go.name == "TeslaBullet" && name != "Tesla") && lasCol != go)
+            {
+                NGUITools.SetActive(teslaAnim, true);
+                this.RunTeslaAnimation();
+                lasCol = go;
+                StartCoroutine(NullLastCol());
+                this.CalculateHealth(bulletClone, false);
+            }
+            if (bulletClone.PlayerType != PlayerType && bulletClone.BulletType == BulletType.NORMAL)
+            {
+                if (go.name != "TeslaBullet")
+                {
+                    go.GetComponent<Bullet>().Restart();
+                }
+                else
+                {
+                    NGUITools.SetActive(teslaAnim, true);
+                    this.RunTeslaAnimation();
+                }
+                if (lasCol != go)
+                {
+                    lasCol = go;
+                    StartCoroutine(NullLastCol());
+                    switch (colName)
+                    {
+                        case "head":
+                            this.CalculateHealth(bulletClone, true);
+                            break;
+                        case "body":
+                            this.CalculateHealth(bulletClone, false);
+                            break;
+                    }
+                }
+            }
+            else
+            {
+                // Explosion damage is applied only when no other hit happened in the last half
+                // second.
+                if (go.name == "Explore")
+                {
+                    bulletClone = go.GetComponent<Bullet>();
+                    if (lasCol == null)
+                    {
+                        lasCol = go;
+                        StartCoroutine(NullLastCol());
+                        this.CalculateHealth(bulletClone, false);
+                    }
+                }
+            }
+        }
+
+        base.OnCollision(go, colName);
+    }
+
+    private IEnumerator NullLastCol()
+    {
+        yield return new WaitForSeconds(.5f);
+        lasCol = null;
+    }
+}

@@ -1,0 +1,117 @@
+using System;
+using System.Collections;
+using System.Collections.Generic;
+using UnityEngine;
+using UnityEngine.UI;
+
+/// <summary>
+/// Cover unit that takes enemy fire in place of the units behind it.
+/// </summary>
+public class Trench : Army
+{
+    private GameObject lasCol;
+
+    private void Update()
+    {
+        CheckHealth();
+    }
+    #region GameLogic
+    public override void OnCollision(GameObject go, string colName)
+    {
+        if (Dead)
+        {
+            return;
+        }
+        if (go.GetComponent<Bullet>() != null)
+        {
+            Bullet bulletClone = go.GetComponent<Bullet>();
+            // AMPOOL bullets never affect a trench.
+            if (bulletClone.BulletDamageType == BulletDamageType.AMPOOL)
+            {
+                return;
+            }
+            if (bulletClone.BulletDamageType == BulletDamageType.ENGIN && ArmyType == ArmyType.VEHICLE && bulletClone.PlayerType == PlayerType)
+            {
+                this.CalculateHealth(bulletClone, false);
+            }
+            if (go.GetComponent<Bullet>().PlayerType == PlayerType && (go.name == "TeslaBullet") && lasCol != go)
+            {
+                lasCol = go;
+                StartCoroutine(NullLastCol());
+                this.CalculateHealth(bulletClone, false);
+                NGUITools.SetActive(teslaAnim, true);
+            }
+            // Enemy bullets are stopped here unless their type is IGNORE_TRENCH; endable bullets
+            // run OnEnd, the rest are restarted.
+            if (go.GetComponent<Bullet>().PlayerType != PlayerType && go.GetComponent<Bullet>().BulletType != BulletType.IGNORE_TRENCH)
+            {
+                bulletClone = go.GetComponent<Bullet>();
+
+                if (go.name == "TeslaBullet")
+                {
+                    NGUITools.SetActive(teslaAnim, true);
+                }
+                if (!bulletClone.Endable)
+                {
+                    bulletClone.Restart();
+                }
+                else
+                {
+                    bulletClone.OnEnd();
+                }
+                // Bullets in explosion mode are stopped but deal no damage here.
+                if (lasCol != go && !bulletClone.ExplotionMode)
+                {
+                    if (lasCol != null)
+                    {
+                        // While a "CBomb" hit is still recorded, other bullets deal no damage
+                        // until the timer clears it.
+                        if (!lasCol.name.Contains("CBomb"))
+                        {
+                            lasCol = go;
+                            StartCoroutine(NullLastCol());
+                            this.CalculateHealth(bulletClone, false);
+                        }
+                    }
+                    else
+                    {
+                        lasCol = go;
+                        StartCoroutine(NullLastCol());
+                        this.CalculateHealth(bulletClone, false);
+                    }
+
+                }
+
+            }
+            else
+            {
+                if (go.name == "Explore")
+                {
+                    bulletClone = go.GetComponent<Bullet>();
+                    if (lasCol != go)
+                    {
+                        lasCol = go;
+                        StartCoroutine(NullLastCol());
+                        this.CalculateHealth(bulletClone, false);
+                    }
+                }
+            }
+        }
+        base.OnCollision(go, colName);
+    }
+    #endregion
+    /// <summary>
+    /// A recorded LaserBullet clears after 0.03 seconds so repeated laser contact keeps dealing
+    /// damage; anything else locks for one second. lasCol must be set before this starts.
+    /// </summary>
+    private IEnumerator NullLastCol()
+    {
+        var time = 1f;
+        if (lasCol.name == "LaserBullet")
+        {
+            time = .03f;
+        }
+        yield return new WaitForSeconds(time);
+        lasCol = null;
+    }
+}

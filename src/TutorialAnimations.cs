@@ -1,0 +1,10 @@
+using UnityEngine;
+
+public class TutorialAnimations : MonoBehaviour {
+
+    public void NextTutorial()
+    {
+        MatchTutorialsManager.TutorialIndex++;
+    }
+
+}
