@@ -36,7 +36,7 @@ public class AchievementKeys : MonoBehaviour
         _achievementJobs = 0;
     }
 
-    public void AddAchievement(string achievementName, int number)
+    public void AddAchievement(string achievementName, int number = 1)
     {
         // Sends only when the new number beats the stored value of an unclaimed achievement. Keys
         // not found in the user's list are always sent.

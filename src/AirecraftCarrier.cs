@@ -23,12 +23,12 @@ public class AirecraftCarrier : Army
     }
 
     /// <summary>
-    /// Only PLAYER1 plays the replay. The other side still gets the callback one frame later, so
+    /// Only the Opponent plays the replay. The other side still gets the callback one frame later, so
     /// the callback always runs asynchronously.
     /// </summary>
     public IEnumerator ShowFakeHelper(SoldureBulletData data, Action onShowFakeEnd)
     {
-        if (PlayerType == PlayerType.PLAYER1)
+        if (PlayerType == PlayerType.Opponent)
         {
             Quaternion endQuaternion = Quaternion.identity;
 
@@ -87,7 +87,7 @@ public class AirecraftCarrier : Army
 
     public override void ShowOnline(string data)
     {
-        if (DragType == DragType.DRAG)
+        if (DragType == DragType.DRAGABLE)
         {
             SoldureBulletData datas = JsonConvert.DeserializeObject<SoldureBulletData>(data);
             //Wait few second for helper shoot fake
@@ -113,7 +113,7 @@ public class AirecraftCarrier : Army
 
     public override void Cancel()
     {
-        if (DragType == DragType.DRAG)
+        if (DragType == DragType.DRAGABLE)
             NGUITools.SetActive(helper.gameObject, false);
 
         //Cancel when drag card to other
@@ -121,7 +121,7 @@ public class AirecraftCarrier : Army
 
     public override void ShowHelper()
     {
-        if (DragType == DragType.DRAG)
+        if (DragType == DragType.DRAGABLE)
         {
             // Offline, the release fires at once. Online, it only serialises the aim and passes it
             // to sendData, and the bullet is armed only in ShowOnline.
@@ -203,7 +203,7 @@ public class AirecraftCarrier : Army
             {
                 // AMPOOL bullets affect only infantry. A hit on the own Doctor returns before base
                 // handling.
-                if (ArmyType == ArmyType.INFANTRY)
+                if (ArmyType == ArmyType.HUMAN)
                 {
                     if (PlayerType == bul.PlayerType && name == "Doctor")
                         return;
@@ -242,7 +242,7 @@ public class AirecraftCarrier : Army
                 }
 
                 if (go.GetComponent<Bullet>().PlayerType != PlayerType &&
-                    go.GetComponent<Bullet>().BulletType == BulletType.ATTACK)
+                    go.GetComponent<Bullet>().BulletType == BulletType.NORMAL)
                 {
                     // Enemy Tesla bullets are not restarted, so they stay live after the hit.
                     if (go.name != "TeslaBullet")
@@ -273,7 +273,7 @@ public class AirecraftCarrier : Army
                 }
                 else if (go.name == "Explore")
                 {
-                    // Reached only when the bullet is not an enemy ATTACK. An Explore deals damage
+                    // Reached only when the bullet is not an enemy NORMAL. An Explore deals damage
                     // only if no other bullet hit within the last 0.5 s.
                     bul = go.GetComponent<Bullet>();
                     if (lasCol == null)

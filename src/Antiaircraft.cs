@@ -118,8 +118,8 @@ public class Antiaircraft : Army
 
     public IEnumerator ShowFakeHelper(SoldureBulletData data, Action onShowFakeEnd)
     {
-        // Only PLAYER1 plays the replay. The other side still gets the callback one frame later.
-        if (PlayerType == PlayerType.PLAYER1)
+        // Only the Opponent plays the replay. The other side still gets the callback one frame later.
+        if (PlayerType == PlayerType.Opponent)
         {
             Quaternion endQuaternion = Quaternion.identity;
 
@@ -176,7 +176,7 @@ public class Antiaircraft : Army
 
     public override void ShowOnline(string data)
     {
-        if (DragType == DragType.DRAG)
+        if (DragType == DragType.DRAGABLE)
         {
             var bData = JsonConvert.DeserializeObject<SoldureBulletData>(data);
             //Wait few second for helper shoot fake
@@ -200,7 +200,7 @@ public class Antiaircraft : Army
 
     public override void Cancel()
     {
-        if (DragType == DragType.DRAG)
+        if (DragType == DragType.DRAGABLE)
             NGUITools.SetActive(helper.gameObject, false);
 
         //Cancel when drag card to other
@@ -208,7 +208,7 @@ public class Antiaircraft : Army
 
     public override void ShowHelper()
     {
-        if (DragType == DragType.DRAG)
+        if (DragType == DragType.DRAGABLE)
         {
             // Offline, the release fires at once. Online, it only sends the aim, and the bullet is
             // armed in ShowOnline.
@@ -289,7 +289,7 @@ public class Antiaircraft : Army
             // handling.
             if (bul.BulletDamageType == BulletDamageType.AMPOOL)
             {
-                if (ArmyType == ArmyType.INFANTRY)
+                if (ArmyType == ArmyType.HUMAN)
                 {
                     if (PlayerType == bul.PlayerType && name == "Doctor")
                         return;
@@ -326,7 +326,7 @@ public class Antiaircraft : Army
                 }
 
                 if (go.GetComponent<Bullet>().PlayerType != PlayerType &&
-                    go.GetComponent<Bullet>().BulletType == BulletType.ATTACK)
+                    go.GetComponent<Bullet>().BulletType == BulletType.NORMAL)
                 {
                     // Enemy Tesla bullets are not restarted, so they stay live after the hit.
                     if (go.name != "TeslaBullet")
@@ -357,7 +357,7 @@ public class Antiaircraft : Army
                 }
                 else if (go.name == "Explore")
                 {
-                    // Reached only when the bullet is not an enemy ATTACK. An Explore deals damage
+                    // Reached only when the bullet is not an enemy NORMAL. An Explore deals damage
                     // only if no other bullet hit within the last 0.5 s.
                     bul = go.GetComponent<Bullet>();
                     if (lasCol == null)

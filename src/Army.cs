@@ -764,7 +764,7 @@ public class Army : MonoBehaviour, IArmy
     /// Works out damage from a hit: bullet slots first, then this unit's own defensive slots, then
     /// the damage type.
     /// </summary>
-    public void CalculateHealth(Bullet bullet, bool head)
+    public void CalculateHealth(Bullet bullet, bool head = false)
     {
         var dmg = bullet.Damage;
         if (bullet.Slots.Count > 0)

@@ -27,7 +27,7 @@ public class ArmyStrategyObject : MonoBehaviour {
         // Trench is found by the card name, and drag code elsewhere depends on it.
         isTrench = userCard.card.name == "Trench";
         if (!isTrench) {
-            picSprite.mainTexture = ArmyTextureManager.GetTexture(userCard.card.name, userCard.degree, _3D: false);
+            picSprite.mainTexture = ArmyTextureManager.GetTexture(userCard.card.name, userCard.degree, hasAnother: false);
             picSprite.width = 60;
             picSprite.height = 60;
             picSprite.transform.localPosition = Vector3.zero;

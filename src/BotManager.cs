@@ -49,7 +49,7 @@ public class BotManager : MonoBehaviour
         // call act and is cleared when the turn goes to the other side.
         matchManager.changeTurn += (turn) =>
         {
-            if (turn == PlayerType.Right)
+            if (turn == PlayerType.Opponent)
             {
                 if (oneCall == 0)
                 {

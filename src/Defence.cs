@@ -2,6 +2,7 @@ using System;
 using System.Collections;
 using System.Linq;
 using Newtonsoft.Json;
+using TrueSync;
 using UnityEngine;
 
 /// <summary>
@@ -235,7 +236,7 @@ public class Defence : Army
 
             if (data.BulletDamageType == BulletDamageType.AMPOOL)
             {
-                if (ArmyType == ArmyType.SOLDIER)
+                if (ArmyType == ArmyType.HUMAN)
                 {
                     // A Doctor is never hurt by an AMPOOL bullet from its own side.
                     if (PlayerType == data.PlayerType && name == "Doctor")
@@ -251,7 +252,7 @@ public class Defence : Army
                         switch (colName)
                         {
                             case "head":
-                                CalculateHealth(data);
+                                CalculateHealth(data, true);
                                 break;
                             case "body":
                                 CalculateHealth(data, false);
@@ -279,7 +280,7 @@ public class Defence : Army
             }
 
             if (go.GetComponent<Bullet>().PlayerType != PlayerType && go.GetComponent<Bullet>().BulletType ==
-                BulletType.USUAL)
+                BulletType.NORMAL)
             {
                 if (go.name != "TeslaBullet")
                 {
@@ -298,7 +299,7 @@ public class Defence : Army
                     switch (colName)
                     {
                         case "head":
-                            CalculateHealth(data);
+                            CalculateHealth(data, true);
                             break;
                         case "body":
                             CalculateHealth(data, false);

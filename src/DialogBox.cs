@@ -165,7 +165,7 @@ public class DialogBox : MonoBehaviour
             case MarketType.GOOGLE_PLAY:
                 Application.OpenURL("https://play.google.com/store/apps/details?id=com.Fennera.paperWar");
                 break;
-            case MarketType.CAFE_BAZAR:
+            case MarketType.BAZAAR:
                 Application.OpenURL("https://cafebazaar.ir/app/com.Fennera.paperWar/?l=fa");
                 break;
             case MarketType.MYKET:

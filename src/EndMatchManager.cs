@@ -288,7 +288,7 @@ public class EndMatchManager : MonoBehaviour
         {
             TaplighManager.Instance.LoadAd(TaplighManager.Instance.matchUnit, (adResult,unit) =>
             {
-                if (adResult == PWLoadAdResult.PWL_SUCCESS)
+                if (adResult == PWLoadAdResult.AD_READY)
                 {
                     NGUITools.SetActive(adButton.gameObject,true);
                     
@@ -302,7 +302,7 @@ public class EndMatchManager : MonoBehaviour
                         {
                             // The server grant is requested only for a fully watched ad; any other
                             // result just closes the loading box.
-                            if (adViewResult == PWShowAdResult.PWS_COMPLETE)
+                            if (adViewResult == PWShowAdResult.AD_VIEW_COMPELETE)
                             {
                                 ServerManager.Instance.MatchVideo(newStar =>
                                     {

@@ -39,7 +39,7 @@ public class Engineer : Army
                         && hit.collider.GetComponent<Army>().PlayerType == PlayerType
                         && !hit.collider.GetComponent<Army>().Dead)
                     {
-                        if ( hit.collider.GetComponent<Army>().ArmyType == ArmyType.SOLDIER)
+                        if ( hit.collider.GetComponent<Army>().ArmyType == ArmyType.HUMAN)
                         {
                             return;
                         }
@@ -177,7 +177,7 @@ public class Engineer : Army
 
         if (data.BulletDamageType == BulletDamageType.AMPOOL)
         {
-            if (ArmyType == ArmyType.SOLDIER)
+            if (ArmyType == ArmyType.HUMAN)
             {
                 go.GetComponent<Bullet>().Restart();
                 if (lasCol != go)
@@ -187,7 +187,7 @@ public class Engineer : Army
                     switch (colName)
                     {
                         case "head":
-                            CalculateHealth(data);
+                            CalculateHealth(data, true);
                             break;
                         case "body":
                             CalculateHealth(data, false);
@@ -213,7 +213,7 @@ public class Engineer : Army
         }
 
         if (data.PlayerType != PlayerType && data.BulletType ==
-            BulletType.USUAL)
+            BulletType.NORMAL)
         {
             if (go.name != "TeslaBullet")
             {
@@ -232,7 +232,7 @@ public class Engineer : Army
                 switch (colName)
                 {
                     case "head":
-                        CalculateHealth(data);
+                        CalculateHealth(data, true);
                         break;
                     case "body":
                         CalculateHealth(data, false);

@@ -2,6 +2,7 @@ using System.Collections;
 using System.Collections.Generic;
 using System.Linq;
 using Newtonsoft.Json;
+using TrueSync;
 using UnityEngine;
 
 /// <summary>
@@ -155,7 +156,7 @@ public class Firecracker : Army
 
             if (data.BulletDamageType == BulletDamageType.AMPOOL)
             {
-                if (ArmyType == ArmyType.SOLDIER)
+                if (ArmyType == ArmyType.HUMAN)
                 {
                     if (PlayerType == data.PlayerType && name == "Doctor")
                     {
@@ -170,7 +171,7 @@ public class Firecracker : Army
                         switch (colName)
                         {
                             case "head":
-                                CalculateHealth(data);
+                                CalculateHealth(data, true);
                                 break;
                             case "body":
                                 CalculateHealth(data, false);
@@ -197,7 +198,7 @@ public class Firecracker : Army
             }
 
             if (go.GetComponent<Bullet>().PlayerType != PlayerType && go.GetComponent<Bullet>().BulletType ==
-                BulletType.USUAL)
+                BulletType.NORMAL)
             {
                 if (go.name != "TeslaBullet")
                 {
@@ -216,7 +217,7 @@ public class Firecracker : Army
                     switch (colName)
                     {
                         case "head":
-                            CalculateHealth(data);
+                            CalculateHealth(data, true);
                             break;
                         case "body":
                             CalculateHealth(data, false);

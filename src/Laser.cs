@@ -2,6 +2,7 @@ using System;
 using System.Collections;
 using System.Linq;
 using Newtonsoft.Json;
+using TrueSync;
 using UnityEngine;
 using Random = UnityEngine.Random;
 
@@ -19,12 +20,12 @@ public class Laser : Army
     }
 
     /// <summary>
-    /// Only player type 0 shows the sweep; the other side just waits one frame before the callback,
+    /// Only the Opponent shows the sweep; the other side just waits one frame before the callback,
     /// so onShowFakeEnd always runs.
     /// </summary>
     public IEnumerator ShowFakeHelper(SoldureBulletData data, Action onShowFakeEnd)
     {
-        if (PlayerType == 0)
+        if (PlayerType == PlayerType.Opponent)
         {
             var endQuaternion = new Quaternion(0,0,0,0);
            helper.fakeMode = true;
@@ -80,8 +81,8 @@ public class Laser : Army
 
     public override void ShowOnline(string data)
     {
-        // Only a card still in the hand plays a received shot; otherwise the message is dropped.
-        if (DragType == CardDragType.HAND)
+        // Only a draggable card plays a received shot; otherwise the message is dropped.
+        if (DragType == DragType.DRAGABLE)
         {
             var datas = JsonConvert.DeserializeObject<SoldureBulletData>(data);
 
@@ -102,7 +103,7 @@ public class Laser : Army
 
     public override void Cancel()
     {
-        if (DragType == CardDragType.HAND)
+        if (DragType == DragType.DRAGABLE)
         {
             NGUITools.SetActive(helper.gameObject, false);
         }
@@ -110,7 +111,7 @@ public class Laser : Army
 
     public override void ShowHelper()
     {
-        if (DragType == CardDragType.HAND)
+        if (DragType == DragType.DRAGABLE)
         {
             // Offline, letting go fires at once; online, letting go only sends the direction.
             if (!MatchManager.ONLINE)
@@ -190,7 +191,7 @@ public class Laser : Army
 
             if (data.BulletDamageType == BulletDamageType.AMPOOL)
             {
-                if (ArmyType == ArmyType.SOLDIER)
+                if (ArmyType == ArmyType.HUMAN)
                 {
                     // A Doctor is never hurt by an AMPOOL bullet from its own side.
                     if (PlayerType == data.PlayerType && name == "Doctor")
@@ -206,7 +207,7 @@ public class Laser : Army
                         switch (colName)
                         {
                             case "head":
-                                CalculateHealth(data);
+                                CalculateHealth(data, true);
                                 break;
                             case "body":
                                 CalculateHealth(data, false);
@@ -232,7 +233,7 @@ public class Laser : Army
             }
 
             if (go.GetComponent<Bullet>().PlayerType != PlayerType && go.GetComponent<Bullet>().BulletType ==
-                BulletType.USUAL)
+                BulletType.NORMAL)
             {
                 if (go.name != "TeslaBullet")
                 {
@@ -251,7 +252,7 @@ public class Laser : Army
                     switch (colName)
                     {
                         case "head":
-                            CalculateHealth(data);
+                            CalculateHealth(data, true);
                             break;
                         case "body":
                             CalculateHealth(data, false);

@@ -1,5 +1,3 @@
-using ScClient.Socket;
-using ScClient.Socket.Radio;
 using Server;
 using Server.MagicNode;
 using SuperSocket.ClientEngine;

@@ -17,7 +17,7 @@ public class Microwave : Army
 
     public IEnumerator ShowFakeHelper(SoldureBulletData data, System.Action onShowFakeEnd)
     {
-        if (PlayerType == PlayerType.Local)
+        if (PlayerType == PlayerType.Opponent)
         {
             var endQuaternion = new Quaternion(0,0,0,0);
             {
@@ -83,7 +83,7 @@ public class Microwave : Army
 
     public override void ShowOnline(string data)
     {
-        if (DragType == MouseInputType.Left)
+        if (DragType == DragType.DRAGABLE)
         {
             var datas = JsonConvert.DeserializeObject<SoldureBulletData>(data);
             // The bullet is fired only after the aiming animation ends. It takes its direction
@@ -103,7 +103,7 @@ public class Microwave : Army
 
     public override void Cancel()
     {
-        if (DragType == MouseInputType.Left)
+        if (DragType == DragType.DRAGABLE)
         {
             NGUITools.SetActive(helper.gameObject, false);
         }
@@ -111,7 +111,7 @@ public class Microwave : Army
 
     public override void ShowHelper()
     {
-        if (DragType == MouseInputType.Left)
+        if (DragType == DragType.DRAGABLE)
         {
             if (!MatchManager.ONLINE)
             {

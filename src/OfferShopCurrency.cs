@@ -129,10 +129,10 @@ public class OfferShopCurrency : OfferShop
                 {
                     TaplighManager.Instance.LoadAd(TaplighManager.Instance.mainUnit, (adResult, unitCode) =>
                     {
-                        if (adResult == PWLoadAdResult.Ready)
+                        if (adResult == PWLoadAdResult.AD_READY)
                             TaplighManager.Instance.ShowAd(unitCode, adViewResult =>
                             {
-                                if (adViewResult != PWShowAdResult.Clicked) return;
+                                if (adViewResult != PWShowAdResult.AD_VIEW_COMPELETE) return;
 
                                 var request = new ServerManager.PurchaseMyShopStruct()
                                 {

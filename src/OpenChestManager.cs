@@ -200,7 +200,7 @@ public class OpenChestManager : MonoBehaviour {
 
         if (GameConstants.Market != MarketType.GOOGLE_PLAY) {
             TaplighManager.Instance.LoadAd(TaplighManager.Instance.mainUnit,(PWLoadAdResult adResult,string unit) => {
-                if (adResult == PWLoadAdResult.Success) {
+                if (adResult == PWLoadAdResult.AD_READY) {
                     var rco = NGUITools.AddChild(_gridParent, _adRewardPrefab.gameObject).GetComponent<RewardCardObject>();
                     StartCoroutine(Reposition());
 
@@ -212,7 +212,7 @@ public class OpenChestManager : MonoBehaviour {
 
                             // Only a successful view grants the bonus. Any other result just
                             // closes the loading dialog, and the tile stays.
-                            if (adViewResult == PWShowAdResult.Success) {
+                            if (adViewResult == PWShowAdResult.AD_VIEW_COMPELETE) {
                                 // The chest's star and medal totals are committed before
                                 // VideoChest, so the bonus is measured from the post-chest totals.
                                 // Example: the chest brought stars to 150 and the bonus result has

@@ -39,7 +39,7 @@ public class PurchseManager : MonoBehaviour, IBillingListener{
 
 
 
-        if (GameConstants.Market == MarketType.BAZAR) {
+        if (GameConstants.Market == MarketType.BAZAAR) {
 
             // These SKUs must match the Myket product list below and the IDs registered in the
             // store consoles.
@@ -151,7 +151,7 @@ public class PurchseManager : MonoBehaviour, IBillingListener{
         _onPurchseSucceed = onPurchseSucceed;
         _onPurchaseFailed = onPurchaseFailed;
 
-        if (GameConstants.Market == MarketType.BAZAR) {
+        if (GameConstants.Market == MarketType.BAZAAR) {
             BazaarBridge.Instance.Purchase(shopId);
         }
         else if (GameConstants.Market == MarketType.MYKET) {

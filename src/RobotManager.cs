@@ -70,14 +70,14 @@ public class RobotManager : MonoBehaviour
     }
     void Start()
     {
-        // Runs on every turn change. The bot acts only on RIGHT turns, and oneCall makes sure one
-        // simulation starts per RIGHT turn even if RIGHT is raised more than once. Any other turn
+        // Runs on every turn change. The bot acts only on Opponent turns, and oneCall makes sure one
+        // simulation starts per Opponent turn even if Opponent is raised more than once. Any other turn
         // resets the guard.
         _matchManager.changeTurn += turn =>
         {
             if (!EndMatch)
             {
-                if (turn == PlayerType.RIGHT)
+                if (turn == PlayerType.Opponent)
                 {
                     if (oneCall == 0)
                     {
@@ -917,7 +917,7 @@ public class RobotManager : MonoBehaviour
         int num = 0;
         // Counts the live opponent units that are not traps. The terrorist rule below uses this
         // count.
-        if (bot.PlayerType == PlayerType.RIGHT)
+        if (bot.PlayerType == PlayerType.Opponent)
         {
             foreach (var i in _playerArmies)
             {
@@ -970,7 +970,7 @@ public class RobotManager : MonoBehaviour
 
         if (bot.armyName == "Sniper")
         {
-            if (player.ArmyType == ArmyType.SOLDIER)
+            if (player.ArmyType == ArmyType.HUMAN)
             {
                 // Snipers and soldiers count double against soldiers. Only the weighted part is
                 // doubled; the flat Damage term is not.
@@ -1003,7 +1003,7 @@ public class RobotManager : MonoBehaviour
 
         if (bot.armyName == "SimpleSoldier")
         {
-            if (player.ArmyType == ArmyType.SOLDIER)
+            if (player.ArmyType == ArmyType.HUMAN)
             {
                 return bot.Damage * 2 * ArmyWeights(player) + bot.Damage;
             }
@@ -1253,7 +1253,7 @@ public class RobotManager : MonoBehaviour
         BestScoreStruct temp = new BestScoreStruct();
         foreach (var army in myArmies)
         {
-            if (army.ArmyType == ArmyType.SOLDIER)
+            if (army.ArmyType == ArmyType.HUMAN)
             {
                 army.GetComponent<BoxCollider>().enabled = true;
             }
@@ -1271,7 +1271,7 @@ public class RobotManager : MonoBehaviour
                 out hit))
             {
                 Army army = hit.collider.GetComponent<Army>();
-                if (army.ArmyType == ArmyType.SOLDIER && army.gameObject.activeSelf && army.Health < army.MaxHealth)
+                if (army.ArmyType == ArmyType.HUMAN && army.gameObject.activeSelf && army.Health < army.MaxHealth)
                 {
                     sum = EstimateScore(myArmy, army);
                 }

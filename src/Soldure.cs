@@ -160,13 +160,13 @@ public class Soldure : Army
     }
 
     /// <summary>
-    /// Online preview of the opponent's aim. Only player1 animates the helpers; otherwise it waits
+    /// Online preview of the opponent's aim. Only the Opponent animates the helpers; otherwise it waits
     /// one frame and calls back at once. The callback always runs at the end, so the real shot is
     /// never skipped.
     /// </summary>
     public IEnumerator ShowFakeHelper(List<SoldureBulletData> data, Action onShowFakeEnd)
     {
-        if (PlayerType == PlayerType.player1)
+        if (PlayerType == PlayerType.Opponent)
         {
             var endQuaternion = new Quaternion();
             List<Quaternion> endQuaternions = new List<Quaternion>();
@@ -270,7 +270,7 @@ public class Soldure : Army
 
     public override void ShowOnline(string data)
     {
-        if (DragType == DragType.TapTapOneMove)
+        if (DragType == DragType.DRAGABLE)
         {
             List<SoldureBulletData> datas = JsonConvert.DeserializeObject<List<SoldureBulletData>>(data);
             // The real shot starts only after the preview coroutine finishes, so the opponent sees
@@ -354,7 +354,7 @@ public class Soldure : Army
 
     public override void Cancel()
     {
-        if (DragType == DragType.TapTapOneMove)
+        if (DragType == DragType.DRAGABLE)
         {
             for (int i = 0; i < helper.Length; i++)
             {
@@ -375,7 +375,7 @@ public class Soldure : Army
     {
         // A new list for each aim, so old aims never count toward SendAll.
         soldureBulletDatas = new List<SoldureBulletData>();
-        if (DragType == DragType.TapTapOneMove)
+        if (DragType == DragType.DRAGABLE)
         {
             if (!MatchManager.ONLINE)
             {
@@ -584,7 +584,7 @@ public class Soldure : Army
 
             if (b.BulletDamageType == BulletDamageType.AMPOOL)
             {
-                if (ArmyType == ArmyType.SOLDURE)
+                if (ArmyType == ArmyType.HUMAN)
                 {
                     // A unit named "Doctor" ignores AMPOOL from its own side.
                     if (this.PlayerType == b.PlayerType && name == "Doctor")

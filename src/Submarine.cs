@@ -20,10 +20,10 @@ public class Submarine : Army {
     GameObject lasCol;
 
     /// <summary>
-    /// Only the owner's copy starts hidden; the opponent's copy is always visible.
+    /// Only the opponent's copy starts hidden; the player's own copy is always visible.
     /// </summary>
     void Start () {
-        if(PlayerType == PlayerType.YOU)
+        if(PlayerType == PlayerType.Opponent)
         {
             Hide();
         }
@@ -44,18 +44,18 @@ public class Submarine : Army {
     public override void OnAttack()
     {
         base.OnAttack();
-        // Only the owner's copy flashes; the opponent's copy never hides.
-        if (PlayerType == PlayerType.YOU)
+        // Only the opponent's copy flashes; the player's own copy never hides.
+        if (PlayerType == PlayerType.Opponent)
             ShowThenHide();
     }
 
     /// <summary>
-    /// Replays a received shot on the owner's side by turning the helper toward the sent angle
+    /// Replays a received shot on the opponent's side by turning the helper toward the sent angle
     /// before firing; the other side skips the animation and calls back after one frame.
     /// </summary>
     public IEnumerator ShowFakeHelper(SoldureBulletData data, Action onShowFakeEnd)
     {
-        if (PlayerType == PlayerType.YOU)
+        if (PlayerType == PlayerType.Opponent)
         {
             Quaternion endQuaternion = new Quaternion(0, 0, 0, 0);
 
@@ -111,7 +111,7 @@ public class Submarine : Army {
     {
         
         // Only bullet-type drags are replayed; other drag types ignore the message.
-        if (DragType == DrdopType.BULLET)
+        if (DragType == DragType.DRAGABLE)
         {
             var datas = JsonConvert.DeserializeObject<SoldureBulletData>(data);
             StartCoroutine(ShowFakeHelper(datas, () => {
@@ -181,7 +181,7 @@ public class Submarine : Army {
 
     public override void Cancel()
     {
-        if (DragType == DrdopType.BULLET)
+        if (DragType == DragType.DRAGABLE)
         {
             NGUITools.SetActive(helper.gameObject, false);
         }
@@ -189,7 +189,7 @@ public class Submarine : Army {
 
     public override void ShowHelper()
     {
-        if (DragType != DrdopType.BULLET)
+        if (DragType != DragType.DRAGABLE)
             return;
        
         // Offline, releasing the drag fires at once; online, it only sends the shot, and the
@@ -258,7 +258,7 @@ public class Submarine : Army {
                 if (bullet.PlayerType == PlayerType)
                 {
                     CalculateHealth(bullet, false);
-                    if (PlayerType == PlayerType.YOU)
+                    if (PlayerType == PlayerType.Opponent)
                         ShowThenHide();
                 }
             // A Tesla bullet damages units on its own side except one named Tesla; lasCol keeps
@@ -270,11 +270,11 @@ public class Submarine : Army {
                 lasCol = go;
                 StartCoroutine(NullLastCol());
                 CalculateHealth(bullet, false);
-                if (PlayerType == PlayerType.YOU)
+                if (PlayerType == PlayerType.Opponent)
                     ShowThenHide();
             }
             if (go.GetComponent<Bullet>().PlayerType != PlayerType)
-                if (go.GetComponent<Bullet>().BulletType == BulletType.BOMB)
+                if (go.GetComponent<Bullet>().BulletType == BulletType.NORMAL)
                 {
                     if (go.name != "TeslaBullet")
                         go.GetComponent<Bullet>().Restart();
@@ -294,12 +294,12 @@ public class Submarine : Army {
                         {
                             case "head":
                                 CalculateHealth(bullet, true);
-                                if (PlayerType == PlayerType.YOU)
+                                if (PlayerType == PlayerType.Opponent)
                                     ShowThenHide();
                                 break;
                             case "body":
                                 CalculateHealth(bullet, false);
-                                if (PlayerType == PlayerType.YOU)
+                                if (PlayerType == PlayerType.Opponent)
                                     ShowThenHide();
                                 break;
                         }
@@ -315,7 +315,7 @@ public class Submarine : Army {
                     lasCol = go;
                     StartCoroutine(NullLastCol());
                     CalculateHealth(bullet, false);
-                    if (PlayerType == PlayerType.YOU)
+                    if (PlayerType == PlayerType.Opponent)
                         ShowThenHide();
                 }
             }

@@ -23,12 +23,12 @@ public class Tank : Army {
     }
 
     /// <summary>
-    /// Replays a received shot on the owner's side by turning the helper and growing its tube to
+    /// Replays a received shot on the opponent's side by turning the helper and growing its tube to
     /// the sent range before firing.
     /// </summary>
     public IEnumerator ShowFakeHelper(TankBulletData data, Action onShowFakeEnd)
     {
-        if(PlayerType == PlayerType.YOU)
+        if(PlayerType == PlayerType.Opponent)
         {
             Quaternion endQuaternion = new Quaternion(0, 0, 0, 0);
 
@@ -162,7 +162,7 @@ public class Tank : Army {
         {
             // AMPOOL bullets hit soldier units; one named Doctor is skipped by bullets of its own
             // side.
-            if (bullet.BulletDamageType == BulletDamageType.AMPOOL && ArmyType == ArmyType.SOLDURES)
+            if (bullet.BulletDamageType == BulletDamageType.AMPOOL && ArmyType == ArmyType.HUMAN)
             {
                 if ((PlayerType == bullet.PlayerType) && (name == "Doctor"))
                     return;
@@ -206,7 +206,7 @@ public class Tank : Army {
 
             }
             if (bullet.PlayerType != PlayerType)
-                if (bullet.BulletType == BulletType.BOMB)
+                if (bullet.BulletType == BulletType.NORMAL)
                 {
                     if (go.name != "TeslaBullet")
                         go.GetComponent<Bullet>().Restart();

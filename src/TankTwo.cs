@@ -37,7 +37,7 @@ public class TankTwo : Army {
     /// </summary>
     public IEnumerator ShowFakeHelper(List<TankBulletData> data, Action onShowFakeEnd)
     {
-        if (PlayerType == PlayerType.YOU)
+        if (PlayerType == PlayerType.Opponent)
         {
             helper.fakeMode = true;
             helper2.fakeMode = true;
@@ -228,7 +228,7 @@ public class TankTwo : Army {
                 CalculateHealth(bullet, true);
                 NGUITools.SetActive(teslaAnim, true);
             }
-            if (bullet.PlayerType != PlayerType && bullet.BulletType == BulletType.BOMB)
+            if (bullet.PlayerType != PlayerType && bullet.BulletType == BulletType.NORMAL)
                 {
                     if (go.name != "TeslaBullet")
                         bullet.Restart();

@@ -157,7 +157,7 @@ public class Terrorist : Army
             {
                 // AMPOOL damage applies only to soldier units; the bullet is always restarted
                 // first.
-                if (ArmyType == ArmyType.SOLDIER)
+                if (ArmyType == ArmyType.HUMAN)
                 {
                     go.GetComponent<Bullet>().Restart();
                     if (lasCol != go)

@@ -78,12 +78,12 @@ public class TowerElectric : Army
     }
 
     /// <summary>
-    /// Plays the received aim on the helper, then runs onShowFakeEnd. Only the BLUE side shows the
+    /// Plays the received aim on the helper, then runs onShowFakeEnd. Only the Opponent shows the
     /// animation; the other side just waits one frame.
     /// </summary>
     public IEnumerator ShowFakeHelper(SoldureBulletData data, Action onShowFakeEnd)
     {
-        if (PlayerType == PlayerType.BLUE)
+        if (PlayerType == PlayerType.Opponent)
         {
             var endQuaternion = new Quaternion(0, 0, 0, 0);
             helper.fakeMode = true;
@@ -131,7 +131,7 @@ public class TowerElectric : Army
     /// </summary>
     public override void ShowOnline(string data)
     {
-        if (DragType == DragType.NORMAL)
+        if (DragType == DragType.DRAGABLE)
         {
             SoldureBulletData bData = JsonConvert.DeserializeObject<SoldureBulletData>(data);
             StartCoroutine(ShowFakeHelper(bData, () =>
@@ -149,7 +149,7 @@ public class TowerElectric : Army
 
     public override void Cancel()
     {
-        if (DragType == DragType.NORMAL)
+        if (DragType == DragType.DRAGABLE)
         {
             NGUITools.SetActive(helper.gameObject, false);
         }
@@ -157,7 +157,7 @@ public class TowerElectric : Army
 
     public override void ShowHelper()
     {
-        if (DragType == DragType.NORMAL)
+        if (DragType == DragType.DRAGABLE)
         {
             if (!MatchManager.ONLINE)
             {

@@ -249,7 +249,7 @@ namespace MainMenuUI
                         {
                             switch (GameConstants.Market)
                             {
-                                case MarketType.CAFE_BAZAR:
+                                case MarketType.BAZAAR:
                                     BazaarBridge.Instance.Rate();
                                     break;
                                 case MarketType.GOOGLE_PLAY:
@@ -475,7 +475,7 @@ namespace MainMenuUI
                 TaplighManager.Instance.LoadAd(TaplighManager.Instance.mainUnit,
                     (adResult, unit) =>
                     {
-                        if (adResult == PWLoadAdResult.Complete)
+                        if (adResult == PWLoadAdResult.AD_READY)
                         {
                             NGUITools.SetActive(videoBtn.gameObject, true);
                             EventDelegate.Set(videoBtn.onClick, () =>
@@ -485,7 +485,7 @@ namespace MainMenuUI
                                 TaplighManager.Instance.ShowAd(unit,
                                     adViewResult =>
                                     {
-                                        if (adViewResult == PWShowAdResult.Complete)
+                                        if (adViewResult == PWShowAdResult.AD_VIEW_COMPELETE)
                                         {
                                             // The failure callback only closes the loading box.
                                             // The ad button stays hidden until TaplighCheck runs

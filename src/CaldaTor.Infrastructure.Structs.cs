@@ -1,0 +1,4 @@
+// Namespace the game only names in a using directive (OpenChestManager); nothing in it is used.
+namespace CaldaTor.Infrastructure.Structs
+{
+}

@@ -1,0 +1,4 @@
+// Marker for a battle unit (Army).
+public interface IArmy
+{
+}

@@ -1,0 +1,4 @@
+// Marker for anything a shop offer row can show: Product, ShopItem, MyShopItem, ShopCard.
+public interface IOffer
+{
+}

@@ -1,0 +1,4 @@
+// Namespace the game only names in a using directive (StikerManager, PreloadManager, OfflineBack); nothing in it is used.
+namespace MainMenuApiRequests
+{
+}

@@ -1,0 +1,8 @@
+// Page-turn animation of the notebook menu.
+public enum PageType
+{
+    START,
+    NEXT,
+    BACK,
+    INFO
+}

@@ -1,0 +1,7 @@
+// The game's HTTP verb for RequestManager.Send.
+public enum RequestMethod
+{
+    GET,
+    POST,
+    PUT
+}

@@ -1,0 +1,7 @@
+// Sender of an inbox message; the server sends a number, no value is named by the game.
+namespace Server
+{
+    public enum SenderType
+    {
+    }
+}

@@ -1,0 +1,8 @@
+// Stand-in for Assets.SimpleAndroidNotifications.NotificationIcon (Simple Android Notifications): the small icon.
+namespace Assets.SimpleAndroidNotifications
+{
+    public enum NotificationIcon
+    {
+        Message
+    }
+}

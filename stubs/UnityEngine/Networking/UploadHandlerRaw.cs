@@ -1,0 +1,11 @@
+// Stand-in for UnityEngine.Networking.UploadHandlerRaw (Unity engine): sends the given bytes as the body.
+namespace UnityEngine.Networking
+{
+    public class UploadHandlerRaw : UploadHandler
+    {
+        public UploadHandlerRaw(byte[] data)
+        {
+            body = data;
+        }
+    }
+}
