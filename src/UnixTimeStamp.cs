@@ -37,9 +37,9 @@ public class UnixTimeStamp : MonoBehaviour {
 		 
 			 if (sec > 3600)
 			 {
-				 if (sec > 86400)
+				 if (sec >= 86400)
 				 {
-					 // With more than a day, the days come first: 90061 gives "01:01:01:01".
+					 // From one day on, the days come first: 86400 gives "01:00:00:00", 90061 "01:01:01:01".
 					 string timer = string.Format("{0:D2}:{1:D2}:{2:D2}:{3:D2}", time.Days, time.Hours,
 						 time.Minutes, time.Seconds);
 				
@@ -86,7 +86,7 @@ public class UnixTimeStamp : MonoBehaviour {
 		 
 			 if (sec > 3600)
 			 {
-				 if (sec > 86400)
+				 if (sec >= 86400)
 				 {
 					 string timer = string.Format("{0:D2}:{1:D2}:{2:D2}:{3:D2}", time.Days, time.Hours,
 						 time.Minutes, time.Seconds);
