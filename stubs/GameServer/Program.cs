@@ -1,4 +1,4 @@
-// Stand-in game server: `dotnet run --project stubs/GameServer`; settings GAME_SERVER_HOST, GAME_SERVER_PORT, GAME_SERVER_SEED.
+// Stand-in game server: `dotnet run --project stubs/GameServer`; settings GAME_SERVER_HOST, GAME_SERVER_PORT, GAME_REALTIME_PORT, GAME_SERVER_SEED.
 using System;
 
 namespace GameServer
@@ -9,9 +9,11 @@ namespace GameServer
         {
             string host = Environment.GetEnvironmentVariable("GAME_SERVER_HOST") ?? "127.0.0.1";
             int port = int.TryParse(Environment.GetEnvironmentVariable("GAME_SERVER_PORT"), out var p) ? p : 12180;
-            using (var running = GameServerHost.Start(port, host, GameState.Load(Environment.GetEnvironmentVariable("GAME_SERVER_SEED"))))
+            // The game's default realtime url is ws://localhost:8000/socketcluster/.
+            int realtimePort = int.TryParse(Environment.GetEnvironmentVariable("GAME_REALTIME_PORT"), out var r) ? r : 8000;
+            using (var running = GameServerHost.Start(port, host, GameState.Load(Environment.GetEnvironmentVariable("GAME_SERVER_SEED")), realtimePort))
             {
-                Console.WriteLine("Game server listening on " + running.Url);
+                Console.WriteLine("Game server listening on " + running.Url + ", realtime on " + running.RealtimeUrl);
                 running.WaitForShutdown();
             }
         }

@@ -31,9 +31,7 @@ namespace GameServer
         private readonly GameState _s;
         private readonly List<Connection> _connections = new List<Connection>();
         private readonly Dictionary<string, HashSet<Connection>> _channels = new Dictionary<string, HashSet<Connection>>();
-        private readonly List<MatchRoom.Side> _waiting = new List<MatchRoom.Side>();
-        private readonly Dictionary<MatchRoom.Side, DateTime> _waitingSince = new Dictionary<MatchRoom.Side, DateTime>();
-        private readonly Dictionary<MatchRoom.Side, string> _waitingScenario = new Dictionary<MatchRoom.Side, string>();
+        private readonly List<Waiting> _waiting = new List<Waiting>();
         private readonly Dictionary<string, MatchRoom> _matches = new Dictionary<string, MatchRoom>();
         private readonly HashSet<string> _requests = new HashSet<string>();
         private readonly CancellationTokenSource _stop = new CancellationTokenSource();
@@ -287,10 +285,7 @@ namespace GameServer
             if (name == "cancel")
             {
                 device = (string)body?["device_id"] ?? device;
-                foreach (var w in _waiting.Where(x => x.DeviceId == device).ToList())
-                {
-                    StopWaiting(w);
-                }
+                _waiting.RemoveAll(x => x.Side.DeviceId == device);
                 return;
             }
             var matchId = (string)msg["matchId"];
@@ -342,7 +337,7 @@ namespace GameServer
             if (!_requests.Add(device + "\n" + requestId))
             {
                 // A reconnecting client repeats its request: only its connection changes.
-                var repeated = _waiting.Concat(_matches.Values.SelectMany(m => m.Sides)).FirstOrDefault(x => x.DeviceId == device && x.RequestId == requestId);
+                var repeated = _waiting.Select(x => x.Side).Concat(_matches.Values.SelectMany(m => m.Sides)).FirstOrDefault(x => x.DeviceId == device && x.RequestId == requestId);
                 if (repeated != null)
                 {
                     repeated.Conn = c;
@@ -350,10 +345,7 @@ namespace GameServer
                 }
                 return;
             }
-            foreach (var w in _waiting.Where(x => x.DeviceId == device).ToList())
-            {
-                StopWaiting(w);
-            }
+            _waiting.RemoveAll(x => x.Side.DeviceId == device);
             // A new request leaves an unfinished match: that counts as giving it up.
             foreach (var old in _matches.Values.Where(x => x.SideOf(device) != null).ToList())
             {
@@ -375,23 +367,14 @@ namespace GameServer
                 },
             };
             var scenario = (string)d["scenario"] ?? "normal";
-            var rival = _waiting.FirstOrDefault(x => _waitingScenario[x] == scenario && !x.Conn.Closed);
+            var rival = _waiting.FirstOrDefault(x => x.Scenario == scenario && !x.Side.Conn.Closed);
             if (rival != null)
             {
-                StopWaiting(rival);
-                Begin(scenario, rival, me);
+                _waiting.Remove(rival);
+                Begin(scenario, rival.Side, me);
                 return;
             }
-            _waiting.Add(me);
-            _waitingSince[me] = _s.Now;
-            _waitingScenario[me] = scenario;
-        }
-
-        private void StopWaiting(MatchRoom.Side w)
-        {
-            _waiting.Remove(w);
-            _waitingSince.Remove(w);
-            _waitingScenario.Remove(w);
+            _waiting.Add(new Waiting { Side = me, Scenario = scenario, Since = _s.Now });
         }
 
         // A robot rival: the seed's "robot" deck with fresh user card ids, the human's trophy.
@@ -506,14 +489,14 @@ namespace GameServer
                     var now = _s.Now;
                     foreach (var w in _waiting.ToList())
                     {
-                        if (now - _waitingSince[w] >= RobotWait && !w.Conn.Closed)
+                        if (now - w.Since >= RobotWait && !w.Side.Conn.Closed)
                         {
-                            StopWaiting(w);
-                            Begin(_waitingScenario[w], w, Robot(w));
+                            _waiting.Remove(w);
+                            Begin(w.Scenario, w.Side, Robot(w.Side));
                         }
-                        else if (now - _waitingSince[w] >= SurrenderTimeout && w.Conn.Closed)
+                        else if (now - w.Since >= SurrenderTimeout && w.Side.Conn.Closed)
                         {
-                            StopWaiting(w);
+                            _waiting.Remove(w);
                         }
                     }
                     foreach (var m in _matches.Values.ToList())
@@ -551,6 +534,13 @@ namespace GameServer
                     Console.Error.WriteLine("Realtime: " + e);
                 }
             }
+        }
+
+        private sealed class Waiting
+        {
+            public MatchRoom.Side Side;
+            public string Scenario;
+            public DateTime Since;
         }
 
         // One websocket client; Send queues a text frame (never blocks), a loop writes them in order.
