@@ -209,6 +209,7 @@ public class ArmyManager : MonoBehaviour
                                         // local balance; for example 500 held and 320 returned
                                         // gives 180.
                                         var starCount = User.Instance.star - result.star;
+                                        User.Instance.SetCards(currentCard.ID,result.star,result.degree,result.number);
                                         NGUITools.SetActive(_upgradeCardPanel.gameObject,true);
                                         NGUITools.SetActive(_cardInfoPanel.gameObject,false);
                                         Set();
@@ -223,7 +224,6 @@ public class ArmyManager : MonoBehaviour
                                        CheckCardAchievement(currentCard,16,"Terrorist","terrorist2BrigadierGeneral");
                                        CheckCardAchievement(currentCard,20,"Tesla","teslaFullGeneral");
                                        PlaySound(sounds[0]);
-                                       User.Instance.SetCards(currentCard.ID,result.star,result.degree,result.number);
                                        _upgradeCardPanel.Set(currentCard);
                                        GoogleAnalyticManager.Instance.googleAnalytics.LogEvent(new EventHitBuilder().SetEventCategory("Finance").SetEventAction($"Sink Star Upgrade Card: {starCount}"));
                                         },

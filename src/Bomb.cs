@@ -40,19 +40,21 @@ public class Bomb : MonoBehaviour
 
     public static Action BombDestroy = () => { };
 
-    /// <summary>
-    /// Update runs every frame, so during the whole matching turn a new delay coroutine starts each
-    /// frame.
-    /// </summary>
+    private bool _exploding;
+
     public void Update()
     {
         Explore();
     }
 
+    /// <summary>
+    /// Starts the explosion once, on the turn whose number equals ExporeTurn.
+    /// </summary>
     public void Explore()
     {
-        if (MatchManager.CHANGE_TURN_NUMBER == _exporeTurn)
+        if (MatchManager.CHANGE_TURN_NUMBER == _exporeTurn && !_exploding)
         {
+            _exploding = true;
             StartCoroutine(ExplodionDelay());
         }
     }

@@ -31,9 +31,7 @@ public class InboxPanel : MonoBehaviour
         ServerManager.Instance.SeenMessage(_message.id,
             () =>
             {
-                // This marks the last entry in MESSAGES, not the entry found by _message.id, so it
-                // relies on the panel showing the last message, as MessageButton does.
-                MainManager.MESSAGES[MainManager.MESSAGES.Count-1].seen = true;
+                _message.seen = true;
                 MainManager.Instance.CloseGo(gameObject);
             },
             () => { });
@@ -71,8 +69,8 @@ public class InboxPanel : MonoBehaviour
                 NGUITools.SetActive(_claimBtn.gameObject, true);
                 EventDelegate.Set(_claimBtn.onClick, () =>
                 {
-                    // The new star count from the server replaces the local value instead of
-                    // adding to it.
+                    // The new star and medal counts from the server replace the local values
+                    // instead of adding to them.
                     ServerManager.Instance.ClaimMessage(message.id,
                         result =>
                         {
@@ -80,7 +78,7 @@ public class InboxPanel : MonoBehaviour
                             // This writes an "onMatch" flag with value 1 to PlayerPrefs before the
                             // new star total is applied.
                             PlayerPrefs.SetInt("onMatch", 1);
-                            User.Instance.SetStar(result.newStar);
+                            User.Instance.SetMedalAndStar(result.newStar, result.newMedal);
                             NGUITools.SetActive(gameObject, false);
                         },
                         () => { DialogBox.Instance.ShowError(Localization.Get("claimMessageError",true)); });

@@ -45,6 +45,8 @@ public class MatchMakingManager : MonoBehaviour {
         // Set before the socket opens, so match code reads the online flag from the start.
         MatchManager.ONLINE = true;
         GlobalManager.Instance.matchName = matchName;
+        // The last match's id is dropped; the new one comes with the server's "start".
+        MatchManager.MATCH_ID = null;
 
         RealtimeServerManager.Instance.OnSendRequestAgian = () => {
         };
@@ -62,6 +64,10 @@ public class MatchMakingManager : MonoBehaviour {
 
             RealtimeServerManager.Instance.SetOnOpenWebSocket(() => {
                 RealtimeServerManager.Instance.Send("start", startData);
+                // Before the match starts there is no match channel yet.
+                if (MatchManager.MATCH_ID == null) {
+                    return;
+                }
                 var channel = RealtimeServerManager.Instance.WebSocket.socketManager.socket.CreateChannel(MatchManager.MATCH_ID);
                 channel.Subscribe();
                 channel.OnMessage((channelName, data) => {

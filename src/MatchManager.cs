@@ -1314,7 +1314,7 @@ public class MatchManager : MonoBehaviour
                 {
                     if (item == null)
                     {
-                        return;
+                        continue;
                     }
                     item.Set(armys.PlayerType, armys.Damage, armys.armyName);
                 }

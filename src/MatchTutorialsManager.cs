@@ -19,7 +19,7 @@ public class MatchTutorialsManager : MonoBehaviour {
     [SerializeField] private Transform root;
     [SerializeField] private TutorialJob[] tutorialJobs;
     /// <summary>
-    /// Static, so the index survives scene reloads and must be reset before the tutorial starts
+    /// Static, so the index survives scene reloads; Start resets it when the tutorial starts
     /// again.
     /// </summary>
     public static int TutorialIndex = 0;
@@ -30,13 +30,18 @@ public class MatchTutorialsManager : MonoBehaviour {
     private int currentSound = 0, tutHelper = 0;
 
     void Start () {
+        TutorialIndex = 0;
         // Armies must be registered before the first job's onStart runs, in case that job touches
         // MatchManager.Armies.
         AddArmy ();
         tutorialJobs[0].onStart.Invoke ();
         tutorialJobs[0].tutorialSound[0].SetActive (true);
-        // CheckHelper runs on each Helper.Release; nothing shown ever unsubscribes it.
+        // CheckHelper runs on each Helper.Release until this manager is destroyed.
         Helper.Release += CheckHelper;
+    }
+
+    private void OnDestroy () {
+        Helper.Release -= CheckHelper;
     }
     private void AddArmy () {
         // Left team first, then right; each army sits on the first child of a team slot.

@@ -175,7 +175,7 @@ public class MatchUIManager : MonoBehaviour
             }
         };
 
-        Color color = ColorParse.Parse(PlayerPrefs.GetString("Color"));
+        Color color = ColorParse.Parse(PlayerPrefs.GetString("Color", Color.blue.ToString()));
         // If the saved colour is red the opponent is blue, otherwise the opponent takes the game's
         // red; the two players never share the same colour.
         Color opponentColor = color == Color.red ? Color.blue : GameConstants.RedColor;

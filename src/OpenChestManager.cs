@@ -283,6 +283,8 @@ public class OpenChestManager : MonoBehaviour {
                                             break;
                                     }
 
+                                    // CLoseChest applies this result: the totals after the bonus.
+                                    _result = result;
                                     rco.GetComponent<Animator>().SetBool("showReward", true);
 
 
@@ -378,6 +380,8 @@ public class OpenChestManager : MonoBehaviour {
                                     break;
                             }
 
+                            // CLoseChest applies this result: the totals after the bonus.
+                            _result = result;
                             rco.GetComponent<Animator>().SetBool("showReward", true);
 
 

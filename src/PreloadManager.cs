@@ -26,6 +26,8 @@ public class PreloadManager : MonoBehaviour
     {
         ServerManager.Instance.GetVersion((s) =>
         {
+            // The sticker catalogue that StickerManager maps ids to names with.
+            MainMenuUI.MainManager.STICKERS = s.allStickers;
             // A server-down message takes priority over the version check.
             if (s.serverDownMessage == null)
             {

@@ -112,9 +112,8 @@ public class SniperBullet : Bullet
 
                 trans.rotation =  Target;
                 trans.position += trans.right * Time.fixedDeltaTime * GameConstants.FixedFrameSpeed;
-                // The shot ends once its distance from the start is within 0.02 of Rang; a step
-                // larger than about 0.04 can pass that window.
-                if (TrueSync.FP.Abs(TrueSync.TSVector.Distance(trans.position, firstPos) - Rang) <= 0.02f)
+                // The shot ends once it has covered Rang, less a 0.02 tolerance.
+                if (TrueSync.TSVector.Distance(trans.position, firstPos) - Rang >= -0.02f)
                 {
                     OnEnd();
                 }

@@ -141,10 +141,8 @@ public class TankBullet : Bullet
                     }
                 }
 
-                // The end test uses a 0.02 tolerance rather than going past Rang, so a step size
-                // that skips the window lets the shell keep flying until the visibility check
-                // catches it.
-                if (FP.Abs(TSVector.Distance(trans.position, firstPos) - Rang) <= 0.02f)
+                // The shell ends once it has covered Rang, less a 0.02 tolerance.
+                if (TSVector.Distance(trans.position, firstPos) - Rang >= -0.02f)
                 {
                     OnEnd();
                 }

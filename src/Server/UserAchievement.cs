@@ -33,7 +33,7 @@ namespace Server
         {
             // Never returns null: when nothing matches, a blank UserAchievement with a null
             // achievement comes back.
-            return User.Instance.achievements.Where((t, i) => t.achievement.key == MainMenuUI.MainManager.ACHIEVEMENTS[i].key).FirstOrDefault() ?? new UserAchievement();    
+            return User.Instance.achievements.Where(t => t.achievement.key == key).FirstOrDefault() ?? new UserAchievement();    
         }
     }
 }

@@ -59,10 +59,10 @@ namespace SocketClusterServer
             this.onSocketError = onSocketError;
             if (onSocketMessage != null)
             {
-                // Handlers are added, not replaced, so each Connect call leaves the earlier
-                // message handlers subscribed.
-                this.onSocketMessage += onSocketMessage;
+                this.onSocketMessage = onSocketMessage;
             }
+            // The earlier socket is closed, so it does not keep reconnecting into this listener.
+            Close();
             socket = new ScClient.Socket(url);
             socket.SetListerner(this);
             // The client library reconnects on its own, up to 200 attempts.

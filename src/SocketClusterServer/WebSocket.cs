@@ -101,7 +101,7 @@ namespace SocketClusterServer
                     //send again
                     if (!delivered)
                     {
-                        Send(data);
+                        Send(data, success);
                         OnErrorDesc.Invoke(this, "Event time out: " + message.action);
                     }
                 },

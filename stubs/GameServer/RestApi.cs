@@ -68,7 +68,7 @@ namespace GameServer
                 var country = (string)b["country"];
                 if (string.IsNullOrEmpty(country))
                 {
-                    return 400;
+                    return 404;
                 }
                 p.Country = country;
                 return 200;
@@ -595,7 +595,15 @@ namespace GameServer
                 return 403;
             }
             p.SeenMessages.Add(id);
-            p.Star += (int?)message["claimAmunt"] ?? 0;
+            // claimType 1 pays claimAmunt in medals, any other in stars.
+            if (((int?)message["claimType"] ?? 0) == 1)
+            {
+                p.Medal += (int?)message["claimAmunt"] ?? 0;
+            }
+            else
+            {
+                p.Star += (int?)message["claimAmunt"] ?? 0;
+            }
             return new JObject { ["newStar"] = p.Star, ["newMedal"] = p.Medal };
         }
 

@@ -1,4 +1,6 @@
 // Stand-in for TrueSync.TSTransform (TrueSync): position, rotation and scale in FP, read from and written to the GameObject's Transform, so both always agree.
+// As in TrueSync, each TSTransform holds its own world pose: moving or turning one leaves the TSTransforms below it
+// where they are (plain children follow it, as in Unity).
 using UnityEngine;
 
 namespace TrueSync
@@ -15,13 +17,13 @@ namespace TrueSync
         public TSVector position
         {
             get => transform.position.ToTSVector();
-            set => transform.position = ToVector3(value);
+            set => KeepBelow(() => transform.position = ToVector3(value));
         }
 
         public TSQuaternion rotation
         {
             get => transform.rotation.ToTSQuaternion();
-            set => transform.rotation = value.ToQuaternion();
+            set => KeepBelow(() => transform.rotation = value.ToQuaternion());
         }
 
         public TSVector scale
@@ -40,6 +42,25 @@ namespace TrueSync
         private void Start()
         {
             Initialized = true;
+        }
+
+        private void KeepBelow(System.Action set)
+        {
+            TSTransform[] below = GetComponentsInChildren<TSTransform>(true);
+            var poses = new (Vector3 position, Quaternion rotation)[below.Length];
+            for (int i = 0; i < below.Length; i++)
+            {
+                poses[i] = (below[i].transform.position, below[i].transform.rotation);
+            }
+            set();
+            for (int i = 0; i < below.Length; i++)
+            {
+                if (below[i] != this)
+                {
+                    below[i].transform.position = poses[i].position;
+                    below[i].transform.rotation = poses[i].rotation;
+                }
+            }
         }
 
         private static Vector3 ToVector3(TSVector v)

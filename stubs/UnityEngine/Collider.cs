@@ -1,5 +1,5 @@
 // Stand-in for UnityEngine.Collider (Unity engine): base of the colliders that Physics queries see.
-// Triggers and collisions are not simulated: OnTriggerEnter/OnCollisionEnter are never sent.
+// Physics.Step sends OnTriggerEnter when two start to overlap, one on a Rigidbody2D; OnCollisionEnter is never sent.
 namespace UnityEngine
 {
     public class Collider : Component

@@ -62,7 +62,7 @@ namespace UnityEngine
             s_Posted.Enqueue(action);
         }
 
-        // One frame: posted actions, Start, FixedUpdate (once per fixedDeltaTime of game time), Update,
+        // One frame: posted actions, Start, FixedUpdate and the physics step (once per fixedDeltaTime of game time), Update,
         // coroutines, LateUpdate, end-of-frame coroutines, Destroy, then a requested scene load.
         public static void Frame(float deltaTime = 1f / 60f)
         {
@@ -87,6 +87,7 @@ namespace UnityEngine
                 s_FixedTime -= Time.fixedDeltaTime;
                 Time.deltaTime = Time.fixedDeltaTime;
                 Lifecycle.RunMessage("FixedUpdate");
+                Physics.Step();
             }
             s_FixedTime = Math.Min(s_FixedTime, Time.fixedDeltaTime);
             Time.deltaTime = dt;

@@ -67,7 +67,11 @@ namespace UnityEngine
             }
             c.m_GameObject = go;
             go.m_Components.Add(c);
-            Recording?.Add(c);
+            // Prefabs built during a scene load are assets, not the scene's objects: the scene does not fill them.
+            if (!go.m_IsAsset)
+            {
+                Recording?.Add(c);
+            }
             if (c is MonoBehaviour mb)
             {
                 Behaviours.Add(mb);

@@ -1,6 +1,8 @@
 // Stand-in for UnityEngine.Physics (Unity engine): ray, line and sphere queries over the enabled colliders
 // of active objects, tested against each collider's world bounds. As in Unity, a ray does not hit a
-// collider that its origin lies inside.
+// collider that its origin lies inside. The physics step after each FixedUpdate sends OnTriggerEnter(other)
+// to both objects when two of those colliders, one of them on a body (a Rigidbody2D on it or a parent) and
+// not both on the same one, start to overlap.
 using System;
 using System.Collections.Generic;
 
@@ -8,6 +10,9 @@ namespace UnityEngine
 {
     public static class Physics
     {
+        // Pairs (by instance ids) whose boxes overlapped at the last step.
+        private static HashSet<(int, int)> s_Touching = new HashSet<(int, int)>();
+
         private static IEnumerable<Collider> Live()
         {
             foreach (var c in Object.FindObjectsOfType<Collider>())
@@ -51,6 +56,47 @@ namespace UnityEngine
             }
             found.Sort((a, b) => a.Key.CompareTo(b.Key));
             return found.ConvertAll(p => p.Value).ToArray();
+        }
+
+        // The trigger part of Unity's physics step (the frame loop runs it after each FixedUpdate).
+        internal static void Step()
+        {
+            var now = new HashSet<(int, int)>();
+            if (Object.FindObjectsOfType<Rigidbody2D>().Length > 0)
+            {
+                var live = new List<Collider>(Live());
+                for (int i = 0; i < live.Count; i++)
+                {
+                    for (int j = i + 1; j < live.Count; j++)
+                    {
+                        Collider a = live[i];
+                        Collider b = live[j];
+                        Rigidbody2D ra = a.GetComponentInParent<Rigidbody2D>();
+                        Rigidbody2D rb = b.GetComponentInParent<Rigidbody2D>();
+                        // Neither on a body (both null), or two parts of one body: no trigger.
+                        if ((object)ra == rb || !Overlap(a.bounds, b.bounds))
+                        {
+                            continue;
+                        }
+                        int x = a.GetInstanceID();
+                        int y = b.GetInstanceID();
+                        var pair = x < y ? (x, y) : (y, x);
+                        now.Add(pair);
+                        if (!s_Touching.Contains(pair))
+                        {
+                            Lifecycle.SendMessage(a.gameObject, "OnTriggerEnter", b);
+                            Lifecycle.SendMessage(b.gameObject, "OnTriggerEnter", a);
+                        }
+                    }
+                }
+            }
+            s_Touching = now;
+        }
+
+        private static bool Overlap(Bounds a, Bounds b)
+        {
+            Vector3 alo = a.min, ahi = a.max, blo = b.min, bhi = b.max;
+            return alo.x <= bhi.x && blo.x <= ahi.x && alo.y <= bhi.y && blo.y <= ahi.y && alo.z <= bhi.z && blo.z <= ahi.z;
         }
 
         private static bool Cast(Ray ray, float maxDistance, out RaycastHit hitInfo)

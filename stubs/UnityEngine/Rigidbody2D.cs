@@ -1,4 +1,5 @@
-// Stand-in for UnityEngine.Rigidbody2D (Unity engine): holds its gravity scale (no 2D physics is simulated).
+// Stand-in for UnityEngine.Rigidbody2D (Unity engine): marks its object's colliders as a body for the trigger step
+// (Physics.Step); holds its gravity scale (gravity is not simulated).
 namespace UnityEngine
 {
     public class Rigidbody2D : Component

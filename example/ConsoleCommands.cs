@@ -1,0 +1,174 @@
+// Typed lines, run on the frame loop's thread: what a tap does in NGUI (the OnClick message to the tapped
+// object, whose UIButton runs its onClick delegates), typing into a UIInput, or a direct call of the handler
+// a scene button is wired to.
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using System.Reflection;
+using UnityEngine;
+
+namespace Example
+{
+    public static class ConsoleCommands
+    {
+        private const BindingFlags Any = BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic;
+
+        public static readonly string Usage =
+            "commands: press <Button> | type <Input> <text> | <Object>.<Method> [arg] | help | quit   (names or paths of active objects)";
+
+        // Runs one line; false when it asks to quit.
+        public static bool Run(string line, Action<string> write)
+        {
+            line = (line ?? "").Trim();
+            if (line.Length == 0)
+            {
+                return true;
+            }
+            if (Units.Touches.Command(line, write))
+            {
+                return true;
+            }
+            string[] words = line.Split(new[] { ' ' }, 3, StringSplitOptions.RemoveEmptyEntries);
+            switch (words[0])
+            {
+                case "quit":
+                case "exit":
+                    return false;
+                case "help":
+                    write(Usage);
+                    foreach (UIButton b in UnityEngine.Object.FindObjectsOfType<UIButton>())
+                    {
+                        write("  button " + ScreenWatch.Path(b.gameObject));
+                    }
+                    return true;
+                case "press":
+                    if (words.Length > 1)
+                    {
+                        Press(words[1], write);
+                        return true;
+                    }
+                    break;
+                case "type":
+                    if (words.Length > 1)
+                    {
+                        UIInput input = Find(words[1])?.GetComponent<UIInput>();
+                        if (input == null)
+                        {
+                            write("no active input " + words[1]);
+                        }
+                        else
+                        {
+                            input.value = words.Length > 2 ? words[2] : "";
+                        }
+                        return true;
+                    }
+                    break;
+                default:
+                    int dot = words[0].LastIndexOf('.');
+                    if (dot > 0)
+                    {
+                        string arg = line.Substring(words[0].Length).Trim();
+                        Call(words[0].Substring(0, dot), words[0].Substring(dot + 1), arg.Length > 0 ? arg : null, write);
+                        return true;
+                    }
+                    break;
+            }
+            write("? " + Usage);
+            return true;
+        }
+
+        // The active object with that name, or whose path ends with it ("Dialog/OkPanel/OkButton").
+        public static GameObject Find(string nameOrPath)
+        {
+            return Match(UnityEngine.Object.FindObjectsOfType<Transform>(), nameOrPath);
+        }
+
+        // The same among hidden objects too (a page given as an argument, e.g. MainManager.ShowGo SettingPanel).
+        public static GameObject FindAny(string nameOrPath)
+        {
+            var all = new List<Transform>();
+            var stack = new Stack<Transform>(UnityEngine.Object.FindObjectsOfType<Transform>().Where(t => t.parent == null));
+            while (stack.Count > 0)
+            {
+                Transform t = stack.Pop();
+                all.Add(t);
+                for (int i = t.childCount - 1; i >= 0; i--)
+                {
+                    stack.Push(t.GetChild(i));
+                }
+            }
+            return Find(nameOrPath) ?? Match(all, nameOrPath);
+        }
+
+        private static GameObject Match(IEnumerable<Transform> candidates, string nameOrPath)
+        {
+            return candidates.Select(t => t.gameObject)
+                .FirstOrDefault(go => go.name == nameOrPath || ("/" + ScreenWatch.Path(go)).EndsWith("/" + nameOrPath));
+        }
+
+        // A tap: NGUI sends OnClick to every script of the object (a UIButton runs its onClick list).
+        public static void Press(string name, Action<string> write)
+        {
+            GameObject go = Find(name);
+            if (go == null)
+            {
+                write("no active object " + name);
+                return;
+            }
+            foreach (MonoBehaviour script in go.GetComponents<MonoBehaviour>())
+            {
+                script.GetType().GetMethod("OnClick", Any, null, Type.EmptyTypes, null)?.Invoke(script, null);
+            }
+        }
+
+        // Calls the method (any access, no parameter or one) on the first script of the object that has it.
+        public static void Call(string name, string method, string arg, Action<string> write)
+        {
+            GameObject go = Find(name);
+            if (go == null)
+            {
+                write("no active object " + name);
+                return;
+            }
+            foreach (MonoBehaviour script in go.GetComponents<MonoBehaviour>())
+            {
+                foreach (MethodInfo m in script.GetType().GetMethods(Any).Where(m => m.Name == method))
+                {
+                    ParameterInfo[] ps = m.GetParameters();
+                    if (ps.Length == (arg == null ? 0 : 1))
+                    {
+                        object result;
+                        try
+                        {
+                            result = m.Invoke(script, arg == null ? null : new[] { Convert(arg, ps[0].ParameterType) });
+                        }
+                        catch (TargetInvocationException e)
+                        {
+                            Debug.LogException(e.InnerException);
+                            return;
+                        }
+                        if (result is System.Collections.IEnumerator routine)
+                        {
+                            script.StartCoroutine(routine);
+                        }
+                        return;
+                    }
+                }
+            }
+            write("no method " + method + (arg == null ? "()" : "(arg)") + " on " + name);
+        }
+
+        private static object Convert(string arg, Type type)
+        {
+            if (type == typeof(GameObject))
+            {
+                return FindAny(arg);
+            }
+            if (typeof(Component).IsAssignableFrom(type))
+            {
+                return FindAny(arg)?.GetComponent(type);
+            }
+            return type.IsEnum ? Enum.Parse(type, arg, true) : System.Convert.ChangeType(arg, type, System.Globalization.CultureInfo.InvariantCulture);
+        }
+    }
+}

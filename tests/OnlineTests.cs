@@ -1,0 +1,353 @@
+// J17 (and J10's tour match): online matchmaking and the realtime match, from the menu through the example's scenes
+// against the stand-in server in-process. The rival is the server's robot, or a second player played here with the
+// protocol over a raw websocket (two game clients in one process would share the engine's statics).
+using System;
+using System.Collections.Concurrent;
+using System.Collections.Generic;
+using System.Linq;
+using System.Net;
+using System.Net.Sockets;
+using System.Net.WebSockets;
+using System.Text;
+using System.Threading;
+using System.Threading.Tasks;
+using Example;
+using Newtonsoft.Json;
+using Newtonsoft.Json.Linq;
+using Server;
+using TrueSync;
+using UnityEngine;
+using Xunit;
+
+[Collection("engine")]
+public class OnlineTests
+{
+    // The menu's events page, then its normal match (EventManager.RequestNormal).
+    private static void AskForNormalMatch(Game game)
+    {
+        Assert.True(game.RunUntil(() => Game.Find("FirstPage") != null && User.Instance != null));
+        Game.Type("press scenarioButton");
+        Assert.True(game.RunUntil(() => Game.Find("NormalMatchButton") != null));
+        Game.Type("press NormalMatchButton");
+        Assert.True(game.RunUntil(() => Game.Find("MatchMaking") != null));
+    }
+
+    // Until the match intro is over and the first turn is given.
+    private static void WaitForFirstTurn(Game game)
+    {
+        Assert.True(game.RunUntil(() => Game.Find("Match") != null && MatchManager.Armies != null && Game.Text("Turn") != null));
+    }
+
+    [Fact]
+    public void J17_RequestFindsARobotRival_AndTheMatchStartsWithBothDecks()
+    {
+        using (var game = new Game())
+        {
+            game.Server.Realtime.RobotWait = TimeSpan.FromSeconds(1);
+            game.Launch();
+            AskForNormalMatch(game);
+            Assert.Null(Game.Find("Match"));
+            WaitForFirstTurn(game);
+
+            Assert.Null(Game.Find("MainMenu"));
+            Assert.Equal(game.Server.Realtime.Matches.Single().Id, MatchManager.MATCH_ID);
+            var armies = MatchManager.Armies.Distinct().ToList();
+            Assert.Equal(7, armies.Count(a => a.PlayerType == PlayerType.Player));
+            Assert.Equal(7, armies.Count(a => a.PlayerType == PlayerType.Opponent));
+            Assert.True(RealtimeServerManager.Instance.MatchData.rival.is_robot);
+            // The first request waits alone, so it is the left side and moves first.
+            Assert.Equal("yourTurn", Game.Text("Turn"));
+        }
+    }
+
+    [Fact]
+    public void J17_TheRivalsShotPlaysHere_ThenTheTurnChanges_AndTimesOut()
+    {
+        using (var game = new Game())
+        using (var rival = new Rival(game.Server.RealtimeUrl, "device-0002"))
+        {
+            game.Server.Realtime.RobotWait = TimeSpan.FromMinutes(5);
+            rival.Ask("normal");
+            game.Launch();
+            AskForNormalMatch(game);
+            JObject start = rival.Next("start");
+            Assert.Equal("left", (string)start["position"]);
+            rival.Subscribe((string)start["match_id"]);
+            WaitForFirstTurn(game);
+            Assert.Equal("right", RealtimeServerManager.Instance.MatchData.position);
+            Assert.Equal("opponentTurn", Game.Text("Turn"));
+            Assert.True(game.RunUntil(() => MatchManager.turn == PlayerType.Opponent && MatchManager.CAN_SHOOT));
+
+            // The rival's soldier fires straight at this side: both clients play the step the server relays.
+            uint soldier = (uint)start["self"]["cards"].First(c => (string)c["card"]["name"] == "SimpleSoldier")["ID"];
+            var aim = Quaternion.Euler(0, 0, 0).ToTSQuaternion();
+            rival.Emit("input", 0, new BulletOnlineData
+            {
+                id = Guid.NewGuid().ToString(),
+                cardId = soldier,
+                data = JsonConvert.SerializeObject(new[] { new SoldureBulletData { x = aim.x, y = aim.y, z = aim.z, w = aim.w } }),
+            });
+            Assert.Equal(1, (int)rival.Next("#publish", s => (string)s["type"] == "input")["turn"]);
+            Assert.True(game.RunUntil(() => MatchManager.turn == PlayerType.Player));
+            Assert.Equal(1, MatchManager.TURN_NUMBER);
+            Assert.Equal("yourTurn", Game.Text("Turn"));
+
+            // This side lets its turn run out: the server's step without input gives the turn back.
+            game.Server.State.Advance(game.Server.Realtime.TurnTimeout + game.Server.Realtime.TurnGrace);
+            Assert.True(game.RunUntil(() => MatchManager.turn == PlayerType.Opponent));
+            Assert.Equal(2, MatchManager.TURN_NUMBER);
+        }
+    }
+
+    [Fact]
+    public void J17_TheRivalLeaves_TheEndShowsTheServersRewards()
+    {
+        using (var game = new Game())
+        using (var rival = new Rival(game.Server.RealtimeUrl, "device-0002"))
+        {
+            game.Server.Realtime.RobotWait = TimeSpan.FromMinutes(5);
+            var tester = game.Server.State.FindByDevice("device-0001");
+            int star = tester.Star, trophy = tester.Trophy, chests = tester.Chests.Count;
+            game.Launch();
+            AskForNormalMatch(game);
+            rival.Ask("normal");
+            rival.Next("start");
+            WaitForFirstTurn(game);
+
+            rival.Dispose();
+            Thread.Sleep(300);
+            game.Server.State.Advance(game.Server.Realtime.SurrenderTimeout);
+            Assert.True(game.RunUntil(() => Game.Find("EndMatch") != null));
+            Assert.Equal(star + 30, tester.Star);
+            Assert.Equal(trophy + 30, tester.Trophy);
+            Assert.Equal(chests + 1, tester.Chests.Count);
+            Assert.Equal("youWin", Game.Text("EndMatch/Win"));
+            Assert.NotNull(Game.Find("_chestGo"));
+            Assert.Equal(game.Server.State.Chest(tester.Chests.Last().ChestId)["name"].ToString(), Game.Text("_chestLabel"));
+            Assert.Equal("opponentLeave", Game.Text("ErrorDialog/Message"));
+
+            // OK (shown after 5 s) goes back to the menu, which shows the server's new totals.
+            Assert.True(game.RunUntil(() => Game.Find("_okBtnGo") != null));
+            Game.Type("EndMatch.End");
+            Assert.True(game.RunUntil(() => Game.Text("TopBar/Stars") == (star + 30).ToString()));
+            Assert.False(MatchManager.ONLINE);
+        }
+    }
+
+    [Fact]
+    public void J17_CancelGoesBackToTheEventsPage_AndNoMatchBegins()
+    {
+        using (var game = new Game())
+        {
+            game.Server.Realtime.RobotWait = TimeSpan.FromSeconds(2);
+            game.Launch();
+            AskForNormalMatch(game);
+            // Once the search is on the server, cancel.
+            Assert.True(game.RunUntil(() => PendingOnServer(game) == 1));
+            Game.Type("press CancelButton");
+            Assert.True(game.RunUntil(() => Game.Find("EventsPanel") != null && Game.Find("MatchMaking") == null));
+            Assert.Equal(0, PendingOnServer(game));
+
+            game.Server.State.Advance(TimeSpan.FromSeconds(5));
+            game.RunUntil(() => false, 1);
+            Assert.Empty(game.Server.Realtime.Matches);
+            Assert.Null(Game.Find("Match"));
+        }
+    }
+
+    [Fact]
+    public void J17_ADroppedConnectionShowsTheWifiDialog_AndReconnectsToTheSameSearch()
+    {
+        using (var game = new Game())
+        using (var relay = new Relay(game.Server.Port))
+        {
+            game.Server.Realtime.RobotWait = TimeSpan.FromMinutes(5);
+            game.Launch();
+            Settings.RealtimeUrl = "ws://127.0.0.1:" + relay.Port + "/socketcluster/";
+            AskForNormalMatch(game);
+            Assert.True(game.RunUntil(() => PendingOnServer(game) == 1));
+
+            relay.DropAll();
+            Assert.True(game.RunUntil(() => Game.Find("WifiDialog") != null));
+            // The socket reconnects by itself (3 s later), closes the dialog and repeats the same request.
+            Assert.True(game.RunUntil(() => Game.Find("WifiDialog") == null, 15));
+            Assert.True(relay.Accepted >= 2);
+            Assert.Equal(1, PendingOnServer(game));
+
+            game.Server.Realtime.RobotWait = TimeSpan.Zero;
+            WaitForFirstTurn(game);
+            Assert.Single(game.Server.Realtime.Matches);
+        }
+    }
+
+    [Fact]
+    public void J10_TourMatchPlaysTheToursCard_AndAWinGivesTheToursReward()
+    {
+        using (var game = new Game())
+        using (var rival = new Rival(game.Server.RealtimeUrl, "device-0002"))
+        {
+            game.Server.Realtime.RobotWait = TimeSpan.FromMinutes(5);
+            var tester = game.Server.State.FindByDevice("device-0001");
+            tester.Tour = new GameServer.Player.OwnedTour { ID = game.Server.State.NewId(), TourId = 1, CreateTime = game.Server.State.Now };
+            int star = tester.Star;
+            rival.Ask("tour");
+            game.Launch();
+            Assert.True(game.RunUntil(() => Game.Find("FirstPage") != null && User.Instance?.tour != null));
+            Game.Type("MainManager.NextAlone TournomentPanel");
+            Assert.True(game.RunUntil(() => Game.Find("TournomentPanel") != null));
+            Game.Type("press _matchBtn");
+            rival.Next("start");
+            WaitForFirstTurn(game);
+            // The soldier tour: every unit of both decks is a soldier of degree 5.
+            Assert.All(MatchManager.Armies, a => Assert.Equal("SimpleSoldier", a.armyName));
+
+            rival.Dispose();
+            Thread.Sleep(300);
+            game.Server.State.Advance(game.Server.Realtime.SurrenderTimeout);
+            Assert.True(game.RunUntil(() => Game.Find("EndMatch") != null));
+            Assert.Equal(1, tester.Tour.Win);
+            Assert.Equal(star + 100, tester.Star);
+            Assert.NotNull(Game.Find("_tournomentStarGo"));
+        }
+    }
+
+    private static int PendingOnServer(Game game)
+    {
+        lock (game.Server.State.Sync)
+        {
+            var waiting = typeof(GameServer.Realtime).GetField("_waiting", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance);
+            return ((System.Collections.IList)waiting.GetValue(game.Server.Realtime)).Count;
+        }
+    }
+
+    // The second player, speaking the SocketCluster protocol the game's socket speaks: a handshake, emits whose
+    // data is RealtimeServerManager.MessageStruct as a JSON string, channel subscriptions; it keeps what comes in.
+    private sealed class Rival : IDisposable
+    {
+        private readonly ClientWebSocket _ws = new ClientWebSocket();
+        private readonly BlockingCollection<JObject> _in = new BlockingCollection<JObject>();
+        private readonly string _device;
+        private string _matchId;
+        private int _cid;
+
+        public Rival(string url, string device)
+        {
+            _device = device;
+            _ws.ConnectAsync(new Uri(url), CancellationToken.None).Wait(5000);
+            Send(new JObject { ["event"] = "#handshake", ["data"] = new JObject(), ["cid"] = ++_cid });
+            Task.Run(async () =>
+            {
+                var buffer = new byte[1 << 16];
+                while (_ws.State == WebSocketState.Open)
+                {
+                    var r = await _ws.ReceiveAsync(buffer, CancellationToken.None);
+                    string text = Encoding.UTF8.GetString(buffer, 0, r.Count);
+                    if (text == "#1")
+                    {
+                        Send("#2");
+                    }
+                    else if (text.StartsWith("{"))
+                    {
+                        _in.Add(JObject.Parse(text));
+                    }
+                }
+            });
+        }
+
+        public void Ask(string scenario) => Emit("start", 0, new { device_id = _device, scenario, requestId = Guid.NewGuid().ToString(), abParam = "admin" });
+
+        public void Subscribe(string matchId)
+        {
+            _matchId = matchId;
+            Send(new JObject { ["event"] = "#subscribe", ["data"] = new JObject { ["channel"] = matchId }, ["cid"] = ++_cid });
+        }
+
+        public void Emit(string action, int turn, object data)
+        {
+            var message = new RealtimeServerManager.MessageStruct { userDeviceId = _device, action = action, data = data, turn = turn, matchId = _matchId };
+            Send(new JObject { ["event"] = action, ["data"] = JsonConvert.SerializeObject(message), ["cid"] = ++_cid });
+        }
+
+        // The data of the next serverMessage with that eventName (or of the next channel step, for "#publish").
+        public JObject Next(string eventName, Func<JObject, bool> where = null)
+        {
+            var until = DateTime.UtcNow.AddSeconds(20);
+            while (_in.TryTake(out JObject frame, until - DateTime.UtcNow))
+            {
+                var data = frame["data"] as JObject;
+                JObject found = (string)frame["event"] == "#publish" ? (eventName == "#publish" ? (JObject)data["data"] : null)
+                    : (string)frame["event"] == "serverMessage" && (string)data["eventName"] == eventName ? (JObject)data["data"] : null;
+                if (found != null && (where == null || where(found)))
+                {
+                    return found;
+                }
+            }
+            throw new TimeoutException("no " + eventName);
+        }
+
+        private void Send(object frame)
+        {
+            lock (_ws)
+            {
+                string text = frame is string s ? s : JsonConvert.SerializeObject(frame);
+                _ws.SendAsync(Encoding.UTF8.GetBytes(text), WebSocketMessageType.Text, true, CancellationToken.None).Wait(5000);
+            }
+        }
+
+        public void Dispose()
+        {
+            if (_ws.State == WebSocketState.Open)
+            {
+                _ws.Abort();
+            }
+            _ws.Dispose();
+        }
+    }
+
+    // A TCP relay to the server's port whose connections can be cut, as a lost network would.
+    private sealed class Relay : IDisposable
+    {
+        private readonly TcpListener _listener = new TcpListener(IPAddress.Loopback, 0);
+        private readonly List<TcpClient> _open = new List<TcpClient>();
+        public int Accepted;
+
+        public Relay(int serverPort)
+        {
+            _listener.Start();
+            Task.Run(async () =>
+            {
+                while (true)
+                {
+                    TcpClient client = await _listener.AcceptTcpClientAsync();
+                    var server = new TcpClient();
+                    await server.ConnectAsync(IPAddress.Loopback, serverPort);
+                    lock (_open)
+                    {
+                        _open.Add(client);
+                        _open.Add(server);
+                        Accepted++;
+                    }
+                    _ = client.GetStream().CopyToAsync(server.GetStream()).ContinueWith(_ => server.Close());
+                    _ = server.GetStream().CopyToAsync(client.GetStream()).ContinueWith(_ => client.Close());
+                }
+            });
+        }
+
+        public int Port => ((IPEndPoint)_listener.LocalEndpoint).Port;
+
+        public void DropAll()
+        {
+            lock (_open)
+            {
+                _open.ForEach(c => c.Close());
+                _open.Clear();
+            }
+        }
+
+        public void Dispose()
+        {
+            DropAll();
+            _listener.Stop();
+        }
+    }
+}
