@@ -14,7 +14,8 @@ namespace Example
         private const BindingFlags Any = BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic;
 
         public static readonly string Usage =
-            "commands: press <Button> | type <Input> <text> | <Object>.<Method> [arg] | help | quit   (names or paths of active objects)";
+            "commands: press <Button> | type <Input> <text> | move <Object> <dx> <dy> | <Object>.<Method> [arg] | help | quit   (names or paths of active objects)\n" +
+            "match:    " + Units.Touches.Usage;
 
         // Runs one line; false when it asks to quit.
         public static bool Run(string line, Action<string> write)
@@ -45,6 +46,15 @@ namespace Example
                     if (words.Length > 1)
                     {
                         Press(words[1], write);
+                        return true;
+                    }
+                    break;
+                case "move":
+                    string[] move = line.Split(new[] { ' ' }, StringSplitOptions.RemoveEmptyEntries);
+                    if (move.Length == 4)
+                    {
+                        Move(move[1], float.Parse(move[2], System.Globalization.CultureInfo.InvariantCulture),
+                            float.Parse(move[3], System.Globalization.CultureInfo.InvariantCulture), write);
                         return true;
                     }
                     break;
@@ -118,6 +128,30 @@ namespace Example
             foreach (MonoBehaviour script in go.GetComponents<MonoBehaviour>())
             {
                 script.GetType().GetMethod("OnClick", Any, null, Type.EmptyTypes, null)?.Invoke(script, null);
+            }
+        }
+
+        // A drag of a menu item (a deck card) by dx, dy in its parent's units: NGUI sends OnDragStart, OnDrag(delta)
+        // and OnDragEnd to the object's scripts.
+        public static void Move(string name, float dx, float dy, Action<string> write)
+        {
+            GameObject go = Find(name);
+            if (go == null)
+            {
+                write("no active object " + name);
+                return;
+            }
+            foreach (var message in new[] { "OnDragStart", "OnDrag", "OnDragEnd" })
+            {
+                foreach (MonoBehaviour script in go.GetComponents<MonoBehaviour>())
+                {
+                    MethodInfo m = null;
+                    for (Type t = script.GetType(); m == null && t != null; t = t.BaseType)
+                    {
+                        m = t.GetMethods(Any | BindingFlags.DeclaredOnly).FirstOrDefault(x => x.Name == message);
+                    }
+                    m?.Invoke(script, m.GetParameters().Length == 0 ? null : new object[] { new Vector2(dx, dy) });
+                }
             }
         }
 

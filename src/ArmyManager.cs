@@ -170,7 +170,7 @@ public class ArmyManager : MonoBehaviour
     {
         get
         {
-            if (ColorParse.Parse(PlayerPrefs.GetString("Color"))==Color.red)
+            if (ColorParse.Parse(PlayerPrefs.GetString("Color", Color.blue.ToString()))==Color.red)
             {
                 return GameConstants.RedColor;
             }

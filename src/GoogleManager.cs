@@ -47,8 +47,9 @@ public class GoogleManager : MonoBehaviour
         // shared.
         GoogleSignIn.Configuration.UseGameSignIn = false;
         GoogleSignIn.Configuration.RequestIdToken = true;
-        // ContinueWith may run the handler off the Unity main thread.
-        GoogleSignIn.DefaultInstance.SignIn().ContinueWith(OnAuthenticationFinished);
+        // ContinueWith runs the handler on a pool thread, so it is handed to the main thread.
+        UnityThread.initUnityThread();
+        GoogleSignIn.DefaultInstance.SignIn().ContinueWith(task => UnityThread.executeInFixedUpdate(() => OnAuthenticationFinished(task)));
     }
 
     /// <summary>

@@ -1407,8 +1407,6 @@ public class MatchManager : MonoBehaviour
                 {
                     playerArmy.Add(armys);
                 }
-
-                Armies.Add(armys);
             }
         }
         else
@@ -1428,8 +1426,6 @@ public class MatchManager : MonoBehaviour
                 {
                     opponentArmy.Add(armys);
                 }
-
-                Armies.Add(armys);
             }
         }
     }

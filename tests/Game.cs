@@ -56,6 +56,8 @@ public sealed class Game : IDisposable
 
     public void Dispose()
     {
+        // The realtime socket would go on reconnecting to the stopped server in later tests.
+        SocketClusterServer.SocketManager.instance?.Close();
         Host.Reset();
         Server.Dispose();
     }

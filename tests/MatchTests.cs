@@ -1,41 +1,225 @@
+// J16 offline match against the bot, through the menu scene's match objects and the example's unit prefabs, with
+// shots aimed by touches at screen points (the example's touch input); and the damage rules of Army.CalculateHealth
+// on units built from those prefabs.
 using System;
+using System.Collections.Generic;
 using System.Linq;
 using Example;
+using Example.Units;
 using Server;
 using UnityEngine;
 using Xunit;
-using Xunit.Abstractions;
 
 [Collection("engine")]
 public class MatchTests
 {
-    private readonly ITestOutputHelper _out;
-    public MatchTests(ITestOutputHelper o) { _out = o; }
+    // Logs in as the stand-in server's "Tester" and starts an offline match from the menu.
+    private static void StartOffline(Game game)
+    {
+        game.Launch();
+        Assert.True(game.RunUntil(() => Game.Find("FirstPage") != null));
+        NGUITools.SetActive(ConsoleCommands.FindAny("OfflineMatch"), true);
+        Host.RunFrames(5);
+    }
+
+    private static Army Unit(string name, PlayerType side) => MatchManager.Armies.First(a => a.armyName == name && a.PlayerType == side);
+
+    // Aims and fires as the player does: a drag unit is pulled back from the target and released, a point unit is
+    // tapped and then its target.
+    private static void Fire(Army mine, Army target)
+    {
+        Vector3 from = mine.transform.position;
+        Vector2 at = Touches.OnScreen(from);
+        if (mine.DragType == DragType.DRAGABLE)
+        {
+            Touches.Drag(at, Touches.OnScreen(from - (target.transform.position - from)));
+        }
+        else
+        {
+            Touches.Tap(at);
+            Touches.Tap(Touches.OnScreen(target.transform.position));
+        }
+        Host.RunFrames(Touches.Pending + 2);
+    }
 
     [Fact]
-    public void Scratch()
+    public void J16_ShotHitsForTheCardsDamage_TurnChangesOnceItsBulletsEnd_BotPlays()
     {
         using (var game = new Game())
         {
-            Debug.logged += l => _out.WriteLine(l);
+            StartOffline(game);
+            Assert.Equal(14, MatchManager.Armies.Count);
+            Assert.Equal(PlayerType.Player, MatchManager.turn);
+            Army soldier = Unit("SimpleSoldier", PlayerType.Player);
+            Army gunner = Unit("MachineGun", PlayerType.Opponent);
+            Assert.Equal(25, soldier.Damage); // SimpleSoldier at degree 2
+
+            Fire(soldier, gunner);
+            Assert.False(MatchManager.ALLOW_CHANGE_TURN);
+            Assert.True(game.RunUntil(() => gunner.Health < gunner.MaxHealth));
+            // DOUBLE_HUMAN on a human: twice the card's damage.
+            Assert.Equal(120 - 2 * 25, gunner.Health);
+            Assert.Equal(PlayerType.Player, MatchManager.turn);
+            Assert.True(game.RunUntil(() => MatchManager.turn == PlayerType.Opponent));
+            Assert.Equal("opponentTurn", Game.Text("Turn"));
+
+            // The bot aims through Physics at the player's units and fires; then the turn comes back.
+            int before = MatchManager.Armies.Where(a => a.PlayerType == PlayerType.Player).Sum(a => a.Health);
+            Assert.True(game.RunUntil(() => MatchManager.turn == PlayerType.Player, 40));
+            Assert.True(MatchManager.Armies.Where(a => a.PlayerType == PlayerType.Player).Sum(a => a.Health) < before);
+            Assert.Equal(2, MatchManager.CHANGE_TURN_NUMBER);
+        }
+    }
+
+    [Fact]
+    public void J16_OfflineMatchAgainstTheBotEndsWithAResultOnTheEndScreen()
+    {
+        using (var game = new Game())
+        {
+            StartOffline(game);
+            // The bot's deck is the one kept on the device ("deck"), made from the player's own deck.
+            Assert.True(PlayerPrefs.HasKey("deck"));
+            foreach (Army army in MatchManager.Armies)
+            {
+                army.Health = 1;
+            }
+            GameObject end = ConsoleCommands.FindAny("EndMatchOffline");
+            for (int turn = 0; turn < 20 && !end.activeSelf; turn++)
+            {
+                Assert.True(game.RunUntil(() => MatchManager.turn == PlayerType.Player || end.activeSelf, 40));
+                if (end.activeSelf)
+                {
+                    break;
+                }
+                Army mine = MatchManager.Armies.First(a => a.PlayerType == PlayerType.Player && !a.Dead);
+                Army target = MatchManager.Armies.First(a => a.PlayerType == PlayerType.Opponent && !a.Dead);
+                Fire(mine, target);
+                Assert.True(game.RunUntil(() => MatchManager.turn == PlayerType.Opponent || end.activeSelf, 40));
+            }
+            Assert.True(end.activeSelf);
+            Assert.Contains(Game.Text("EndMatchOffline/Win"), new[] { "youWin", "opponentWin", "draw" });
+            Assert.True(RobotManager.EndMatch);
+            bool playerBeaten = MatchManager.Armies.Where(a => a.PlayerType == PlayerType.Player).All(a => a.Dead);
+            bool botBeaten = MatchManager.Armies.Where(a => a.PlayerType == PlayerType.Opponent).All(a => a.Dead);
+            Assert.True(playerBeaten || botBeaten);
+        }
+    }
+
+    // A unit from the example's prefabs with a one-degree card (damage 20), and a bullet of the other side.
+    private static Army NewUnit(string name, int health)
+    {
+        var card = new Card { name = name, damages = new List<Damage> { new Damage { degree = 1, amount = 20 } }, healths = new List<Health> { new Health { degree = 1, amount = health } } };
+        Army army = UnityEngine.Object.Instantiate(Prefabs.GetArmy(name)).transform.GetChild(0).GetComponent<Army>();
+        army.Set(new UserCard { ID = 1, card = card, degree = 1 }, PlayerType.Opponent);
+        return army;
+    }
+
+    private static int Hit(string unit, BulletDamageType type, int health = 100, bool head = false, string bulletName = "Bullet", Slot slot = null, bool dead = false)
+    {
+        Army army = NewUnit(unit, 100);
+        army.Health = health;
+        army.Dead = dead;
+        var bullet = new GameObject(bulletName).AddComponent<Bullet>();
+        bullet.SetSlots(slot == null ? new List<Slot>() : new List<Slot> { slot });
+        bullet.Damage = 20;
+        bullet.BulletDamageType = type;
+        army.CalculateHealth(bullet, head);
+        return army.Health;
+    }
+
+    [Fact]
+    public void J16_DamageTypes_SlotsAndHeadShots()
+    {
+        Host.Reset();
+        var prefabs = new GameObject("Prefabs").AddComponent<Prefabs>();
+        UnitPrefabs.Fill(prefabs);
+        prefabs.OnEnable();
+        // Plain damage; double damage on the named kind only; a head shot doubles on a human's head alone.
+        Assert.Equal(new[] { 80, 80 }, new[] { Hit("SimpleSoldier", BulletDamageType.NORMAL), Hit("SimpleTank", BulletDamageType.NORMAL) });
+        Assert.Equal(new[] { 60, 80 }, new[] { Hit("SimpleSoldier", BulletDamageType.DOUBLE_HUMAN), Hit("SimpleTank", BulletDamageType.DOUBLE_HUMAN) });
+        Assert.Equal(new[] { 80, 60 }, new[] { Hit("SimpleSoldier", BulletDamageType.DOUBLE_VEHICLE), Hit("SimpleTank", BulletDamageType.DOUBLE_VEHICLE) });
+        Assert.Equal(new[] { 60, 80, 80 }, new[] { Hit("Sniper", BulletDamageType.HEADSHOOT, head: true), Hit("Sniper", BulletDamageType.HEADSHOOT), Hit("SimpleTank", BulletDamageType.HEADSHOOT, head: true) });
+        // An anti-aircraft bullet doubles on helicopters and jets.
+        Assert.Equal(new[] { 60, 80 }, new[] { Hit("Helicopter", BulletDamageType.NORMAL, bulletName: "AntiaircraftBullet"), Hit("SimpleTank", BulletDamageType.NORMAL, bulletName: "AntiaircraftBullet") });
+        // The doctor's AMPOOL heals humans up to full health and revives a dead one; the engineer repairs living vehicles.
+        Assert.Equal(new[] { 70, 100, 50, 20 }, new[] { Hit("SimpleSoldier", BulletDamageType.AMPOOL, 50), Hit("SimpleSoldier", BulletDamageType.AMPOOL, 95), Hit("SimpleTank", BulletDamageType.AMPOOL, 50), Hit("SimpleSoldier", BulletDamageType.AMPOOL, 0, dead: true) });
+        Assert.Equal(new[] { 70, 0, 50 }, new[] { Hit("SimpleTank", BulletDamageType.ENGIN, 50), Hit("SimpleTank", BulletDamageType.ENGIN, 0, dead: true), Hit("SimpleSoldier", BulletDamageType.ENGIN, 50) });
+        // A live DEFENCE_DAMAGE slot on the bullet takes its amount off; a unit shielded by a DEFENCE_HEAL slot takes half.
+        Assert.Equal(85, Hit("SimpleSoldier", BulletDamageType.NORMAL, slot: new Slot { type = SlotType.DEFENCE_DAMAGE, amount = 5, expireTime = MatchManager.CHANGE_TURN_NUMBER + 1 }));
+        Army shielded = NewUnit("SimpleTank", 100);
+        shielded.AddSlot(new Slot { type = SlotType.DEFENCE_HEAL });
+        var shot = new GameObject("Bullet").AddComponent<Bullet>();
+        shot.SetSlots(new List<Slot>());
+        shot.Damage = 25;
+        shielded.CalculateHealth(shot);
+        Assert.Equal(100 - 12, shielded.Health);
+        Host.Reset();
+    }
+
+    [Fact]
+    public void J16_PlantedBombGoesOffOnceOnItsTurn()
+    {
+        Host.Reset();
+        UnitPrefabs.Fill(new GameObject("Prefabs").AddComponent<Prefabs>());
+        new GameObject("Colliders").AddComponent<ColliderManager>();
+        int blasts = 0;
+        MatchManager.CHANGE_TURN_NUMBER = 4;
+        var bomb = UnityEngine.Object.Instantiate(Resources.Load("Bomb") as GameObject).GetComponent<Bomb>();
+        bomb.ExporeTurn = 4;
+        Bomb.BombDestroy = () => blasts++;
+        Host.RunFrames(20);
+        Assert.Equal(1, blasts);
+        Assert.True(bomb.exploreGo.gameObject.activeSelf);
+        // Its blast clip ends by removing the bomb.
+        Host.RunFor(1f);
+        Assert.True(bomb == null);
+        MatchManager.CHANGE_TURN_NUMBER = 0;
+        Host.Reset();
+    }
+
+    [Fact]
+    public void J19_CardScreenPreviewFiresTheSelectedUnit()
+    {
+        using (var game = new Game())
+        {
             game.Launch();
-            Assert.True(game.RunUntil(() => Game.Scene == "menu" && Game.Find("FirstPage") != null));
-            NGUITools.SetActive(ConsoleCommands.FindAny("OfflineMatch"), true);
-            Host.RunFrames(10);
-            Army Unit(string n, PlayerType side) => MatchManager.Armies.First(a => a.armyName == n && a.PlayerType == side);
-            void Dump() { foreach (var a in MatchManager.Armies) _out.WriteLine("  " + a.armyName + " " + a.PlayerType + " hp " + a.Health + (a.Dead ? " dead" : "")); }
-            var me = Unit("SimpleSoldier", PlayerType.Player);
-            var p = Example.Units.Touches.OnScreen(me.transform.position);
-            _out.WriteLine("turn " + MatchManager.turn + " at " + p);
-            Example.Units.Touches.Drag(p, new Vector2(p.x - 150, p.y));
-            Host.RunFrames(60);
-            _out.WriteLine("after shot: turn " + MatchManager.turn + " allow " + MatchManager.ALLOW_CHANGE_TURN);
-            Dump();
-            Assert.True(game.RunUntil(() => MatchManager.turn == PlayerType.Opponent, 30));
-            _out.WriteLine("bot turn at " + Time.time);
-            Assert.True(game.RunUntil(() => MatchManager.turn == PlayerType.Player, 30));
-            _out.WriteLine("back at " + Time.time);
-            Dump();
+            Assert.True(game.RunUntil(() => Game.Find("FirstPage") != null));
+            Game.Type("press armiesButton");
+            Assert.True(game.RunUntil(() => Game.Find("PreviewStand")?.GetComponentInChildren<Snap>() != null));
+            Host.RunFrames(5);
+            Army unit = Game.Find("PreviewStand").GetComponentInChildren<Snap>().transform.GetChild(0).GetComponent<Army>();
+            Assert.Equal("SimpleSoldier", unit.name);
+            Vector2 at = Touches.OnScreen(unit.transform.position);
+            Touches.Drag(at, new Vector2(at.x - 150, at.y));
+            Host.RunFrames(Touches.Pending + 2);
+            Bullet shot = unit.bullets[0];
+            Assert.True(shot.gameObject.activeSelf);
+            float start = shot.transform.position.x;
+            Host.RunFrames(20);
+            Assert.True(shot.transform.position.x > start + 0.5f);
+        }
+    }
+
+    [Fact]
+    public void J18_ScenarioFromTheEventsPageStartsAMatchUnderItsName()
+    {
+        using (var game = new Game())
+        {
+            game.Server.Realtime.RobotWait = TimeSpan.FromSeconds(1);
+            game.Launch();
+            Assert.True(game.RunUntil(() => Game.Find("FirstPage") != null && User.Instance != null));
+            int stars = game.Server.State.FindByDevice("device-0001").Star;
+            Game.Type("press scenarioButton");
+            Assert.True(game.RunUntil(() => UnityEngine.Object.FindObjectsOfType<EventObject>().Length == 2));
+            EventObject battle = UnityEngine.Object.FindObjectsOfType<EventObject>().Single(e => e.Scenario.name == "battle1");
+            Assert.Equal("battle1", battle.GetComponentInChildren<UILabel>().text);
+            EventDelegate.Execute(battle.GetComponentInChildren<UIButton>().onClick);
+            Assert.True(game.RunUntil(() => MatchManager.MATCH_ID != null && Game.Text("Turn") is "yourTurn" or "opponentTurn"));
+            Assert.Equal("battle1", GlobalManager.Instance.matchName);
+            Assert.Equal("battle1", game.Server.Realtime.Matches.Single().Scenario);
+            // The scenario's ticket (entrance_star 50) is paid when its match begins; its deck is the player's own.
+            Assert.Equal(stars - 50, game.Server.State.FindByDevice("device-0001").Star);
+            Assert.Equal(7, MatchManager.Armies.Count(a => a.PlayerType == PlayerType.Player));
         }
     }
 }

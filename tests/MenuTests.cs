@@ -1,7 +1,6 @@
 // J4-J6, J8-J12, J15: the menu's jobs over the REST server, through the example's menu scene (its pages and
 // buttons) and the stand-in server in-process.
 using System.Linq;
-using System.Reflection;
 using MainMenuUI;
 using Newtonsoft.Json;
 using Server;
@@ -15,9 +14,9 @@ public class MenuTests
     private static Game Menu(string device = "device-0001")
     {
         var game = new Game();
-        Debug.logged += l => System.IO.File.AppendAllText("/tmp/menu-log.txt", l + "\n");
         game.Launch(device);
         Assert.True(game.RunUntil(() => Game.Find("FirstPage") != null && MainManager.USERSHOP != null));
+        Host.RunFrames(2);
         return game;
     }
 
@@ -33,18 +32,6 @@ public class MenuTests
 
     private static bool Dialog(string text) => Game.Text("Dialog/Message") == text || Game.Text("ErrorDialog/Message") == text;
 
-    // What NGUI sends while a finger drags the object by (dx, dy) in its parent's units.
-    private static void Drag(GameObject go, float dx, float dy)
-    {
-        foreach (var script in go.GetComponents<UIDragDropItem>())
-        {
-            const BindingFlags any = BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic;
-            typeof(UIDragDropItem).GetMethod("OnDragStart", any).Invoke(script, null);
-            script.GetType().GetMethod("OnDrag", any).Invoke(script, new object[] { new Vector2(dx, dy) });
-            script.GetType().GetMethod("OnDragEnd", any).Invoke(script, null);
-        }
-    }
-
     private static Deck Cell(System.Collections.Generic.IEnumerable<Deck> deck, uint card) => deck.First(d => d.user_card_id == card);
 
     [Fact]
@@ -55,9 +42,9 @@ public class MenuTests
             Open(game, "strategyButton", "StrategyPanel");
             UserCard first = Game.Find("Slot1").GetComponent<ArmyStrategyObject>().Card;
             UserCard second = Game.Find("Slot2").GetComponent<ArmyStrategyObject>().Card;
-            // Slot 1 (1,1) to the empty cell (3,3); slot 2 (1,2) onto (1,1)... no: onto slot 3's cell (1,3), which swaps.
-            Drag(Game.Find("Slot1"), 2, 2);
-            Drag(Game.Find("Slot2"), 0, 1);
+            // Slot 1 (1,1) to the empty cell (3,3); slot 2 (1,2) onto slot 3's cell (1,3): the two swap.
+            Game.Type("move Slot1 2 2");
+            Game.Type("move Slot2 0 1");
             Game.Type("press SaveButton");
             Assert.True(game.RunUntil(() => Player(game).Grids.Any(g => g.UserCardId == first.ID && g.X == 3 && g.Y == 3)));
             Assert.Contains(Player(game).Grids, g => g.UserCardId == second.ID && g.X == 1 && g.Y == 3);
@@ -67,7 +54,7 @@ public class MenuTests
             // The second tab keeps its own layout on this device only.
             Game.Type("press Tab2");
             Assert.True(game.RunUntil(() => PlayerPrefs.HasKey("deck")));
-            Drag(Game.Find("Slot1"), -2, -2);
+            Game.Type("move Slot1 -2 -2");
             Game.Type("press SaveButton");
             Assert.Equal(1, Cell(JsonConvert.DeserializeObject<Deck[]>(PlayerPrefs.GetString("deck")), first.ID).x);
             Assert.Contains(Player(game).Grids, g => g.UserCardId == first.ID && g.X == 3);
@@ -110,6 +97,226 @@ public class MenuTests
             Assert.Equal("1850", Game.Text("TopBar/Stars"));
             Assert.Equal(1850, Player(game).Star);
             Assert.Equal(3, Player(game).Cards.First(c => c.ID == soldier.ID).Degree);
+        }
+    }
+
+    // Taps the reward panel through every reward (the card animation's end allows the next), then closes it.
+    private static void TakeRewards(Game game, bool watchAd = false)
+    {
+        Assert.True(game.RunUntil(() => Game.Find("OpenChestPanel") != null));
+        for (int i = 0; i < 10 && Game.Find("OpenChestPanel/Close") == null; i++)
+        {
+            OpenChestManager.AllowNextCard = true;
+            Game.Type("press ChestTap");
+            Host.RunFrames(2);
+        }
+        if (watchAd)
+        {
+            Assert.True(game.RunUntil(() => Game.Find("AdRewardTile(Clone)") != null));
+            Game.Type("press AdRewardTile(Clone)");
+            Assert.True(game.RunUntil(() => !string.IsNullOrEmpty(Game.Text("AdRewardTile(Clone)/Count"))));
+        }
+        Game.Type("press OpenChestPanel/Close/CloseButton");
+        Assert.Null(Game.Find("OpenChestPanel"));
+    }
+
+    [Fact]
+    public void J6_UnlockStartsTheTimer_WhileItRunsAnotherChestOpensForMedals()
+    {
+        using (var game = Menu())
+        {
+            Game.Type("press Chest1/ChestButton");
+            Game.Type("press ChestPanelButton");
+            var chest1 = Player(game).Chests.First(c => c.Slot == 1);
+            Assert.True(game.RunUntil(() => TimeManager.Instance.ChestRemainingTime.ContainsKey(chest1.ID)));
+            // woodBackpack: 3 hours.
+            Assert.InRange(game.Server.State.SecondsUntil(chest1.UnlockEndsAt.Value), 10790, 10800);
+            Assert.InRange(TimeManager.Instance.ChestRemainingTime[chest1.ID], 10790, 10800);
+
+            // silverBackpack (8 hours) while another unlocks: ceil(8 * 5) = 40 medals, then its medal reward (2).
+            Game.Type("press Chest2/ChestButton");
+            Game.Type("press ChestPanelButton");
+            TakeRewards(game);
+            Assert.Equal(62, Player(game).Medal);
+            Assert.Equal(62, User.Instance.medal);
+            Assert.Equal(Player(game).Star, User.Instance.star);
+            Assert.DoesNotContain(User.Instance.chests, c => c.slot == 2);
+            Assert.Equal(Player(game).Cards.Sum(c => c.Number), User.Instance.cards.Sum(c => c.number));
+        }
+    }
+
+    [Fact]
+    public void J6_OpenFreeAndWarChestsGiveTheirRewards_TheVideoBonusOnce()
+    {
+        using (var game = Menu())
+        {
+            int star = Player(game).Star;
+            Game.Type("press Chest3/ChestButton");
+            TakeRewards(game, watchAd: true);
+            // goldBackpack gives 100-200 stars and 5 medals; the video bonus 40-80 stars more, kept after closing.
+            Assert.InRange(User.Instance.star - star, 140, 280);
+            Assert.Equal(Player(game).Star, User.Instance.star);
+            Assert.Equal(105, User.Instance.medal);
+            var again = new OpenChestResult();
+            ServerManager.Instance.VideoChest(Player(game).ChestOpened, r => again = null);
+            Host.RunFrames(30);
+            Assert.NotNull(again);
+
+            Game.Type("press FreeChestButton");
+            TakeRewards(game);
+            Assert.True(Player(game).NextFreeChest > game.Server.State.Now);
+            Host.RunFrames(2);
+            Game.Type("press FreeChestButton");
+            Assert.True(Dialog("freeChestError"));
+
+            Assert.Equal("10", Game.Text("WarChest/Count"));
+            Game.Type("press WarChestButton");
+            TakeRewards(game);
+            Assert.Equal(0, Player(game).WarChest);
+            Assert.Equal(Player(game).Star, User.Instance.star);
+        }
+    }
+
+    [Fact]
+    public void J8_AnAchievementIsSentOnlyWhenItBeatsTheStoredValue_AlbumClaimPaysOnce()
+    {
+        using (var game = Menu())
+        {
+            Assert.Equal("victory3", UserAchievement.FindAchievement("victory3").achievement.key);
+            AchievementKeys.Instance.AddAchievement("victory3", 3);
+            Assert.True(game.RunUntil(() => Player(game).Achievements["victory3"].Value == 3));
+            Assert.True(game.RunUntil(() => UserAchievement.FindAchievement("victory3").value == 3));
+            Player(game).Achievements["victory3"].Value = 0;
+            AchievementKeys.Instance.AddAchievement("victory3", 2);
+            Host.RunFrames(30);
+            Assert.Equal(0, Player(game).Achievements["victory3"].Value);
+            Player(game).Achievements["victory3"].Value = 3;
+
+            // Gum 2 is victory3 (order 2): claiming pays its 50 stars.
+            Open(game, "albumButton", "AlbumPanel");
+            Game.Type("press Gum2/NotClaimed/ClaimButton");
+            Assert.True(game.RunUntil(() => User.Instance.star == 2050));
+            Assert.Equal(2050, Player(game).Star);
+            Assert.Null(Game.Find("Gum2/NotClaimed/ClaimButton"));
+            Assert.NotNull(Game.Find("Gum2/Claimed"));
+            bool paid = false;
+            ServerManager.Instance.ClaimAchievemenet("victory3", () => paid = true);
+            Host.RunFrames(30);
+            Assert.False(paid);
+            Assert.Equal(2050, Player(game).Star);
+        }
+    }
+
+    [Fact]
+    public void J9_InboxShowsTheNewestMessage_AClaimPaysOnce_CloseMarksItSeen()
+    {
+        using (var game = new Game())
+        {
+            // A newer message that pays 5 medals (claimType 1).
+            ((Newtonsoft.Json.Linq.JArray)game.Server.State.Seed["messages"]).Add(new Newtonsoft.Json.Linq.JObject
+            {
+                ["id"] = 4, ["title"] = "medalTitle", ["message"] = "medalText", ["fromTime"] = "2024-01-04T00:00:00Z",
+                ["toTime"] = "2099-01-01T00:00:00Z", ["type"] = "Claim", ["claimType"] = 1, ["claimAmunt"] = 5, ["available"] = true,
+            });
+            game.Launch();
+            Assert.True(game.RunUntil(() => Game.Find("FirstPage") != null));
+            Game.Type("press MessageButton");
+            Assert.True(game.RunUntil(() => Game.Find("InboxPanel") != null));
+            Assert.Equal("medalTitle", Game.Text("InboxPanel/Title"));
+            Game.Type("press InboxPanel/ClaimButton");
+            Assert.True(game.RunUntil(() => User.Instance.medal == 105));
+            Assert.Equal(105, Player(game).Medal);
+            Assert.True(game.RunUntil(() => Game.Text("TopBar/Medals") == "105"));
+            Assert.Null(Game.Find("InboxPanel"));
+
+            // A second claim is refused (403).
+            Game.Type("press MessageButton");
+            Assert.True(game.RunUntil(() => Game.Find("InboxPanel") != null));
+            Game.Type("press InboxPanel/ClaimButton");
+            Assert.True(game.RunUntil(() => Dialog("claimMessageError")));
+            Assert.Equal(105, Player(game).Medal);
+
+            Game.Type("press InboxPanel/CloseButton");
+            Assert.True(game.RunUntil(() => Game.Find("InboxPanel") == null));
+            Assert.True(MainManager.MESSAGES.Last().seen);
+            Assert.Contains(4L, Player(game).SeenMessages);
+        }
+    }
+
+    [Fact]
+    public void J10_TheTournamentEntryChargesItsMedalsAndStartsTheTour_TooFewMedalsAsksToShop()
+    {
+        using (var game = Menu())
+        {
+            Open(game, "scenarioButton", "EventsPanel");
+            Assert.NotNull(Game.Find("EventsMain/Tournoment"));
+            Game.Type("press EnterButton");
+            Assert.True(game.RunUntil(() => Game.Find("TournomentPanel") != null));
+            Assert.Equal(90, User.Instance.medal);
+            Assert.Equal(90, Player(game).Medal);
+            Assert.Equal("soldierTour", User.Instance.tour.tour.name);
+            Assert.Equal(1, Player(game).Tour.TourId);
+            Assert.Equal("soldierTour", Game.Text("TournomentPanel/Name"));
+
+            User.Instance.tour = null;
+            User.Instance.medal = 5;
+            Game.Type("EventsPanel.SetSenarios");
+            Game.Type("press EnterButton");
+            Assert.True(Dialog("lowMedalQ"));
+            Assert.Equal(90, Player(game).Medal);
+        }
+    }
+
+    [Fact]
+    public void J11_LeaderboardListsTrophyAndWinsRowsAndTheUsersOwn()
+    {
+        using (var game = Menu())
+        {
+            Open(game, "leaderboardButton", "LeaderboardPanel");
+            Assert.True(game.RunUntil(() => Game.Text("MyWins/Rank") == "2"));
+            Assert.Equal("Commander", Game.Text("TrophiesScroll/Trophies/Row(Clone)/Name"));
+            Assert.Equal("1200", Game.Text("TrophiesScroll/Trophies/Row(Clone)/Score"));
+            Assert.Equal(3, Game.Find("TrophiesScroll/Trophies").transform.childCount);
+            Assert.Equal(3, Game.Find("WinsScroll/Wins").transform.childCount);
+            Assert.Equal("2", Game.Text("MyTrophies/Rank"));
+            Assert.Equal("450", Game.Text("MyTrophies/Score"));
+            Assert.Equal("12", Game.Text("MyWins/Score"));
+        }
+    }
+
+    [Fact]
+    public void J12_SettingsAndLanguageAreKeptOnTheDevice_CountryGoesToTheServer()
+    {
+        using (var game = Menu())
+        {
+            Open(game, "settingButton", "SettingPanel");
+            Assert.Equal(Color.blue.ToString(), PlayerPrefs.GetString("Color"));
+            Game.Find("ColorPopup").GetComponent<UIPopupList>().value = "red";
+            Game.Type("press SaveSettingsButton");
+            Assert.Equal(Color.red.ToString(), PlayerPrefs.GetString("Color"));
+            Game.Type("press LanguageButton");
+            Assert.Equal("Persian", PlayerPrefs.GetString("Language"));
+            Assert.Equal("Persian", Game.Text("LanguageToggle/Language"));
+
+            Game.Type("press CountryButton");
+            Assert.NotNull(Game.Find("CountryPanel"));
+            Game.Type("press Germany");
+            Assert.True(game.RunUntil(() => User.Instance.country == "Germany"));
+            Assert.Equal("Germany", Player(game).Country);
+            Assert.Null(Game.Find("CountryPanel"));
+            Assert.Equal("Germany", Game.Find("SettingPanel/Country").GetComponent<UISprite>().spriteName);
+        }
+    }
+
+    [Fact]
+    public void J15_StickersAreNamedFromTheVersionAnswersCatalogue()
+    {
+        using (var game = Menu())
+        {
+            Assert.Equal(4, MainManager.STICKERS.Count);
+            Assert.Equal("N3", StickerManager.Instance.GetStickerNameById(3));
+            Assert.Equal("N3", StickerManager.Instance.GetNewStickerObject(3u).Id);
+            Assert.Equal(new[] { "N1", "N2" }, User.Instance.stickers.Select(s => s.name));
         }
     }
 }

@@ -12,6 +12,7 @@ using System.Text;
 using System.Threading;
 using System.Threading.Tasks;
 using Example;
+using Example.Units;
 using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
 using Server;
@@ -29,13 +30,14 @@ public class OnlineTests
         Game.Type("press scenarioButton");
         Assert.True(game.RunUntil(() => Game.Find("NormalMatchButton") != null));
         Game.Type("press NormalMatchButton");
-        Assert.True(game.RunUntil(() => Game.Find("MatchMaking") != null));
     }
+
+    private static Army Unit(string name, PlayerType side) => MatchManager.Armies.First(a => a.armyName == name && a.PlayerType == side);
 
     // Until the match intro is over and the first turn is given.
     private static void WaitForFirstTurn(Game game)
     {
-        Assert.True(game.RunUntil(() => Game.Find("Match") != null && MatchManager.Armies != null && Game.Text("Turn") != null));
+        Assert.True(game.RunUntil(() => MatchManager.MATCH_ID != null && Game.Text("Turn") is "yourTurn" or "opponentTurn"));
     }
 
     [Fact]
@@ -46,14 +48,15 @@ public class OnlineTests
             game.Server.Realtime.RobotWait = TimeSpan.FromSeconds(1);
             game.Launch();
             AskForNormalMatch(game);
+            Assert.True(game.RunUntil(() => Game.Find("MatchMaking") != null));
+            Assert.Equal("searchOnline", Game.Text("requestLabel"));
             Assert.Null(Game.Find("Match"));
             WaitForFirstTurn(game);
 
             Assert.Null(Game.Find("MainMenu"));
             Assert.Equal(game.Server.Realtime.Matches.Single().Id, MatchManager.MATCH_ID);
-            var armies = MatchManager.Armies.Distinct().ToList();
-            Assert.Equal(7, armies.Count(a => a.PlayerType == PlayerType.Player));
-            Assert.Equal(7, armies.Count(a => a.PlayerType == PlayerType.Opponent));
+            Assert.Equal(14, MatchManager.Armies.Count);
+            Assert.Equal(7, MatchManager.Armies.Count(a => a.PlayerType == PlayerType.Player));
             Assert.True(RealtimeServerManager.Instance.MatchData.rival.is_robot);
             // The first request waits alone, so it is the left side and moves first.
             Assert.Equal("yourTurn", Game.Text("Turn"));
@@ -61,41 +64,76 @@ public class OnlineTests
     }
 
     [Fact]
-    public void J17_TheRivalsShotPlaysHere_ThenTheTurnChanges_AndTimesOut()
+    public void J17_EachSidesShotPlaysOnBoth_TurnsChange_AndATurnTimesOut()
     {
         using (var game = new Game())
         using (var rival = new Rival(game.Server.RealtimeUrl, "device-0002"))
         {
-            game.Server.Realtime.RobotWait = TimeSpan.FromMinutes(5);
-            rival.Ask("normal");
-            game.Launch();
-            AskForNormalMatch(game);
-            JObject start = rival.Next("start");
+            JObject start = StartAgainst(rival, game);
             Assert.Equal("left", (string)start["position"]);
-            rival.Subscribe((string)start["match_id"]);
-            WaitForFirstTurn(game);
             Assert.Equal("right", RealtimeServerManager.Instance.MatchData.position);
             Assert.Equal("opponentTurn", Game.Text("Turn"));
-            Assert.True(game.RunUntil(() => MatchManager.turn == PlayerType.Opponent && MatchManager.CAN_SHOOT));
 
-            // The rival's soldier fires straight at this side: both clients play the step the server relays.
-            uint soldier = (uint)start["self"]["cards"].First(c => (string)c["card"]["name"] == "SimpleSoldier")["ID"];
-            var aim = Quaternion.Euler(0, 0, 0).ToTSQuaternion();
+            // The rival's soldier fires at this side's gunner; the server relays it as turn 1's step.
+            uint soldierId = (uint)start["self"]["cards"].First(c => (string)c["card"]["name"] == "SimpleSoldier")["ID"];
+            Army rivalSoldier = MatchManager.GetArmy(soldierId);
+            Army myGunner = Unit("MachineGun", PlayerType.Player);
+            Vector3 d = myGunner.transform.position - rivalSoldier.transform.position;
+            var aim = Quaternion.Euler(0, 0, Mathf.Atan2(d.y, d.x) * Mathf.Rad2Deg).ToTSQuaternion();
             rival.Emit("input", 0, new BulletOnlineData
             {
                 id = Guid.NewGuid().ToString(),
-                cardId = soldier,
+                cardId = soldierId,
                 data = JsonConvert.SerializeObject(new[] { new SoldureBulletData { x = aim.x, y = aim.y, z = aim.z, w = aim.w } }),
             });
-            Assert.Equal(1, (int)rival.Next("#publish", s => (string)s["type"] == "input")["turn"]);
+            Assert.Equal(1, (int)rival.Next(game, "#publish", s => (string)s["type"] == "input")["turn"]);
             Assert.True(game.RunUntil(() => MatchManager.turn == PlayerType.Player));
-            Assert.Equal(1, MatchManager.TURN_NUMBER);
+            Assert.True(myGunner.Health < myGunner.MaxHealth);
             Assert.Equal("yourTurn", Game.Text("Turn"));
 
-            // This side lets its turn run out: the server's step without input gives the turn back.
-            game.Server.State.Advance(game.Server.Realtime.TurnTimeout + game.Server.Realtime.TurnGrace);
+            // This side's soldier fires at the rival's gunner, aimed by touch: the rival gets it as turn 2's step.
+            Army mySoldier = Unit("SimpleSoldier", PlayerType.Player);
+            Army rivalGunner = Unit("MachineGun", PlayerType.Opponent);
+            Vector3 from = mySoldier.transform.position;
+            Touches.Drag(Touches.OnScreen(from), Touches.OnScreen(from - (rivalGunner.transform.position - from)));
+            JObject step = rival.Next(game, "#publish", s => (string)s["type"] == "input");
+            Assert.Equal(2, (int)step["turn"]);
+            Assert.Equal("device-0001", (string)step["lastTurnInput"]["userDeviceId"]);
+            Assert.Equal(mySoldier.ID, (uint)step["lastTurnInput"]["data"]["cardId"]);
             Assert.True(game.RunUntil(() => MatchManager.turn == PlayerType.Opponent));
-            Assert.Equal(2, MatchManager.TURN_NUMBER);
+            Assert.True(rivalGunner.Health < rivalGunner.MaxHealth);
+
+            // The rival lets its turn run out: the server's step without input gives the turn back.
+            game.Server.State.Advance(game.Server.Realtime.TurnTimeout + game.Server.Realtime.TurnGrace);
+            Assert.True(game.RunUntil(() => MatchManager.turn == PlayerType.Player));
+            Assert.Equal(3, MatchManager.TURN_NUMBER);
+        }
+    }
+
+    [Fact]
+    public void J17_WhenTheTurnsHashesDiffer_TheLeftSidesStateIsSyncedHere()
+    {
+        using (var game = new Game())
+        using (var rival = new Rival(game.Server.RealtimeUrl, "device-0002"))
+        {
+            StartAgainst(rival, game);
+            // The rival's turn runs out; a second after the turn change this side sends its state's hash for turn 1.
+            game.Server.State.Advance(game.Server.Realtime.TurnTimeout + game.Server.Realtime.TurnGrace);
+            Assert.True(game.RunUntil(() => MatchManager.turn == PlayerType.Player));
+            rival.Emit("endturn", 1, "not-the-same-hash");
+            JObject request = rival.Next(game, "#publish", s => (string)s["type"] == "HealthUpdateRequest");
+            Assert.Equal("device-0002", (string)request["targetUserDeviceId"]);
+
+            // The left side (the rival) answers with its state: here the gunner has 50 health left and the turn is ours.
+            // Its snapshot lists the left grid's units, then the right grid's (this side's).
+            var state = UnityEngine.Object.FindObjectOfType<MatchManager>().GetGameState;
+            Army gunner = Unit("MachineGun", PlayerType.Player);
+            Transform mine = gunner.transform.parent.parent, left = Unit("MachineGun", PlayerType.Opponent).transform.parent.parent;
+            int index = left.childCount + Enumerable.Range(0, mine.childCount).First(i => mine.GetChild(i).GetChild(0).GetComponent<Army>() == gunner);
+            state[index].health = 50;
+            rival.Emit("synchealth", 1, new MatchManager.GameSyncStruct { turnNumber = 1, playerType = PlayerType.Opponent, armiesData = state });
+            Assert.True(game.RunUntil(() => gunner.Health == 50));
+            Assert.Equal(PlayerType.Player, MatchManager.turn);
         }
     }
 
@@ -111,7 +149,7 @@ public class OnlineTests
             game.Launch();
             AskForNormalMatch(game);
             rival.Ask("normal");
-            rival.Next("start");
+            rival.Next(game, "start");
             WaitForFirstTurn(game);
 
             rival.Dispose();
@@ -143,9 +181,9 @@ public class OnlineTests
             game.Launch();
             AskForNormalMatch(game);
             // Once the search is on the server, cancel.
-            Assert.True(game.RunUntil(() => PendingOnServer(game) == 1));
+            Assert.True(game.RunUntil(() => PendingOnServer(game) == 1 && Game.Find("CancelButton") != null));
             Game.Type("press CancelButton");
-            Assert.True(game.RunUntil(() => Game.Find("EventsPanel") != null && Game.Find("MatchMaking") == null));
+            Assert.True(game.RunUntil(() => Game.Find("EventsMain") != null && Game.Find("MatchMaking") == null));
             Assert.Equal(0, PendingOnServer(game));
 
             game.Server.State.Advance(TimeSpan.FromSeconds(5));
@@ -193,10 +231,12 @@ public class OnlineTests
             rival.Ask("tour");
             game.Launch();
             Assert.True(game.RunUntil(() => Game.Find("FirstPage") != null && User.Instance?.tour != null));
-            Game.Type("MainManager.NextAlone TournomentPanel");
+            Game.Type("press scenarioButton");
+            Assert.True(game.RunUntil(() => Game.Find("EventsPanel") != null));
+            Game.Type("EventsPanel.ShowTournomentPanel");
             Assert.True(game.RunUntil(() => Game.Find("TournomentPanel") != null));
-            Game.Type("press _matchBtn");
-            rival.Next("start");
+            Game.Type("press TourMatchButton");
+            rival.Next(game, "start");
             WaitForFirstTurn(game);
             // The soldier tour: every unit of both decks is a soldier of degree 5.
             Assert.All(MatchManager.Armies, a => Assert.Equal("SimpleSoldier", a.armyName));
@@ -209,6 +249,19 @@ public class OnlineTests
             Assert.Equal(star + 100, tester.Star);
             Assert.NotNull(Game.Find("_tournomentStarGo"));
         }
+    }
+
+    // The rival asks first (the left side, moving first), then this side from the menu; until the first turn.
+    private static JObject StartAgainst(Rival rival, Game game)
+    {
+        game.Server.Realtime.RobotWait = TimeSpan.FromMinutes(5);
+        rival.Ask("normal");
+        game.Launch();
+        AskForNormalMatch(game);
+        JObject start = rival.Next(game, "start");
+        rival.Subscribe((string)start["match_id"]);
+        WaitForFirstTurn(game);
+        return start;
     }
 
     private static int PendingOnServer(Game game)
@@ -268,21 +321,23 @@ public class OnlineTests
             Send(new JObject { ["event"] = action, ["data"] = JsonConvert.SerializeObject(message), ["cid"] = ++_cid });
         }
 
-        // The data of the next serverMessage with that eventName (or of the next channel step, for "#publish").
-        public JObject Next(string eventName, Func<JObject, bool> where = null)
+        // The data of the next serverMessage with that eventName (or of the next channel step, for "#publish"),
+        // while the game runs.
+        public JObject Next(Game game, string eventName, Func<JObject, bool> where = null)
         {
-            var until = DateTime.UtcNow.AddSeconds(20);
-            while (_in.TryTake(out JObject frame, until - DateTime.UtcNow))
+            JObject found = null;
+            game.RunUntil(() =>
             {
-                var data = frame["data"] as JObject;
-                JObject found = (string)frame["event"] == "#publish" ? (eventName == "#publish" ? (JObject)data["data"] : null)
-                    : (string)frame["event"] == "serverMessage" && (string)data["eventName"] == eventName ? (JObject)data["data"] : null;
-                if (found != null && (where == null || where(found)))
+                while (found == null && _in.TryTake(out JObject frame))
                 {
-                    return found;
+                    var data = frame["data"] as JObject;
+                    found = (string)frame["event"] == "#publish" ? (eventName == "#publish" ? (JObject)data["data"] : null)
+                        : (string)frame["event"] == "serverMessage" && (string)data["eventName"] == eventName ? (JObject)data["data"] : null;
+                    found = found != null && (where == null || where(found)) ? found : null;
                 }
-            }
-            throw new TimeoutException("no " + eventName);
+                return found != null;
+            });
+            return found ?? throw new TimeoutException("no " + eventName);
         }
 
         private void Send(object frame)

@@ -31,7 +31,7 @@ namespace Example.Scenes
             rightArea.PlayerType = PlayerType.Opponent;
 
             GameObject managerGo = Build.Obj("MatchManager", match, typeof(MatchManager), typeof(ColliderManager), typeof(AudioSource),
-                typeof(MatchSettingManager), typeof(MatchMusicManager), typeof(TimeOutManager), typeof(StickerManager));
+                typeof(MatchSettingManager), typeof(MatchMusicManager));
             MatchManager manager = managerGo.GetComponent<MatchManager>();
             RobotManager robot = Build.Obj("Bot", match, typeof(RobotManager)).GetComponent<RobotManager>();
             robot.gameObject.SetActive(false);
@@ -62,7 +62,9 @@ namespace Example.Scenes
             Build.Set(ui, "_firstGameManager", first.GetComponent<FirstGameManager>());
             Build.Set(first.GetComponent<FirstGameManager>(), "_leftObject", Build.Obj("Left", first, typeof(FirstGameObject)).GetComponent<FirstGameObject>());
             Build.Set(first.GetComponent<FirstGameManager>(), "_rightObject", Build.Obj("Right", first, typeof(FirstGameObject)).GetComponent<FirstGameObject>());
-            Build.Set(ui, "preLoadGo", Build.Panel("MatchPreload", uiGo, false));
+            // The wait for a match to start gives up after 30 s (TimeOutManager); the sticker panel switches itself off offline.
+            Build.Set(ui, "preLoadGo", Build.Panel("MatchPreload", uiGo, false, typeof(TimeOutManager)));
+            Build.Obj("Stickers", uiGo, typeof(StickerManager));
             Build.Set(ui, "onlineGo", Build.Panel("Online", uiGo, false));
             GameObject end = Build.Panel("EndMatch", uiGo, false, typeof(EndMatchManager));
             Build.Set(end.GetComponent<EndMatchManager>(), "matchManager", manager);
@@ -71,6 +73,9 @@ namespace Example.Scenes
             GameObject endOffline = Build.Panel("EndMatchOffline", uiGo, false);
             Build.Set(ui, "endMatchOfflineGo", endOffline);
             Build.Set(ui, "winLabelOffline", Build.Label("Win", endOffline));
+            // Offline, a back button leaves the match for the menu (shown by OfflineBack itself).
+            OfflineBack back = Build.Obj("OfflineBack", uiGo, typeof(OfflineBack)).GetComponent<OfflineBack>();
+            Build.Button("BackButton", back.gameObject, back.Back);
             Build.Set(manager, "_endGameGo", Build.Panel("EndGame", uiGo, false));
             return match;
         }

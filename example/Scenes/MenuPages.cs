@@ -2,6 +2,7 @@
 // settings jobs use: the strategy grid with its seven slots and reserve list, the card list and its rows, the
 // chest buttons and the chest reward panel, the album's gums, the inbox buttons, the tournament entry and panel,
 // the leaderboard rows, the settings widgets and the country list (what the scene file holds for them).
+using System.Reflection;
 using MainMenuUI;
 using UnityEngine;
 
@@ -81,6 +82,7 @@ namespace Example.Scenes
             GameObject stand = Build.Obj("PreviewStand", page);
             Build.Obj("Ground", stand);
             Build.Set(armies, "armyTestParent", stand);
+            Units.CardPreview.Arrange(armies, stand);
             Build.Set(armies, "sounds", new[] { new AudioClip() });
 
             GameObject info = Child(ui, "CardInfoPanel");
@@ -102,6 +104,7 @@ namespace Example.Scenes
                 Build.Set(row, "btn", Build.Button("CardButton", go));
                 Build.Set(row, "upgradeBtn", Build.Button("UpgradeButton", go));
                 Build.Set(row, "buyBtn", Build.Button("BuyButton", go));
+                Parts(row);
             }).GetComponent<ArmyObject>();
         }
 
@@ -120,7 +123,8 @@ namespace Example.Scenes
             GameObject chest = Build.Button("ChestTap", panel, open.Click).gameObject;
             chest.AddComponent<Animator>();
             Build.Set(open, "_chestGo", chest);
-            Build.Set(open, "_cardGo", Build.Obj("Card", panel, typeof(Animator)));
+            // The reward card's animation ends by allowing the next tap (UIAnimationEnd.ActiveAllowNextCard).
+            Build.Set(open, "_cardGo", Build.Obj("Card", panel, typeof(Animator), typeof(UIAnimationEnd)));
             Build.Set(open, "_nameLabel", Build.Label("Name", Child(panel, "Card")));
             Build.Set(open, "_cardCountLabel", Build.Label("Count", Child(panel, "Card")));
             GameObject close = Build.Obj("Close", panel);
@@ -143,6 +147,7 @@ namespace Example.Scenes
                     go.AddComponent<UIButton>();
                     go.AddComponent<Animator>();
                 }
+                Parts(tile);
             }).GetComponent<RewardCardObject>();
         }
 
@@ -184,11 +189,26 @@ namespace Example.Scenes
             EventManager events = page.GetComponent<EventManager>();
             EventDelegate.Add(Child(ui, "scenarioButton").GetComponent<UIButton>().onClick, events.SetSenarios);
             Build.Set(events, "tableParent", List(page, "Scenarios", typeof(UIGrid)));
+            // A scenario's row: its name, ticket, awards, picture and the button that asks for its match.
+            Build.Set(events, "eventObject", Host.Prefab("ScenarioRow", go =>
+            {
+                EventObject row = go.AddComponent<EventObject>();
+                Build.Set(row, "eventLabel", Build.Label("Name", go));
+                Build.Set(row, "priceLabel", Build.Label("Ticket", go));
+                Build.Set(row, "awardLabel", Build.Label("Award", go));
+                Build.Set(row, "vipAwardLabel", Build.Label("VipAward", go));
+                Build.Set(row, "picSprite", Build.Obj("Picture", go, typeof(UISprite)).GetComponent<UISprite>());
+                Build.Set(row, "button", Build.Button("PlayButton", go));
+            }).GetComponent<EventObject>());
             GameObject main = Build.Obj("EventsMain", page);
             Build.Set(events, "mainGo", main);
             GameObject matchMaking = Child(ui, "MatchMaking");
             Build.Set(events, "matchGo", matchMaking);
             Build.Set(events, "matchMakingManager", matchMaking.GetComponent<MatchMakingManager>());
+            // The normal online match, and the search's cancel back to this page.
+            Build.Button("NormalMatchButton", main, events.RequestNormal);
+            MatchMakingManager search = matchMaking.GetComponent<MatchMakingManager>();
+            Build.Set(search, "_cancelGo", Build.Button("CancelButton", matchMaking, () => search.CancelRequest(main, matchMaking)).gameObject);
             GameObject tourPanel = Child(ui, "TournomentPanel");
             Build.Set(events, "_tournomentPanel", tourPanel);
 
@@ -204,7 +224,7 @@ namespace Example.Scenes
             Build.Set(tour, "_winGo", LoseMarks(tourPanel));
             Build.Set(tour, "_roadmapParent", Build.Obj("Roadmap", tourPanel, typeof(UIGrid)).GetComponent<UIGrid>());
             Build.Set(tour, "_roadmapWinParent", Build.Obj("RoadmapWon", tourPanel, typeof(UIGrid)).GetComponent<UIGrid>());
-            Build.Set(tour, "_roadmapPrefab", Host.Prefab("RoadmapStep", go => go.AddComponent<RoadmapObject>()).GetComponent<RoadmapObject>());
+            Build.Set(tour, "_roadmapPrefab", Host.Prefab("RoadmapStep", go => Parts(go.AddComponent<RoadmapObject>())).GetComponent<RoadmapObject>());
             Build.Set(tour, "_matchBtn", Build.Button("TourMatchButton", tourPanel));
             Build.Set(tour, "_eventManager", events);
         }
@@ -236,7 +256,7 @@ namespace Example.Scenes
             Build.Set(row, "rankLabel", Build.Label("Rank", go));
             Build.Set(row, "nameLabel", Build.Label("Name", go));
             Build.Set(row, "scoreLabel", Build.Label("Score", go));
-            return row;
+            return Parts(row);
         }
 
         // Sound and music sliders, the colour popup, the language toggle, the side buttons; the country list.
@@ -264,6 +284,25 @@ namespace Example.Scenes
             {
                 Build.Obj(country, countries, typeof(CountryObject));
             }
+        }
+
+        // A prefab's widgets and parts its builder did not set: a child named after each field (scene loads fill only
+        // the scene's objects).
+        private static T Parts<T>(T script) where T : Component
+        {
+            for (System.Type t = script.GetType(); t != typeof(MonoBehaviour); t = t.BaseType)
+            {
+                foreach (FieldInfo f in t.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
+                {
+                    bool part = f.FieldType == typeof(GameObject) || (typeof(Component).IsAssignableFrom(f.FieldType) && f.FieldType.Assembly == typeof(UILabel).Assembly);
+                    if (part && f.GetValue(script) == null && (f.IsPublic || f.IsDefined(typeof(SerializeField), false)))
+                    {
+                        GameObject child = Build.Obj(f.Name, script.gameObject);
+                        f.SetValue(script, f.FieldType == typeof(GameObject) ? (object)child : child.AddComponent(f.FieldType));
+                    }
+                }
+            }
+            return script;
         }
 
         // A list: a scroll view holding a table or grid (the rows' parent) of the given type.

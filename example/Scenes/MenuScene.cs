@@ -26,6 +26,7 @@ namespace Example.Scenes
             DialogBoxObjects.Create(ui);
             ShopObjects.Create(ui);
             MenuPages.Create(ui);
+            MenuTutorial.Create(ui);
         }
 
         private static GameObject MainMenu(GameObject ui)
@@ -103,14 +104,6 @@ namespace Example.Scenes
             Build.Panel("OfflineMatch", menu, false, typeof(OfflineMatchMaking));
             GameObject online = Build.Panel("MatchMaking", menu, false, typeof(MatchMakingManager));
             Build.Set(main, "matchOnlineGo", online);
-            // Online matchmaking: the events page's normal match and the tour's match ask from here; cancel goes back.
-            EventManager eventManager = events.GetComponent<EventManager>();
-            Build.Set(eventManager, "matchGo", online);
-            Build.Set(eventManager, "mainGo", events);
-            Build.Set(eventManager, "_tournomentPanel", ConsoleCommands.FindAny("TournomentPanel"));
-            Build.Button("NormalMatchButton", events, eventManager.RequestNormal);
-            MatchMakingManager matchMaking = online.GetComponent<MatchMakingManager>();
-            Build.Set(matchMaking, "_cancelGo", Build.Button("CancelButton", online, () => matchMaking.CancelRequest(events, online)).gameObject);
             return menu;
         }
 

@@ -13,6 +13,12 @@ namespace Example.Scenes
         private void Update()
         {
             Animator animator = GetComponent<Animator>();
+            // NotebookEvents.NextAlone plays the "showGame" state directly.
+            if (animator.playedState == "showGame")
+            {
+                animator.playedState = null;
+                _playing = length;
+            }
             foreach (string clip in Clips)
             {
                 if (animator.GetBool(clip))

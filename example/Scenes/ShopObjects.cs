@@ -1,7 +1,7 @@
 // The shop page's contents (ShopManager's pages: medal packs, star packs, backpacks, the daily offers, stickers,
 // the early-access card, the code field and its confirm panels), the Google button of the settings page, and the
-// sticker prefabs the match's StickerManager hands out (the shop's sticker offers show them).
-using System;
+// sticker prefabs the match's StickerManager hands out (the shop's sticker offers show them), and what a purchase's
+// gain shows in the top bar (the particles, the counters' animations).
 using MainMenuUI;
 using UnityEngine;
 
@@ -77,6 +77,26 @@ namespace Example.Scenes
             Build.Set(offer, "_objectParent", Build.Obj("Offer", offerPanel));
             Build.Set(shop, "_offerPanel", offer);
 
+            // The currency gain particles a purchase picks by index (ShopObject's, 18 for a claimed code).
+            GameObject particles = Build.Obj("ShopParticles", menu, typeof(ParticleManager));
+            var systems = new ParticleSystem[20];
+            for (int i = 0; i < systems.Length; i++)
+            {
+                systems[i] = Build.Obj("Particle" + i, particles, typeof(ParticleSystem)).GetComponent<ParticleSystem>();
+                systems[i].gameObject.SetActive(false);
+            }
+            Build.Set(particles.GetComponent<ParticleManager>(), "_particles", systems);
+            Build.Set(Child(menu.transform, "MainManager").GetComponent<MainManager>(), "_particleManager", particles.GetComponent<ParticleManager>());
+
+            // The top bar's counters that a gain animates.
+            GameObject top = Child(menu.transform, "TopBar");
+            foreach (string currency in new[] { "Stars", "Medals" })
+            {
+                Build.Set(Child(top.transform, currency + "Animation").GetComponent<CurrencyAnimation>(), "_currencyLabel", Child(top.transform, currency).GetComponent<UILabel>());
+            }
+            Build.Set(Child(top.transform, "WarChestsAnimation").GetComponent<CurrencyAnimation>(), "_currencyLabel",
+                Child(Child(menu.transform, "WarChest").transform, "Count").GetComponent<UILabel>());
+
             GameObject settings = Child(ui.transform, "SettingPanel");
             GoogleManager google = settings.GetComponent<GoogleManager>();
             GoogleButton googleButton = Build.Obj("GoogleButton", settings, typeof(GoogleButton), typeof(UIButton)).GetComponent<GoogleButton>();
@@ -85,7 +105,7 @@ namespace Example.Scenes
             Build.Set(googleButton, "_sprite", Build.Obj("Sprite", googleButton.gameObject, typeof(UISprite)).GetComponent<UISprite>());
             Build.Set(google, "_googleButton", googleButton);
 
-            StickerManager stickerManager = Child(ui.transform, "MatchManager").GetComponent<StickerManager>();
+            StickerManager stickerManager = ui.GetComponentInChildren<StickerManager>(true);
             var prefabs = new NewStickerObject[4];
             for (int i = 0; i < prefabs.Length; i++)
             {

@@ -8,6 +8,7 @@
 using System;
 using TrueSync;
 using UnityEngine;
+using Object = UnityEngine.Object;
 
 namespace Example.Scenes
 {
@@ -28,14 +29,25 @@ namespace Example.Scenes
             GameObject field = Build.Obj("Field", match);
             Grid left = Team("LeftTeam", field, -4.5f);
             Grid right = Team("RightTeam", field, 4.5f);
-            right.GetComponent<TSTransform>().rotation = TSQuaternion.Euler(0, 180, 0);
-            Army soldier = Unit(left, "SimpleSoldier", 1, PlayerType.Player, 3, 100, 60);
-            Unit(left, "SimpleTank", 2, PlayerType.Player, 1, 200, 80);
-            Army enemySoldier = Unit(right, "SimpleSoldier", 3, PlayerType.Opponent, 3, 100, 30);
-            Unit(right, "SimpleTank", 4, PlayerType.Opponent, 1, 200, 40);
-            ArmyTutorial enemyShot = enemySoldier.gameObject.AddComponent<ArmyTutorial>();
-            enemyShot.army = enemySoldier;
-            Build.Set(enemyShot, "atatckPos", new[] { soldier.transform });
+            GameObject soldierPrefab = Host.Prefab("SimpleSoldier", root => Units.UnitPrefabs.Unit("SimpleSoldier", root, null));
+            GameObject tankPrefab = Host.Prefab("SimpleTank", root => Units.UnitPrefabs.Unit("SimpleTank", root, null));
+            var enemyShot = new TutorialJob();
+            var killEnemy = new TutorialJob();
+            // The units are instances of the unit prefabs: they are placed as the scene starts, before any Start, since
+            // a prefab instance keeps the fields its prefab leaves unset (a scene load fills those of scene objects).
+            Host.Post(() =>
+            {
+                Army soldier = Unit(left, soldierPrefab, 1, PlayerType.Player, 3, 100, 30);
+                Unit(left, tankPrefab, 2, PlayerType.Player, 1, 200, 40);
+                Army enemySoldier = Unit(right, soldierPrefab, 3, PlayerType.Opponent, 3, 100, 15);
+                Unit(right, tankPrefab, 4, PlayerType.Opponent, 1, 200, 20);
+                Flip(right);
+                ArmyTutorial bot = enemySoldier.gameObject.AddComponent<ArmyTutorial>();
+                bot.army = enemySoldier;
+                Build.Set(bot, "atatckPos", new[] { soldier.transform });
+                enemyShot.botArmy = bot;
+                killEnemy.helathCheck = new[] { enemySoldier };
+            });
 
             GameObject tutorialGo = Build.Obj("MatchTutorial", match, typeof(MatchTutorialsManager));
             MatchTutorialsManager tutorial = tutorialGo.GetComponent<MatchTutorialsManager>();
@@ -66,18 +78,18 @@ namespace Example.Scenes
             Build.Set(tutorial, "helpers", new[] { hand });
             Build.Set(tutorial, "tutorialJobs", new[]
             {
-                Job(tutorialGo, 1, -5f, 5f, new[] { hand }, null, new Army[0], () =>
+                Job(tutorialGo, 1, -5f, 5f, new[] { hand }, new TutorialJob(), new Army[0], () =>
                 {
                     tutorial.ShowAngrySoldier("tutorialShoot");
                     mission.Set("tutorialMissionShoot");
                 }),
                 Job(tutorialGo, 2, 0f, 0f, new GameObject[0], enemyShot, new Army[0], () => tutorial.ShowAngrySoldier("tutorialEnemyTurn")),
-                Job(tutorialGo, 3, -5f, 5f, new[] { hand }, null, new[] { enemySoldier }, () =>
+                Job(tutorialGo, 3, -5f, 5f, new[] { hand }, killEnemy, new Army[0], () =>
                 {
                     tutorial.ShowAngrySoldier("tutorialKill");
                     mission.Set("tutorialMissionKill");
                 }),
-                Job(tutorialGo, 4, 0f, 0f, new GameObject[0], null, new Army[0], () =>
+                Job(tutorialGo, 4, 0f, 0f, new GameObject[0], new TutorialJob(), new Army[0], () =>
                 {
                     tutorial.HideAngrySoldier();
                     mission.Compelete();
@@ -87,21 +99,19 @@ namespace Example.Scenes
             DialogBoxObjects.Create(ui);
         }
 
-        private static TutorialJob Job(GameObject parent, int step, float downRange, float upRange, GameObject[] helpers, ArmyTutorial bot,
+        // A step: the job (its bot and the units it waits for are set when the units are placed), its aim range, hints
+        // and voice clip object.
+        private static TutorialJob Job(GameObject parent, int step, float downRange, float upRange, GameObject[] helpers, TutorialJob job,
             Army[] mustDie, Action onStart)
         {
             GameObject voice = Build.Obj("Voice" + step, parent);
             voice.SetActive(false);
-            var job = new TutorialJob
-            {
-                downRange = downRange,
-                upRange = upRange,
-                helpers = helpers,
-                botArmy = bot,
-                helathCheck = mustDie,
-                tutorialSound = new[] { voice },
-                onStart = new UnityEngine.Events.UnityEvent(),
-            };
+            job.downRange = downRange;
+            job.upRange = upRange;
+            job.helpers = helpers;
+            job.helathCheck = job.helathCheck ?? mustDie;
+            job.tutorialSound = new[] { voice };
+            job.onStart = new UnityEngine.Events.UnityEvent();
             job.onStart.AddListener(() => onStart());
             return job;
         }
@@ -119,16 +129,15 @@ namespace Example.Scenes
             return grid;
         }
 
-        // A unit of the example's prefabs standing in the grid's column col (counted from the middle line outward:
-        // 3 is the front) of the middle row, with the values the scene gives it; the enemy's faces left.
-        private static Army Unit(Grid grid, string name, uint id, PlayerType side, int col, int health, int damage)
+        // An instance of a unit prefab standing in the grid's column col (3 is the front, once the enemy's grid is
+        // flipped) of the middle row, with the values the scene gives it.
+        public static Army Unit(Grid grid, GameObject prefab, uint id, PlayerType side, int col, int health, int damage)
         {
-            GameObject root = Build.Obj(name, grid.gameObject);
-            Units.UnitPrefabs.Unit(name, root, null);
-            float x = side == PlayerType.Player ? col - 0.5f : -(col - 0.5f);
-            root.transform.position = grid.transform.position + new Vector3(x, 1.5f, 0f);
+            GameObject root = Object.Instantiate(prefab, grid.transform);
+            root.name = prefab.name;
+            root.transform.position = grid.transform.position + new Vector3(col - 0.5f, 1.5f, 0f);
             Army army = root.transform.GetChild(0).GetComponent<Army>();
-            army.armyName = name;
+            army.armyName = prefab.name;
             army.ID = id;
             army.PlayerType = side;
             army.Health = health;
@@ -137,18 +146,31 @@ namespace Example.Scenes
             Build.Set(army, "_degree", 1);
             foreach (Bullet bullet in army.GetComponentsInChildren<Bullet>(true))
             {
-                bullet.SetForce(side, damage, name);
+                bullet.SetForce(side, damage, prefab.name);
+                bullet.PlayerType = side;
             }
             foreach (Helper helper in army.GetComponentsInChildren<Helper>(true))
             {
                 Build.Set(helper, "_tutorialMode", true);
             }
             army.ChangeColor(side == PlayerType.Player ? Color.blue : GameConstants.RedColor);
-            if (side == PlayerType.Opponent)
-            {
-                army.Flip();
-            }
             return army;
+        }
+
+        // The enemy's grid turned to face left, its units mirrored around its origin and turned (as MatchManager.Flip does).
+        private static void Flip(Grid grid)
+        {
+            grid.GetComponent<TSTransform>().rotation = TSQuaternion.Euler(0, 180, 0);
+            TSTransform[] all = grid.GetComponentsInChildren<TSTransform>(true);
+            for (int i = 1; i < all.Length; i++)
+            {
+                FP offset = all[i].position.x - grid.trans.position.x;
+                all[i].position = new TSVector(grid.trans.position.x - offset, all[i].position.y, all[i].position.z);
+            }
+            for (int j = 0; j < grid.transform.childCount; j++)
+            {
+                grid.transform.GetChild(j).GetChild(0).GetComponent<Army>().Flip();
+            }
         }
     }
 }

@@ -90,7 +90,8 @@ namespace Example.Units
             {
                 Vector2 p = OnScreen(army.transform.position);
                 yield return army.armyName + " " + army.PlayerType + " health " + army.Health + "/" + army.MaxHealth + (army.Dead ? " dead" : "") +
-                             " at " + (int)Math.Round(p.x) + " " + (int)Math.Round(p.y);
+                             " at " + (int)Math.Round(p.x) + " " + (int)Math.Round(p.y) +
+                             " " + army.DragType.ToString().ToLowerInvariant();
             }
         }
 

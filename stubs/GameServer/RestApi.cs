@@ -263,16 +263,17 @@ namespace GameServer
             return new JObject { ["star"] = p.Star, ["degree"] = owned.Degree, ["number"] = owned.Number };
         }
 
+        // A wrong code is refused (403, the client's "claimCodeError"); one this player used before is 404 ("claimCodeError2").
         private static Reply ClaimCode(GameState s, Player p, JToken b)
         {
             var code = s.Find("codes", "code", (string)b["code"]);
             if (code == null)
             {
-                return 404;
+                return 403;
             }
             if (!p.UsedCodes.Add((string)code["code"]))
             {
-                return 403;
+                return 404;
             }
             p.Star += (int)code["star"];
             return new JObject { ["newStar"] = p.Star };

@@ -1,6 +1,8 @@
 // Stand-in for TrueSync.TSTransform (TrueSync): position, rotation and scale in FP, read from and written to the GameObject's Transform, so both always agree.
-// As in TrueSync, each TSTransform holds its own world pose: moving or turning one leaves the TSTransforms below it
-// where they are (plain children follow it, as in Unity).
+// As in TrueSync, each TSTransform holds its own world pose once it has woken: moving or turning one leaves the woken
+// TSTransforms below it where they are (plain children follow it, as in Unity). One that has not woken yet (its object
+// never active) is a plain transform: it follows its parents, and a pose written to it is dropped, as TrueSync takes
+// its pose from the transform when it wakes.
 using UnityEngine;
 
 namespace TrueSync
@@ -13,6 +15,8 @@ namespace TrueSync
         public TSVector firstPosition { get; set; }
 
         public TSVector lastPosition { get; set; }
+
+        private bool m_Woke;
 
         public TSVector position
         {
@@ -36,6 +40,7 @@ namespace TrueSync
 
         private void Awake()
         {
+            m_Woke = true;
             Initialized = false;
         }
 
@@ -46,6 +51,10 @@ namespace TrueSync
 
         private void KeepBelow(System.Action set)
         {
+            if (!m_Woke)
+            {
+                return;
+            }
             TSTransform[] below = GetComponentsInChildren<TSTransform>(true);
             var poses = new (Vector3 position, Quaternion rotation)[below.Length];
             for (int i = 0; i < below.Length; i++)
@@ -55,7 +64,7 @@ namespace TrueSync
             set();
             for (int i = 0; i < below.Length; i++)
             {
-                if (below[i] != this)
+                if (below[i] != this && below[i].m_Woke)
                 {
                     below[i].transform.position = poses[i].position;
                     below[i].transform.rotation = poses[i].rotation;

@@ -19,8 +19,12 @@ namespace UnityEngine
             return bools.TryGetValue(name, out var v) && v;
         }
 
+        // The state last given to Play, until the host's stand-in for its clip takes it.
+        public string playedState { get; set; }
+
         public void Play(string stateName, int layer, float normalizedTime)
         {
+            playedState = stateName;
         }
     }
 }

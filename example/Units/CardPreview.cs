@@ -1,0 +1,35 @@
+// The card screen's preview (ArmyManager.Select puts the chosen card's unit on the stand): the stand is a grid the
+// unit snaps to, a camera looks at it, and ArmyShootManager turns a touch on the unit into its aim helper or
+// selection, so the unit fires as in a match (a drag, or a tap then a target point); its bullets' hit circles are
+// kept by the page's ColliderManager.
+using Example.Scenes;
+using TrueSync;
+using UnityEngine;
+
+namespace Example.Units
+{
+    public static class CardPreview
+    {
+        public static void Arrange(ArmyManager armies, GameObject stand)
+        {
+            stand.AddComponent<TSTransform>();
+            Grid grid = stand.AddComponent<Grid>();
+            grid.gridSize = 1f;
+            grid.totalCol = 3;
+            grid.totalRow = 3;
+            grid.trans = stand.GetComponent<TSTransform>();
+            grid.rootTransform = stand.transform;
+            stand.transform.position = new Vector3(-4.5f, -1.5f, 0f);
+
+            GameObject page = armies.gameObject;
+            Camera camera = Build.Obj("PreviewCamera", page, typeof(Camera)).GetComponent<Camera>();
+            camera.gameObject.tag = "MainCamera";
+            camera.orthographicSize = 3f;
+            camera.transform.position = new Vector3(0f, 0f, -10f);
+            ArmyShootManager shoot = Build.Obj("PreviewTouch", page, typeof(ArmyShootManager), typeof(ColliderManager)).GetComponent<ArmyShootManager>();
+            Build.Set(armies, "colliderManager", shoot.GetComponent<ColliderManager>());
+            Build.Set(shoot, "camera", camera);
+            Build.Set(shoot, "_tutorialSounds", Build.Obj("TutorialSounds", shoot.gameObject));
+        }
+    }
+}
