@@ -273,12 +273,11 @@ public class MenuTests
         using (var game = Menu())
         {
             Open(game, "leaderboardButton", "LeaderboardPanel");
-            Assert.True(game.RunUntil(() => Game.Text("MyWins/Rank") == "2"));
+            Assert.True(game.RunUntil(() => Game.Text("MyWins/Rank") == "2" && Game.Text("MyTrophies/Rank") == "2"));
             Assert.Equal("Commander", Game.Text("TrophiesScroll/Trophies/Row(Clone)/Name"));
             Assert.Equal("1200", Game.Text("TrophiesScroll/Trophies/Row(Clone)/Score"));
             Assert.Equal(3, Game.Find("TrophiesScroll/Trophies").transform.childCount);
             Assert.Equal(3, Game.Find("WinsScroll/Wins").transform.childCount);
-            Assert.Equal("2", Game.Text("MyTrophies/Rank"));
             Assert.Equal("450", Game.Text("MyTrophies/Score"));
             Assert.Equal("12", Game.Text("MyWins/Score"));
         }

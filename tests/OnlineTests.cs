@@ -152,9 +152,7 @@ public class OnlineTests
             rival.Next(game, "start");
             WaitForFirstTurn(game);
 
-            rival.Dispose();
-            Thread.Sleep(300);
-            game.Server.State.Advance(game.Server.Realtime.SurrenderTimeout);
+            RivalLeaves(game, rival);
             Assert.True(game.RunUntil(() => Game.Find("EndMatch") != null));
             Assert.Equal(star + 30, tester.Star);
             Assert.Equal(trophy + 30, tester.Trophy);
@@ -238,12 +236,10 @@ public class OnlineTests
             Game.Type("press TourMatchButton");
             rival.Next(game, "start");
             WaitForFirstTurn(game);
-            // The soldier tour: every unit of both decks is a soldier of degree 5.
+            // The soldier tour: every unit of both decks is a soldier.
             Assert.All(MatchManager.Armies, a => Assert.Equal("SimpleSoldier", a.armyName));
 
-            rival.Dispose();
-            Thread.Sleep(300);
-            game.Server.State.Advance(game.Server.Realtime.SurrenderTimeout);
+            RivalLeaves(game, rival);
             Assert.True(game.RunUntil(() => Game.Find("EndMatch") != null));
             Assert.Equal(1, tester.Tour.Win);
             Assert.Equal(star + 100, tester.Star);
@@ -262,6 +258,14 @@ public class OnlineTests
         rival.Subscribe((string)start["match_id"]);
         WaitForFirstTurn(game);
         return start;
+    }
+
+    // The rival's connection closes and stays closed past the server's surrender time.
+    private static void RivalLeaves(Game game, Rival rival)
+    {
+        rival.Dispose();
+        Assert.True(game.RunUntil(() => game.Server.Realtime.Matches.Single().Sides.Any(side => side.GoneSince != null)));
+        game.Server.State.Advance(game.Server.Realtime.SurrenderTimeout);
     }
 
     private static int PendingOnServer(Game game)

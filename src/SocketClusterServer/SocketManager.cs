@@ -94,7 +94,9 @@ namespace SocketClusterServer
 
         void FixedUpdate()
         {
-            // Keys are copied first because expired entries are removed while looping.
+            // Keys are copied first because expired entries are removed while looping. Acks remove
+            // entries from the socket's thread, so the tables are locked.
+            lock (timeOutChecks)
             foreach (var key in timeOutChecks.Keys.ToArray())
             {
                 timeOutChecks[key] -= Time.fixedDeltaTime;
@@ -160,6 +162,7 @@ namespace SocketClusterServer
         /// </summary>
         public bool RemoveTimeOut(string reqId)
         {
+            lock (timeOutChecks)
             if (timeOutChecks.ContainsKey(reqId))
             {
                 timeOutChecks.Remove(reqId);
@@ -189,8 +192,11 @@ namespace SocketClusterServer
             var reqId = Guid.NewGuid().ToString();
             // The timeout, in seconds, is counted down in FixedUpdate; Start must have run first
             // or these dictionaries are null.
-            timeOutChecks.Add(reqId, timeOut);
-            timeOutActions.Add(reqId, onTimeOut);
+            lock (timeOutChecks)
+            {
+                timeOutChecks.Add(reqId, timeOut);
+                timeOutActions.Add(reqId, onTimeOut);
+            }
             Debuger("Event sent, name: " + name + ", input: " + Newtonsoft.Json.JsonConvert.SerializeObject(inputs));
             socket.Emit(name, inputs,
                 (eventName, error, data) =>
@@ -222,8 +228,11 @@ namespace SocketClusterServer
         public void SendEvent(string name, string input, Action<SocketResponse> onResponse, Action<string> onError, System.Action onTimeOut, float timeOut, System.Action delivery = null)
         {
             var reqId = Guid.NewGuid().ToString();
-            timeOutChecks.Add(reqId, timeOut);
-            timeOutActions.Add(reqId, onTimeOut);
+            lock (timeOutChecks)
+            {
+                timeOutChecks.Add(reqId, timeOut);
+                timeOutActions.Add(reqId, onTimeOut);
+            }
             Debuger("Event sent, name: " + name + ", input: " + input);
             socket.Emit(name, input,
                 (eventName, error, data) =>
