@@ -64,7 +64,8 @@ namespace Example.Scenes
             Build.Set(first.GetComponent<FirstGameManager>(), "_rightObject", Build.Obj("Right", first, typeof(FirstGameObject)).GetComponent<FirstGameObject>());
             // The wait for a match to start gives up after 30 s (TimeOutManager); the sticker panel switches itself off offline.
             Build.Set(ui, "preLoadGo", Build.Panel("MatchPreload", uiGo, false, typeof(TimeOutManager)));
-            Build.Obj("Stickers", uiGo, typeof(StickerManager));
+            GameObject stickers = Build.Obj("Stickers", uiGo, typeof(StickerManager));
+            Build.Set(stickers.GetComponent<StickerManager>(), "_grid", Build.Obj("Grid", stickers, typeof(UIGrid)));
             Build.Set(ui, "onlineGo", Build.Panel("Online", uiGo, false));
             GameObject end = Build.Panel("EndMatch", uiGo, false, typeof(EndMatchManager));
             Build.Set(end.GetComponent<EndMatchManager>(), "matchManager", manager);

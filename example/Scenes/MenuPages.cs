@@ -187,7 +187,7 @@ namespace Example.Scenes
         {
             GameObject page = Child(ui, "EventsPanel");
             EventManager events = page.GetComponent<EventManager>();
-            EventDelegate.Add(Child(ui, "scenarioButton").GetComponent<UIButton>().onClick, events.SetSenarios);
+            page.AddComponent<OnShown>().callback = events.SetSenarios;
             Build.Set(events, "tableParent", List(page, "Scenarios", typeof(UIGrid)));
             // A scenario's row: its name, ticket, awards, picture and the button that asks for its match.
             Build.Set(events, "eventObject", Host.Prefab("ScenarioRow", go =>
