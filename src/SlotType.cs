@@ -4,6 +4,5 @@ public enum SlotType
     DEFENCE_BULLET,
     DEFENCE_DAMAGE,
     DEFENCE_HEAL,
-    TESLA,
-    TOWER_ELECTRIC
+    TESLA
 }

@@ -64,7 +64,7 @@ public class TowerElectric : Army
                     Slot slotClone = new Slot()
                     {
                         id = ID,
-                        type = SlotType.TOWER_ELECTRIC,
+                        type = SlotType.TESLA,
                         amount = amount
                     };
                     armyClone.AddSlot(slotClone);
