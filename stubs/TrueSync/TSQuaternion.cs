@@ -1,5 +1,4 @@
-// Stand-in for TrueSync.TSQuaternion (TrueSync): a rotation of FP; Euler angles in degrees applied Z, then X, then Y, as Unity does. The trigonometry computes through double.
-using System;
+// Stand-in for TrueSync.TSQuaternion (TrueSync): a rotation of FP; Euler angles in degrees applied Z, then X, then Y, as Unity does. Euler angles compute through UnityEngine.Quaternion (floats).
 
 namespace TrueSync
 {
@@ -20,18 +19,7 @@ namespace TrueSync
 
         public static TSQuaternion Euler(FP x, FP y, FP z)
         {
-            double hx = x.ToDouble() * Math.PI / 360.0;
-            double hy = y.ToDouble() * Math.PI / 360.0;
-            double hz = z.ToDouble() * Math.PI / 360.0;
-            double sx = Math.Sin(hx), cx = Math.Cos(hx);
-            double sy = Math.Sin(hy), cy = Math.Cos(hy);
-            double sz = Math.Sin(hz), cz = Math.Cos(hz);
-            // qy * qx * qz
-            return new TSQuaternion(
-                cy * sx * cz + sy * cx * sz,
-                sy * cx * cz - cy * sx * sz,
-                cy * cx * sz - sy * sx * cz,
-                cy * cx * cz + sy * sx * sz);
+            return UnityEngine.Quaternion.Euler((float)x, (float)y, (float)z).ToTSQuaternion();
         }
 
         public static TSQuaternion Euler(TSVector eulerAngles)
@@ -39,45 +27,13 @@ namespace TrueSync
             return Euler(eulerAngles.x, eulerAngles.y, eulerAngles.z);
         }
 
-        // Degrees, each in [0, 360), read off the rotation matrix of Ry * Rx * Rz.
+        // Degrees, each in [0, 360).
         public TSVector eulerAngles
         {
             get
             {
-                double qx = x.ToDouble(), qy = y.ToDouble(), qz = z.ToDouble(), qw = w.ToDouble();
-                double m02 = 2.0 * (qx * qz + qw * qy);
-                double m10 = 2.0 * (qx * qy + qw * qz);
-                double m11 = 1.0 - 2.0 * (qx * qx + qz * qz);
-                double m12 = 2.0 * (qy * qz - qw * qx);
-                double m22 = 1.0 - 2.0 * (qx * qx + qy * qy);
-                double sx = Math.Clamp(-m12, -1.0, 1.0);
-                double ax = Math.Asin(sx);
-                double ay;
-                double az;
-                if (Math.Abs(sx) < 0.99999)
-                {
-                    ay = Math.Atan2(m02, m22);
-                    az = Math.Atan2(m10, m11);
-                }
-                else
-                {
-                    double m00 = 1.0 - 2.0 * (qy * qy + qz * qz);
-                    double m20 = 2.0 * (qx * qz - qw * qy);
-                    ay = Math.Atan2(-m20, m00);
-                    az = 0.0;
-                }
-                return new TSVector(Degrees(ax), Degrees(ay), Degrees(az));
+                return ToQuaternion().eulerAngles.ToTSVector();
             }
-        }
-
-        private static FP Degrees(double radians)
-        {
-            double d = radians * (180.0 / Math.PI) % 360.0;
-            if (d < 0)
-            {
-                d += 360.0;
-            }
-            return d >= 360.0 ? 0.0 : d;
         }
 
         public UnityEngine.Quaternion ToQuaternion()
