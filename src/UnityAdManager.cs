@@ -38,11 +38,13 @@ public class UnityAdManager : MonoBehaviour, IUnityAdsListener
 
     public void OnUnityAdsDidFinish(string placementId, ShowResult showResult)
     {
-        // Any placement that finishes calls the most recent callback; the callback is never
-        // cleared.
+        // Any placement that finishes calls the most recent callback, once: a listener left from
+        // an earlier scene must not grant that ad's reward again.
         if (_onAdFinish != null)
         {
-            _onAdFinish(showResult);
+            var onAdFinish = _onAdFinish;
+            _onAdFinish = null;
+            onAdFinish(showResult);
         }
     }
 

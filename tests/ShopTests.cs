@@ -206,11 +206,20 @@ public class ShopTests
             Assert.True(game.RunUntil(() => User.Instance.star == 2020));
             Assert.Equal("showAd", Game.Text("Dialog/Message"));
 
+            // After the menu reloads, as it does after every match, a watched ad still grants once.
+            GameObject firstPage = Game.Find("FirstPage");
+            Game.Type("GlobalManager.GoToMenu");
+            Assert.True(game.RunUntil(() => firstPage == null && Game.Find("FirstPage") != null && Game.Find("TopBar/VideoButton") != null));
+            Game.Type("press VideoButton");
+            Assert.True(game.RunUntil(() => User.Instance.star == 2040));
+            game.RunUntil(() => false, 1);
+            Assert.Equal(2040, Tester(game).Star);
+
             Advertisement.TestNextAdSkipped();
             Game.Type("press VideoButton");
             Assert.True(game.RunUntil(() => Game.Find("Loading") == null));
             game.RunUntil(() => false, 1);
-            Assert.Equal(2020, Tester(game).Star);
+            Assert.Equal(2040, Tester(game).Star);
         }
     }
 
