@@ -1,6 +1,7 @@
 // Typed lines, run on the frame loop's thread: what a tap does in NGUI (the OnClick message to the tapped
-// object, whose UIButton runs its onClick delegates), typing into a UIInput, or a direct call of the handler
-// a scene button is wired to.
+// object, whose UIButton runs its onClick delegates), typing into a UIInput, moving a UISlider or picking a UIPopupList choice, a drag with the
+// pointer, or a direct call of the handler a scene button is wired to. A name may end in #n: the nth of the
+// active objects with that name or path (1-based).
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -14,7 +15,7 @@ namespace Example
         private const BindingFlags Any = BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic;
 
         public static readonly string Usage =
-            "commands: press <Button> | type <Input> <text> | move <Object> <dx> <dy> | <Object>.<Method> [arg] | help | quit   (names or paths of active objects)\n" +
+            "commands: press <Button> | type <Input> <text> | type <Slider> <value> | type <Popup> <choice> | move <Object> <dx> <dy> | <Object>.<Method> [arg] | help | quit   (names or paths of active objects; #n picks the nth of several)\n" +
             "match:    " + Units.Touches.Usage;
 
         // Runs one line; false when it asks to quit.
@@ -37,9 +38,12 @@ namespace Example
                     return false;
                 case "help":
                     write(Usage);
+                    Transform[] active = UnityEngine.Object.FindObjectsOfType<Transform>();
                     foreach (UIButton b in UnityEngine.Object.FindObjectsOfType<UIButton>())
                     {
-                        write("  button " + ScreenWatch.Path(b.gameObject));
+                        string path = ScreenWatch.Path(b.gameObject);
+                        List<GameObject> same = Matches(active, path);
+                        write("  button " + path + (same.Count > 1 ? "#" + (same.IndexOf(b.gameObject) + 1) : ""));
                     }
                     return true;
                 case "press":
@@ -61,14 +65,25 @@ namespace Example
                 case "type":
                     if (words.Length > 1)
                     {
-                        UIInput input = Find(words[1])?.GetComponent<UIInput>();
-                        if (input == null)
+                        GameObject typed = Find(words[1]);
+                        UIInput input = typed?.GetComponent<UIInput>();
+                        UISlider slider = typed?.GetComponent<UISlider>();
+                        UIPopupList popup = typed?.GetComponent<UIPopupList>();
+                        if (input != null)
                         {
-                            write("no active input " + words[1]);
+                            input.value = words.Length > 2 ? words[2] : "";
+                        }
+                        else if (slider != null && words.Length > 2)
+                        {
+                            slider.value = float.Parse(words[2], System.Globalization.CultureInfo.InvariantCulture);
+                        }
+                        else if (popup != null && words.Length > 2)
+                        {
+                            popup.value = words[2];
                         }
                         else
                         {
-                            input.value = words.Length > 2 ? words[2] : "";
+                            write("no active input, slider or popup " + words[1]);
                         }
                         return true;
                     }
@@ -87,7 +102,7 @@ namespace Example
             return true;
         }
 
-        // The active object with that name, or whose path ends with it ("Dialog/OkPanel/OkButton").
+        // The active object with that name, or whose path ends with it ("Dialog/OkPanel/OkButton"); with #n the nth.
         public static GameObject Find(string nameOrPath)
         {
             return Match(UnityEngine.Object.FindObjectsOfType<Transform>(), nameOrPath);
@@ -112,8 +127,21 @@ namespace Example
 
         private static GameObject Match(IEnumerable<Transform> candidates, string nameOrPath)
         {
+            int n = 1;
+            int hash = nameOrPath.LastIndexOf('#');
+            if (hash > 0 && int.TryParse(nameOrPath.Substring(hash + 1), out int nth) && nth > 0)
+            {
+                n = nth;
+                nameOrPath = nameOrPath.Substring(0, hash);
+            }
+            return Matches(candidates, nameOrPath).Skip(n - 1).FirstOrDefault();
+        }
+
+        // The objects with that name or whose path ends with it, in the order the name's #n counts.
+        private static List<GameObject> Matches(IEnumerable<Transform> candidates, string nameOrPath)
+        {
             return candidates.Select(t => t.gameObject)
-                .FirstOrDefault(go => go.name == nameOrPath || ("/" + ScreenWatch.Path(go)).EndsWith("/" + nameOrPath));
+                .Where(go => go.name == nameOrPath || ("/" + ScreenWatch.Path(go)).EndsWith("/" + nameOrPath)).ToList();
         }
 
         // A tap: NGUI sends OnClick to every script of the object (a UIButton runs its onClick list).
@@ -132,7 +160,8 @@ namespace Example
         }
 
         // A drag of a menu item (a deck card) by dx, dy in its parent's units: NGUI sends OnDragStart, OnDrag(delta)
-        // and OnDragEnd to the object's scripts.
+        // and OnDragEnd to the object's scripts, and the pointer (Input.mousePosition) goes with the drag, from the
+        // object's point on the main camera's screen to the point dx, dy away.
         public static void Move(string name, float dx, float dy, Action<string> write)
         {
             GameObject go = Find(name);
@@ -141,8 +170,16 @@ namespace Example
                 write("no active object " + name);
                 return;
             }
+            Vector3 from = go.transform.position;
+            Transform parent = go.transform.parent;
+            Vector3 to = parent == null ? from + new Vector3(dx, dy, 0f)
+                : parent.localToWorldMatrix.MultiplyPoint3x4(go.transform.localPosition + new Vector3(dx, dy, 0f));
             foreach (var message in new[] { "OnDragStart", "OnDrag", "OnDragEnd" })
             {
+                if (message != "OnDragEnd")
+                {
+                    Pointer(message == "OnDragStart" ? from : to);
+                }
                 foreach (MonoBehaviour script in go.GetComponents<MonoBehaviour>())
                 {
                     MethodInfo m = null;
@@ -152,6 +189,17 @@ namespace Example
                     }
                     m?.Invoke(script, m.GetParameters().Length == 0 ? null : new object[] { new Vector2(dx, dy) });
                 }
+            }
+        }
+
+        // Puts the pointer on a world point as the main camera shows it (z: its distance in front of the camera).
+        private static void Pointer(Vector3 world)
+        {
+            Camera cam = Camera.main;
+            if (cam != null)
+            {
+                Vector2 p = Units.Touches.OnScreen(world);
+                Input.SetMousePosition(new Vector3(p.x, p.y, world.z - cam.transform.position.z));
             }
         }
 

@@ -1,5 +1,6 @@
 // What the screen would show, as console lines: label texts that change on active objects, panels and
-// dialogs shown or hidden, and the dialog box's text and buttons when it opens. Polled by the host loop.
+// dialogs shown or hidden, the dialog box's text and buttons when it opens, and a match's shots (Units.ShotWatch).
+// Polled by the host loop.
 using System;
 using System.Collections.Generic;
 using Example.Scenes;
@@ -13,11 +14,13 @@ namespace Example
         private readonly Dictionary<UILabel, string> _labels = new Dictionary<UILabel, string>(ReferenceEqualityComparer.Instance);
         private readonly Dictionary<GameObject, bool> _panels = new Dictionary<GameObject, bool>(ReferenceEqualityComparer.Instance);
         private readonly Action<string> _write;
+        private readonly Units.ShotWatch _shots;
         private string _scene;
 
         public ScreenWatch(Action<string> write)
         {
             _write = write;
+            _shots = new Units.ShotWatch(write);
         }
 
         public void Poll()
@@ -68,6 +71,7 @@ namespace Example
                     _labels.Remove(gone);
                 }
             }
+            _shots.Poll();
         }
 
         // The dialog's buttons that are showing (OK, or Yes/No).

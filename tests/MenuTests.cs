@@ -106,7 +106,7 @@ public class MenuTests
         Assert.True(game.RunUntil(() => Game.Find("OpenChestPanel") != null));
         for (int i = 0; i < 10 && Game.Find("OpenChestPanel/Close") == null; i++)
         {
-            OpenChestManager.AllowNextCard = true;
+            Assert.True(game.RunUntil(() => OpenChestManager.AllowNextCard || Game.Find("RewardTile(Clone)") != null));
             Game.Type("press ChestTap");
             Host.RunFrames(2);
         }

@@ -163,8 +163,8 @@ public class OnlineTests
             Assert.Equal("opponentLeave", Game.Text("ErrorDialog/Message"));
 
             // OK (shown after 5 s) goes back to the menu, which shows the server's new totals.
-            Assert.True(game.RunUntil(() => Game.Find("_okBtnGo") != null));
-            Game.Type("EndMatch.End");
+            Assert.True(game.RunUntil(() => Game.Find("EndMatch/OkButton") != null));
+            Game.Type("press OkButton");
             Assert.True(game.RunUntil(() => Game.Text("TopBar/Stars") == (star + 30).ToString()));
             Assert.False(MatchManager.ONLINE);
         }

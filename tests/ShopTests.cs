@@ -160,7 +160,7 @@ public class ShopTests
             Game.Type("type CodeField WELCOME100");
             Game.Type("press ClaimCodeButton");
             Assert.True(game.RunUntil(() => User.Instance.star == 2100));
-            Assert.Equal("claimCode", Game.Text("Dialog/Message"));
+            Assert.Equal("You got 100 stars", Game.Text("Dialog/Message"));
 
             Game.Type("press ClaimCodeButton");
             Assert.True(game.RunUntil(() => Game.Text("ErrorDialog/Message") == "claimCodeError2"));

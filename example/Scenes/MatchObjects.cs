@@ -11,7 +11,11 @@ namespace Example.Scenes
         public static GameObject Create(GameObject parent, string name)
         {
             GameObject match = Build.Obj(name, parent);
-            GameObject camera = Build.Obj("MatchCamera", match, typeof(Camera), typeof(CameraManager), typeof(Animator));
+            // The camera sits on a pivot at the field's centre (MatchField puts it there, in the units' plane). The pivot is
+            // MatchUIManager's rootsRotate: it is turned 180 degrees about Y when the player's own units must show on
+            // the other side than the one they hold on the field (PlayerSide), so the field is seen from behind.
+            GameObject cameraRoot = Build.Obj("CameraRoot", match);
+            GameObject camera = Build.Obj("MatchCamera", cameraRoot, typeof(Camera), typeof(CameraManager), typeof(Animator));
             camera.GetComponent<Camera>().orthographic = true;
 
             GameObject field = Build.Obj("Field", match);
@@ -49,6 +53,7 @@ namespace Example.Scenes
             GameObject uiGo = Build.Obj("MatchUI", match, typeof(MatchUIManager));
             MatchUIManager ui = uiGo.GetComponent<MatchUIManager>();
             ui.matchManager = manager;
+            Build.Set(ui, "rootsRotate", new[] { cameraRoot });
             Build.Set(ui, "turnLabel", Build.Label("Turn", uiGo));
             Build.Set(ui, "leftTeamLabel", Build.Label("LeftTeam", uiGo));
             Build.Set(ui, "rightTeamLabel", Build.Label("RightTeam", uiGo));
@@ -69,6 +74,10 @@ namespace Example.Scenes
             Build.Set(ui, "onlineGo", Build.Panel("Online", uiGo, false));
             GameObject end = Build.Panel("EndMatch", uiGo, false, typeof(EndMatchManager));
             Build.Set(end.GetComponent<EndMatchManager>(), "matchManager", manager);
+            // Its OK button back to the menu, shown by EndMatchManager five seconds after the panel.
+            UIButton ok = Build.Button("OkButton", end, end.GetComponent<EndMatchManager>().End);
+            ok.gameObject.SetActive(false);
+            Build.Set(end.GetComponent<EndMatchManager>(), "_okBtnGo", ok.gameObject);
             Build.Set(ui, "endMatchGo", end.GetComponent<EndMatchManager>());
             Build.Set(ui, "winLabel", Build.Label("Win", end));
             GameObject endOffline = Build.Panel("EndMatchOffline", uiGo, false);

@@ -76,9 +76,7 @@ namespace Example.Scenes
             Build.Set(armies, "armiesParent", List(page, "Copies", typeof(UITable)));
             Build.Set(armies, "defaultArmy", ArmyRow("CardRow"));
             Build.Set(armies, "armyObject", ArmyRow("CopyRow"));
-            Army sible = Build.Obj("SibleArmy", page, typeof(Army)).GetComponent<Army>();
-            sible.bombPositions = new[] { Build.Obj("Bomb1", sible.gameObject).transform, Build.Obj("Bomb2", sible.gameObject).transform };
-            Build.Set(armies, "sibleArmy", sible);
+            Build.Set(armies, "sibleArmy", Units.CardPreview.Target(page));
             GameObject stand = Build.Obj("PreviewStand", page);
             Build.Obj("Ground", stand);
             Build.Set(armies, "armyTestParent", stand);
@@ -124,7 +122,7 @@ namespace Example.Scenes
             chest.AddComponent<Animator>();
             Build.Set(open, "_chestGo", chest);
             // The reward card's animation ends by allowing the next tap (UIAnimationEnd.ActiveAllowNextCard).
-            Build.Set(open, "_cardGo", Build.Obj("Card", panel, typeof(Animator), typeof(UIAnimationEnd)));
+            Build.Set(open, "_cardGo", Build.Obj("Card", panel, typeof(Animator), typeof(UIAnimationEnd), typeof(RewardCardClip)));
             Build.Set(open, "_nameLabel", Build.Label("Name", Child(panel, "Card")));
             Build.Set(open, "_cardCountLabel", Build.Label("Count", Child(panel, "Card")));
             GameObject close = Build.Obj("Close", panel);
@@ -182,7 +180,8 @@ namespace Example.Scenes
             Build.Button("CloseButton", panel, inbox.Close);
         }
 
-        // The scenario page lists the scenarios when opened; its tournament entry, and the tournament panel.
+        // The scenario page lists the scenarios when opened; its tournament entry, and the tournament panel with its
+        // back button.
         private static void Events(GameObject ui)
         {
             GameObject page = Child(ui, "EventsPanel");
@@ -227,6 +226,11 @@ namespace Example.Scenes
             Build.Set(tour, "_roadmapPrefab", Host.Prefab("RoadmapStep", go => Parts(go.AddComponent<RoadmapObject>())).GetComponent<RoadmapObject>());
             Build.Set(tour, "_matchBtn", Build.Button("TourMatchButton", tourPanel));
             Build.Set(tour, "_eventManager", events);
+            // The tournament page's back button turns back to the events page, which lists its content again as when
+            // it opens (ShowTournomentPanel hid the page's main part).
+            MainManager mainManager = Child(ui, "MainManager").GetComponent<MainManager>();
+            UIButton back = Build.Button("BackButton", tourPanel, () => mainManager.BackPage(page, tourPanel));
+            EventDelegate.Add(back.onClick, events.SetSenarios);
         }
 
         // Three loss markers (a tour ends at 3 loses).
@@ -259,13 +263,18 @@ namespace Example.Scenes
             return Parts(row);
         }
 
-        // Sound and music sliders, the colour popup, the language toggle, the side buttons; the country list.
+        // Sound and music sliders (a new value sets the volumes), the colour popup, the language toggle, the side
+        // buttons; the country list.
         private static void Settings(GameObject ui)
         {
             GameObject page = Child(ui, "SettingPanel");
             SettingManager settings = page.GetComponent<SettingManager>();
-            Build.Set(settings, "musicSlider", Build.Obj("Music", page, typeof(UISlider)).GetComponent<UISlider>());
-            Build.Set(settings, "soundSlider", Build.Obj("Sound", page, typeof(UISlider)).GetComponent<UISlider>());
+            UISlider music = Build.Obj("Music", page, typeof(UISlider)).GetComponent<UISlider>();
+            EventDelegate.Add(music.onChange, settings.ChangeMusicValume);
+            Build.Set(settings, "musicSlider", music);
+            UISlider sound = Build.Obj("Sound", page, typeof(UISlider)).GetComponent<UISlider>();
+            EventDelegate.Add(sound.onChange, settings.ChangeSoundValume);
+            Build.Set(settings, "soundSlider", sound);
             GameObject colour = Build.Obj("ColorPopup", page, typeof(UIPopupList), typeof(ToggleButton));
             Build.Set(colour.GetComponent<ToggleButton>(), "label", Build.Label("Color", colour));
             Build.Set(settings, "changeColorPopup", colour.GetComponent<UIPopupList>());

@@ -27,6 +27,10 @@ namespace Example.Scenes
             ShopObjects.Create(ui);
             MenuPages.Create(ui);
             MenuTutorial.Create(ui);
+            // The menu's UI camera, Camera.main while the menu shows (DragAndDropCard places a dragged card by it). It
+            // hides with the menu in a match, and is built last: the cameras of the card preview and the gift game,
+            // found first, stay Camera.main while their page shows.
+            Build.Obj("Camera", global.mainMenu, typeof(Camera)).tag = "MainCamera";
         }
 
         private static GameObject MainMenu(GameObject ui)

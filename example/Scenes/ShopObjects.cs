@@ -15,6 +15,7 @@ namespace Example.Scenes
             GameObject shopPage = Child(ui.transform, "ShopPanel");
             ShopManager shop = shopPage.GetComponent<ShopManager>();
             GameObject menu = shopPage.transform.parent.gameObject;
+            MainManager main = Child(menu.transform, "MainManager").GetComponent<MainManager>();
 
             Build.Set(shop, "_medalObjectsParent", Packs(shopPage, "MedalPacks", "MedalPack", 3));
             Build.Set(shop, "_starObjectsParent", Packs(shopPage, "StarPacks", "StarPack", 2));
@@ -49,6 +50,7 @@ namespace Example.Scenes
             Build.Set(newCardPanel, "_priceLabel", Build.Label("Price", newCard));
             Build.Set(newCardPanel, "_videoPlayer", Build.Obj("Video", newCard, typeof(UnityEngine.Video.VideoPlayer)).GetComponent<UnityEngine.Video.VideoPlayer>());
             Build.Set(newCardPanel, "_purchaseButton", Build.Button("NewCardBuyButton", newCard));
+            Build.Button("CloseButton", newCard, () => main.CloseGo(newCard));
             Build.Set(early, "_newCardPanel", newCardPanel);
             Build.Set(shop, "_earlyAccesCard", early);
 
@@ -58,6 +60,7 @@ namespace Example.Scenes
             Build.Set(star, "_costLabel", Build.Label("Cost", starPanel));
             Build.Set(star, "_amountLabel", Build.Label("Amount", starPanel));
             Build.Set(star, "_button", Build.Button("StarBuyButton", starPanel));
+            Build.Button("CloseButton", starPanel, () => main.CloseGo(starPanel));
             Build.Set(shop, "_starPanel", star);
 
             GameObject chestPanel = Build.Panel("ShopChestPanel", menu, false, typeof(ShopChestPanel));
@@ -68,12 +71,14 @@ namespace Example.Scenes
             Build.Set(chest, "_description3", Build.Label("Description3", chestPanel));
             Build.Set(chest, "_cost", Build.Label("Cost", chestPanel));
             Build.Set(chest, "_button", Build.Button("BackPackBuyButton", chestPanel));
+            Build.Button("CloseButton", chestPanel, () => main.CloseGo(chestPanel));
             Build.Set(shop, "_chestPanel", chest);
 
             GameObject offerPanel = Build.Panel("ShopOfferPanel", menu, false, typeof(ShopOfferPanel));
             ShopOfferPanel offer = offerPanel.GetComponent<ShopOfferPanel>();
             Build.Set(offer, "_costLabel", Build.Label("Cost", offerPanel));
             Build.Set(offer, "_button", Build.Button("OfferBuyButton", offerPanel));
+            Build.Button("CloseButton", offerPanel, () => main.CloseGo(offerPanel));
             Build.Set(offer, "_objectParent", Build.Obj("Offer", offerPanel));
             Build.Set(shop, "_offerPanel", offer);
 

@@ -133,9 +133,9 @@ namespace Example.Scenes
         // flipped) of the middle row, with the values the scene gives it.
         public static Army Unit(Grid grid, GameObject prefab, uint id, PlayerType side, int col, int health, int damage)
         {
-            GameObject root = Object.Instantiate(prefab, grid.transform);
+            // Placed as it is made: a woken TSTransform keeps its own pose, whatever is later written to its Transform.
+            GameObject root = Object.Instantiate(prefab, grid.transform.position + new Vector3(col - 0.5f, 1.5f, 0f), Quaternion.identity, grid.transform);
             root.name = prefab.name;
-            root.transform.position = grid.transform.position + new Vector3(col - 0.5f, 1.5f, 0f);
             Army army = root.transform.GetChild(0).GetComponent<Army>();
             army.armyName = prefab.name;
             army.ID = id;

@@ -13,15 +13,18 @@ namespace Example.Units
         {
             camera.gameObject.tag = "MainCamera";
             camera.orthographicSize = 3f;
-            camera.transform.position = new Vector3(0f, 0f, -10f);
+            // In the units' plane, so the game's depth (a unit's z less the camera's) is 0 from either side when
+            // MatchUIManager turns the camera's pivot; its rays start 10 in front of it.
+            camera.transform.position = new Vector3(0f, 0f, 0f);
+            camera.nearClipPlane = -10f;
             left.transform.position = new Vector3(-4.5f, -1.5f, 0f);
             right.transform.position = new Vector3(4.5f, -1.5f, 0f);
             foreach (Area area in new[] { leftArea, rightArea })
             {
-                // Behind the units, so a tap on a unit hits the unit first.
+                // In the units' plane and thinner than they are, so a tap on a unit hits the unit first from either side.
                 BoxCollider ground = area.gameObject.AddComponent<BoxCollider>();
                 ground.size = new Vector3(5f, 6f, 0.1f);
-                area.transform.position = new Vector3(area == leftArea ? -2.5f : 2.5f, 0f, 0.6f);
+                area.transform.position = new Vector3(area == leftArea ? -2.5f : 2.5f, 0f, 0f);
             }
             // Win, draw, lose.
             Build.Set(manager, "audioClips", new[] { new AudioClip { name = "win" }, new AudioClip { name = "draw" }, new AudioClip { name = "lose" } });

@@ -1,6 +1,7 @@
 // The touch screen during a match (EasyTouch and the mouse fed at screen pixels, 0,0 bottom-left): a tap, or a
-// drag from one point to another and release, played one step per frame. Also where each unit shows on screen,
-// for a typed touch. The console's "touch", "drag" and "units" lines come here.
+// drag from one point to another and release, played one step per frame, each between two frames (before the
+// frame's Start and Update, as EasyTouch feeds them). Also where each unit shows on screen, for a typed touch.
+// The console's "touch", "drag" and "units" lines come here.
 using System;
 using System.Collections.Generic;
 using HedgehogTeam.EasyTouch;
@@ -48,10 +49,13 @@ namespace Example.Units
             return false;
         }
 
+        // What EasyTouch sends for a tap: the touch start, the touch held (a frame or two), the touch up. (The game
+        // listens for no On_SimpleTap.)
         public static void Tap(Vector2 at)
         {
             Step(() => Press(at, EasyTouch.EvtType.On_TouchStart, true));
-            Step(() => { });
+            Step(() => Press(at, EasyTouch.EvtType.On_TouchDown, true));
+            Step(() => Press(at, EasyTouch.EvtType.On_TouchDown, true));
             Step(() => Press(at, EasyTouch.EvtType.On_TouchUp, false));
         }
 
@@ -72,15 +76,16 @@ namespace Example.Units
             Step(() => Press(to, EasyTouch.EvtType.On_TouchUp, false));
         }
 
-        // Where a world point shows on the main camera's screen.
+        // Where a world point shows on the main camera's screen (seen along the camera's forward, its right and up
+        // the screen's).
         public static Vector2 OnScreen(Vector3 world)
         {
             Camera cam = Camera.main;
-            Vector3 c = cam.transform.position;
+            Vector3 c = Quaternion.Inverse(cam.transform.rotation) * (world - cam.transform.position);
             float halfH = cam.orthographicSize;
             float halfW = halfH * cam.aspect;
-            return new Vector2((world.x - c.x) / halfW * 0.5f * Screen.width + Screen.width / 2f,
-                (world.y - c.y) / halfH * 0.5f * Screen.height + Screen.height / 2f);
+            return new Vector2(c.x / halfW * 0.5f * Screen.width + Screen.width / 2f,
+                c.y / halfH * 0.5f * Screen.height + Screen.height / 2f);
         }
 
         // The units in play, with their side, health and screen point.
@@ -107,10 +112,12 @@ namespace Example.Units
             Player.Ensure();
         }
 
-        // Plays one queued step each frame (kept across scene loads).
+        // Hands one queued step each frame to the host, which plays it at the start of the next frame (kept across
+        // scene loads).
         private class Player : MonoBehaviour
         {
             private static Player s_Instance;
+            private static bool s_Posted;
 
             public static void Ensure()
             {
@@ -119,14 +126,23 @@ namespace Example.Units
                     var go = new GameObject("TouchScreen");
                     UnityEngine.Object.DontDestroyOnLoad(go);
                     s_Instance = go.AddComponent<Player>();
+                    s_Posted = false;
                 }
             }
 
-            private void Update()
+            private void LateUpdate()
             {
-                if (s_Steps.Count > 0)
+                if (s_Steps.Count > 0 && !s_Posted)
                 {
-                    s_Steps.Dequeue()();
+                    s_Posted = true;
+                    Host.Post(() =>
+                    {
+                        s_Posted = false;
+                        if (s_Steps.Count > 0)
+                        {
+                            s_Steps.Dequeue()();
+                        }
+                    });
                 }
             }
         }

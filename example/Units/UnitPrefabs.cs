@@ -132,6 +132,8 @@ namespace Example.Units
             muzzle.name = muzzleName;
             TankBullet shell = Shot<TankBullet>("Shell", muzzle, BulletDamageType.NORMAL, BulletType.IGNORE_TRENCH);
             Build.Set(shell, "onEndGo", Blast(army.gameObject).gameObject);
+            // It waits a moment before it moves, so its Start has taken the launch point first.
+            shell.delay = 0.1f;
             return shell;
         }
 

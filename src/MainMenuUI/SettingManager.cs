@@ -190,7 +190,7 @@ namespace MainMenuUI
                 changeColorPopup.GetComponent<ToggleButton>().buttonSprite.color = Color.blue;
                 colorType = ColorType.BLUE;
             }
-            else if (newColor == Color.green)
+            else if (newColor == colorTypeToColor(ColorType.GREEN))
             {
                 changeColorPopup.value = "green";
                 Color colorGreen = new Color(0, 0.3f, 0);

@@ -157,6 +157,8 @@ namespace GameServer
 
         // Opens a chest for the player and answers an OpenChestResult. Card energies go only to cards the player owns:
         // the fixed ones ({cardName: number}) if given, else cardTypeReward random owned cards sharing a rolled total.
+        // The player's first chest and every "newCardEvery" (setting) after it also give the first card by order the
+        // player doesn't own yet (not one the shop sells, PURCHASEABLE), while one is left.
         public JObject OpenChest(Player p, int chestId, long userChestId, JObject fixedCards = null)
         {
             var chest = Chest(chestId);
@@ -185,14 +187,21 @@ namespace GameServer
                     gains.Add(new KeyValuePair<uint, int>(picked[i], total / types + (i == 0 ? total % types : 0)));
                 }
             }
+            uint? newCardId = null;
+            int every = (int?)Setting("newCardEvery") ?? 0;
+            if (every > 0 && p.ChestOpened % every == 0)
+            {
+                newCardId = (uint?)Seed["cards"].Where(c => (string)c["cardState"] != "PURCHASEABLE" && !ownedIds.Contains((uint)c["ID"])).OrderBy(c => (int)c["order"]).FirstOrDefault()?["ID"];
+            }
             p.Star += star;
             p.Medal += medal;
             p.ChestOpened++;
             p.VideoBonusOpen[userChestId] = chestId;
-            return ChestResult(p, chest, userChestId, star, medal, gains);
+            return ChestResult(p, chest, userChestId, star, medal, gains, newCardId);
         }
 
-        public JObject ChestResult(Player p, JObject chest, long userChestId, int star, int medal, List<KeyValuePair<uint, int>> cardGains)
+        // newCard is the UserCard of a card the chest gives the player for the first time.
+        public JObject ChestResult(Player p, JObject chest, long userChestId, int star, int medal, List<KeyValuePair<uint, int>> cardGains, uint? newCardId = null)
         {
             var energies = new JArray();
             foreach (var gain in cardGains.Where(g => g.Value > 0))
@@ -200,9 +209,15 @@ namespace GameServer
                 GiveCards(p, gain.Key, gain.Value);
                 energies.Add(new JObject { ["card"] = Card(gain.Key).DeepClone(), ["number"] = gain.Value });
             }
+            JObject newCard = null;
+            if (newCardId.HasValue)
+            {
+                GiveCards(p, newCardId.Value, 1);
+                newCard = UserCardView(p.Cards.First(c => c.CardId == newCardId.Value));
+            }
             return new JObject
             {
-                ["reward"] = new JObject { ["star"] = star, ["medal"] = medal, ["cardEnergies"] = energies, ["newCard"] = null },
+                ["reward"] = new JObject { ["star"] = star, ["medal"] = medal, ["cardEnergies"] = energies, ["newCard"] = newCard },
                 ["newStar"] = p.Star,
                 ["newMedal"] = p.Medal,
                 ["newUserCards"] = CardsView(p),

@@ -1,6 +1,7 @@
 // Stand-in game server: one realtime match (two sides, whose turn it is, its deadlines) and the JSON it sends (MatchDataStruct, MatchStep).
 using System;
 using System.Collections.Generic;
+using System.Linq;
 using Newtonsoft.Json.Linq;
 
 namespace GameServer
@@ -30,6 +31,8 @@ namespace GameServer
         // The side asked for its state after an "endturn" hash mismatch, until its "synchealth" comes.
         public Side HealthTarget;
         public readonly Dictionary<int, Dictionary<Side, string>> Hashes = new Dictionary<int, Dictionary<Side, string>>();
+        // The turn steps published so far (input and timeout), in order: sent again to a side that reconnects.
+        public readonly List<JObject> Steps = new List<JObject>();
 
         public bool IsRobot => Left.Player == null || Right.Player == null;
 
@@ -95,6 +98,9 @@ namespace GameServer
             public string Country;
             // SelfDeckStruct {grids, cards}.
             public JObject Deck;
+
+            // Whether the user card id (BulletOnlineData.cardId) is one of this side's deck.
+            public bool Owns(string userCardId) => userCardId != null && Deck["cards"].Any(c => (string)c["ID"] == userCardId);
         }
     }
 }

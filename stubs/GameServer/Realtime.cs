@@ -219,15 +219,24 @@ namespace GameServer
             {
                 return;
             }
-            var frame = new JObject
-            {
-                ["event"] = "#publish",
-                ["data"] = new JObject { ["channel"] = channel, ["data"] = data?.DeepClone() },
-            };
+            var frame = PublishFrame(channel, data);
             foreach (var member in members)
             {
                 member.Send(frame);
             }
+        }
+
+        private static JObject PublishFrame(string channel, JToken data) => new JObject
+        {
+            ["event"] = "#publish",
+            ["data"] = new JObject { ["channel"] = channel, ["data"] = data?.DeepClone() },
+        };
+
+        // Publishes a turn step on the match's channel and keeps it in the match's history.
+        private void PublishStep(MatchRoom m, JObject step)
+        {
+            m.Steps.Add(step);
+            Publish(m.Id, step);
         }
 
         private static void ServerMessage(Connection c, string eventName, JToken data)
@@ -279,7 +288,7 @@ namespace GameServer
             var body = msg["data"];
             if (name == "start")
             {
-                Start(c, body as JObject ?? new JObject(), device);
+                Start(c, body as JObject ?? new JObject(), device, (string)msg["matchId"]);
                 return;
             }
             if (name == "cancel")
@@ -325,9 +334,17 @@ namespace GameServer
         }
 
         // "start" {device_id, scenario, requestId, abParam}: pairs with a waiting player of the same scenario, else waits.
-        private void Start(Connection c, JObject d, string fallbackDevice)
+        // A repeated one (a reconnect) carries the client's match id once its match began (MessageStruct.matchId).
+        private void Start(Connection c, JObject d, string fallbackDevice, string matchId)
         {
             var device = (string)d["device_id"] ?? fallbackDevice;
+            if (matchId != null && !(_matches.TryGetValue(matchId, out var running) && running.SideOf(device) != null))
+            {
+                // The client comes back to a match that ended meanwhile, or that this server never ran (it restarted):
+                // RealtimeServerManager's "restart" takes it back to the menu.
+                ServerMessage(c, "restart", null);
+                return;
+            }
             var player = _s.FindByDevice(device);
             if (player == null)
             {
@@ -336,12 +353,18 @@ namespace GameServer
             var requestId = (string)d["requestId"] ?? Guid.NewGuid().ToString();
             if (!_requests.Add(device + "\n" + requestId))
             {
-                // A reconnecting client repeats its request: only its connection changes.
+                // A reconnecting client repeats its request: its connection changes, and in a match it is sent the
+                // match's turn steps again (the client plays only those above the last turn it saw).
                 var repeated = _waiting.Select(x => x.Side).Concat(_matches.Values.SelectMany(m => m.Sides)).FirstOrDefault(x => x.DeviceId == device && x.RequestId == requestId);
                 if (repeated != null)
                 {
                     repeated.Conn = c;
                     repeated.GoneSince = null;
+                    var match = _matches.Values.FirstOrDefault(m => m.Sides.Contains(repeated));
+                    foreach (var step in match?.Steps ?? new List<JObject>())
+                    {
+                        c.Send(PublishFrame(match.Id, step));
+                    }
                 }
                 return;
             }
@@ -412,17 +435,19 @@ namespace GameServer
         }
 
         // An input from the side holding the turn (in a robot match the human's device plays both sides, so its
-        // MessageStruct.turn must not be behind) becomes the next turn's step; both clients play it from the step.
+        // MessageStruct.turn must not be behind and the unit that fired, BulletOnlineData.cardId, must be of the side
+        // holding the turn) becomes the next turn's step; both clients play it from the step. Any other is dropped.
         private void Input(MatchRoom m, MatchRoom.Side side, JObject msg)
         {
-            bool accepted = m.IsRobot ? ((int?)msg["turn"] ?? 0) >= m.Turn : side == m.Holder;
+            var cardId = (string)(msg["data"] as JObject)?["cardId"];
+            bool accepted = m.IsRobot ? ((int?)msg["turn"] ?? 0) >= m.Turn && m.Holder.Owns(cardId) : side == m.Holder;
             if (!accepted)
             {
                 return;
             }
             m.Turn++;
             m.Deadline = _s.Now + TurnTimeout + TurnGrace;
-            Publish(m.Id, MatchRoom.Step(m.Turn, "input", msg));
+            PublishStep(m, MatchRoom.Step(m.Turn, "input", msg));
         }
 
         // Both players send a hash of their state for each turn; when they differ, the left side is asked for its state.
@@ -512,7 +537,7 @@ namespace GameServer
                             m.Turn++;
                             m.Deadline = now + TurnTimeout + TurnGrace;
                             m.NextKeepAlive = now + KeepAlive;
-                            Publish(m.Id, MatchRoom.Step(m.Turn, "timeout"));
+                            PublishStep(m, MatchRoom.Step(m.Turn, "timeout"));
                         }
                         else if (now >= m.NextKeepAlive)
                         {

@@ -1,11 +1,13 @@
-// Stand-in for ScClient.Socket (SocketCluster .NET client): a SocketCluster client over WebSocket4Net (JSON frames, acks, channels, pings, reconnect).
+// Stand-in for ScClient.Socket (SocketCluster .NET client): a SocketCluster client over .NET's ClientWebSocket (JSON frames, acks, channels, pings, reconnect).
 using System;
 using System.Collections.Generic;
+using System.IO;
+using System.Net.WebSockets;
+using System.Text;
 using System.Threading;
+using System.Threading.Tasks;
 using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
-using SuperSocket.ClientEngine;
-using WebSocket4Net;
 
 namespace ScClient
 {
@@ -22,7 +24,9 @@ namespace ScClient
         readonly Dictionary<string, Channel> _channels = new Dictionary<string, Channel>();
         IBasicListener _basicListener;
         ReconnectStrategy _strategy;
-        WebSocket4Net.WebSocket _ws;
+        ClientWebSocket _ws;
+        bool _opened;
+        Task _sending = Task.CompletedTask;
         Timer _reconnectTimer;
         long _cid;
         int _attempts;
@@ -56,19 +60,13 @@ namespace ScClient
 
         public void Disconnect()
         {
-            WebSocket4Net.WebSocket ws;
             lock (_lock)
             {
                 _userClosed = true;
                 _reconnectTimer?.Dispose();
                 _reconnectTimer = null;
-                ws = _ws;
-                _ws = null;
+                Close();
                 _acks.Clear();
-            }
-            if (ws != null && (ws.State == WebSocketState.Open || ws.State == WebSocketState.Connecting))
-            {
-                ws.Close();
             }
         }
 
@@ -86,7 +84,7 @@ namespace ScClient
             lock (_lock)
             {
                 // Like a closed socket, a socket that is not open drops the event; no ack will come.
-                if (_ws == null || _ws.State != WebSocketState.Open)
+                if (_ws == null || !_opened)
                 {
                     return;
                 }
@@ -96,7 +94,7 @@ namespace ScClient
                 {
                     _acks[cid] = new KeyValuePair<string, Ackcall>(eventName, ack);
                 }
-                _ws.Send(frame.ToString(Formatting.None));
+                Send(_ws, frame.ToString(Formatting.None));
             }
         }
 
@@ -115,65 +113,89 @@ namespace ScClient
 
         void Open()
         {
-            WebSocket4Net.WebSocket old = _ws;
-            if (old != null && old.State == WebSocketState.Open)
-            {
-                _ws = null;
-                old.Close();
-            }
-            var ws = new WebSocket4Net.WebSocket(_url, "", WebSocketVersion.Rfc6455);
+            Close();
+            var ws = new ClientWebSocket();
             _ws = ws;
+            _opened = false;
+            _sending = Task.CompletedTask;
+            Task.Run(() => Run(ws));
+        }
+
+        // One underlying connection: opens it (an open that has not completed in 10 s fails), sends the
+        // handshake, then reads its frames until it closes or fails.
+        async Task Run(ClientWebSocket ws)
+        {
             bool opened = false;
-            bool ended = false;
-            ws.Opened += (s, e) =>
+            try
             {
+                using (var timeout = new CancellationTokenSource(10000))
+                {
+                    await ws.ConnectAsync(new Uri(_url), timeout.Token);
+                }
                 lock (_lock)
                 {
-                    if (_ws != ws)
+                    if (_ws == ws)
                     {
-                        return;
+                        opened = true;
+                        _opened = true;
+                        _attempts = 0;
+                        _cid = 1;
+                        _acks.Clear();
+                        var handshake = new JObject
+                        {
+                            ["event"] = "#handshake",
+                            ["data"] = new JObject { ["authToken"] = _authToken },
+                            ["cid"] = 1
+                        };
+                        Send(ws, handshake.ToString(Formatting.None));
                     }
-                    opened = true;
-                    _attempts = 0;
-                    _cid = 1;
-                    _acks.Clear();
                 }
-                var handshake = new JObject
+                if (opened)
                 {
-                    ["event"] = "#handshake",
-                    ["data"] = new JObject { ["authToken"] = _authToken },
-                    ["cid"] = 1
-                };
-                ws.Send(handshake.ToString(Formatting.None));
-                _basicListener?.OnConnected(this);
-            };
-            ws.MessageReceived += (s, e) => OnFrame(ws, e.Message);
-            ws.Error += (s, e) =>
+                    _basicListener?.OnConnected(this);
+                    var buffer = new byte[8192];
+                    var message = new MemoryStream();
+                    while (true)
+                    {
+                        WebSocketReceiveResult r = await ws.ReceiveAsync(new ArraySegment<byte>(buffer), CancellationToken.None);
+                        if (r.MessageType == WebSocketMessageType.Close)
+                        {
+                            break;
+                        }
+                        message.Write(buffer, 0, r.Count);
+                        if (r.EndOfMessage)
+                        {
+                            OnFrame(ws, Encoding.UTF8.GetString(message.GetBuffer(), 0, (int)message.Length));
+                            message.SetLength(0);
+                        }
+                    }
+                }
+            }
+            catch (Exception e)
             {
                 if (_ws == ws)
                 {
-                    _basicListener?.OnConnectError(this, e);
+                    _basicListener?.OnConnectError(this, new SuperSocket.ClientEngine.ErrorEventArgs(e));
                 }
-                Ended(ws, opened, ref ended);
-            };
-            ws.Closed += (s, e) => Ended(ws, opened, ref ended);
-            ws.Open();
+            }
+            ws.Abort();
+            ws.Dispose();
+            Ended(ws, opened);
         }
 
         // Called once per underlying connection when it fails or closes: tells the listener and
         // schedules a reconnect unless the caller closed the socket.
-        void Ended(WebSocket4Net.WebSocket ws, bool opened, ref bool ended)
+        void Ended(ClientWebSocket ws, bool opened)
         {
             lock (_lock)
             {
-                if (ended || _ws != ws || _userClosed)
+                if (_ws != ws || _userClosed)
                 {
-                    ended = true;
                     return;
                 }
-                ended = true;
                 _acks.Clear();
                 _ws = null;
+                _opened = false;
                 if (_strategy != null && _attempts < _strategy.maxAttempts)
                 {
                     _attempts++;
@@ -196,11 +218,68 @@ namespace ScClient
             }
         }
 
-        void OnFrame(WebSocket4Net.WebSocket ws, string message)
+        // Ends the current connection (called under the lock): a close frame after what is queued
+        // to send, or at once while it is still opening.
+        void Close()
+        {
+            ClientWebSocket ws = _ws;
+            if (ws == null)
+            {
+                return;
+            }
+            _ws = null;
+            if (_opened)
+            {
+                _opened = false;
+                _sending = After(_sending, async () =>
+                {
+                    try
+                    {
+                        await ws.CloseOutputAsync(WebSocketCloseStatus.NormalClosure, "", CancellationToken.None);
+                    }
+                    finally
+                    {
+                        ws.Abort();
+                    }
+                });
+            }
+            else
+            {
+                ws.Abort();
+            }
+        }
+
+        // Queues a text frame on the connection, if it is still the current one: a websocket sends
+        // one frame at a time.
+        void Send(ClientWebSocket ws, string text)
+        {
+            lock (_lock)
+            {
+                if (_ws == ws)
+                {
+                    _sending = After(_sending, () => ws.SendAsync(new ArraySegment<byte>(Encoding.UTF8.GetBytes(text)), WebSocketMessageType.Text, true, CancellationToken.None));
+                }
+            }
+        }
+
+        static async Task After(Task before, Func<Task> send)
+        {
+            await before;
+            try
+            {
+                await send();
+            }
+            catch (Exception)
+            {
+                // The connection closed or failed: its end is handled by its reader.
+            }
+        }
+
+        void OnFrame(ClientWebSocket ws, string message)
         {
             if (message == "#1")
             {
-                ws.Send("#2");
+                Send(ws, "#2");
                 return;
             }
             JObject frame;

@@ -1,8 +1,9 @@
-// Stand-in for TrueSync.TSTransform (TrueSync): position, rotation and scale in FP, read from and written to the GameObject's Transform, so both always agree.
-// As in TrueSync, each TSTransform holds its own world pose once it has woken: moving or turning one leaves the woken
-// TSTransforms below it where they are (plain children follow it, as in Unity). One that has not woken yet (its object
-// never active) is a plain transform: it follows its parents, and a pose written to it is dropped, as TrueSync takes
-// its pose from the transform when it wakes.
+// Stand-in for TrueSync.TSTransform (TrueSync): position, rotation and scale in FP. As in TrueSync, each TSTransform
+// holds its own world pose once it has woken and writes it to the GameObject's Transform when set; a pose written
+// to the Transform directly does not change it. Moving or turning one leaves the woken TSTransforms below it where
+// they are (plain children follow it, as in Unity). One that has not woken yet (its object never active) is a plain
+// transform: it follows its parents, and a pose written to it is dropped, as TrueSync takes its pose from the
+// transform when it wakes.
 using UnityEngine;
 
 namespace TrueSync
@@ -17,17 +18,19 @@ namespace TrueSync
         public TSVector lastPosition { get; set; }
 
         private bool m_Woke;
+        private TSVector m_Position;
+        private TSQuaternion m_Rotation;
 
         public TSVector position
         {
-            get => transform.position.ToTSVector();
-            set => KeepBelow(() => transform.position = ToVector3(value));
+            get => m_Woke ? m_Position : transform.position.ToTSVector();
+            set => KeepBelow(() => m_Position = value);
         }
 
         public TSQuaternion rotation
         {
-            get => transform.rotation.ToTSQuaternion();
-            set => KeepBelow(() => transform.rotation = value.ToQuaternion());
+            get => m_Woke ? m_Rotation : transform.rotation.ToTSQuaternion();
+            set => KeepBelow(() => m_Rotation = value);
         }
 
         public TSVector scale
@@ -40,6 +43,8 @@ namespace TrueSync
 
         private void Awake()
         {
+            m_Position = transform.position.ToTSVector();
+            m_Rotation = transform.rotation.ToTSQuaternion();
             m_Woke = true;
             Initialized = false;
         }
@@ -49,25 +54,20 @@ namespace TrueSync
             Initialized = true;
         }
 
+        // Sets the pose, writes it to the Transform, and puts the woken TSTransforms below back on theirs.
         private void KeepBelow(System.Action set)
         {
             if (!m_Woke)
             {
                 return;
             }
-            TSTransform[] below = GetComponentsInChildren<TSTransform>(true);
-            var poses = new (Vector3 position, Quaternion rotation)[below.Length];
-            for (int i = 0; i < below.Length; i++)
-            {
-                poses[i] = (below[i].transform.position, below[i].transform.rotation);
-            }
             set();
-            for (int i = 0; i < below.Length; i++)
+            foreach (TSTransform below in GetComponentsInChildren<TSTransform>(true))
             {
-                if (below[i] != this && below[i].m_Woke)
+                if (below == this || below.m_Woke)
                 {
-                    below[i].transform.position = poses[i].position;
-                    below[i].transform.rotation = poses[i].rotation;
+                    below.transform.position = ToVector3(below.m_Position);
+                    below.transform.rotation = below.m_Rotation.ToQuaternion();
                 }
             }
         }

@@ -6,7 +6,7 @@ namespace UnityEngine
     {
         public static string identifier
         {
-            get { return "com.Fennera.paperWar"; }
+            get { return "com.example.cardgame"; }
         }
 
         public static int targetFrameRate { get; set; } = -1;

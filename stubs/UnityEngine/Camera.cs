@@ -1,12 +1,16 @@
-// Stand-in for UnityEngine.Camera (Unity engine): an orthographic camera looking down +Z from its
-// transform's position (its rotation is ignored). Screen (0,0) is bottom-left, (Screen.width, Screen.height)
-// top-right; the view is 2 * orthographicSize high and aspect times that wide.
+// Stand-in for UnityEngine.Camera (Unity engine): an orthographic camera at its transform's position, looking
+// along its transform's forward (+Z turned by its rotation), its right and up the turned +X and +Y. Screen (0,0)
+// is bottom-left, (Screen.width, Screen.height) top-right; the view is 2 * orthographicSize high and aspect times
+// that wide.
 namespace UnityEngine
 {
     public class Camera : Behaviour
     {
         public bool orthographic { get; set; } = true;
         public float orthographicSize { get; set; } = 5f;
+
+        // Where a ray from the screen starts, along forward (an orthographic camera may take a negative one).
+        public float nearClipPlane { get; set; } = 0.3f;
 
         // The enabled camera on an active object tagged "MainCamera", else the first enabled camera; null if none.
         public static Camera main
@@ -39,32 +43,47 @@ namespace UnityEngine
         private float ScreenW => Screen.width > 0 && Screen.height > 0 ? Screen.width : 1920f;
         private float ScreenH => Screen.width > 0 && Screen.height > 0 ? Screen.height : 1080f;
 
-        // z of the screen point is the distance in front of the camera.
+        private Vector3 Right => transform.rotation * new Vector3(1f, 0f, 0f);
+        private Vector3 Up => transform.rotation * new Vector3(0f, 1f, 0f);
+        private Vector3 Forward => transform.rotation * Vector3.forward;
+
+        // z of the screen point is the distance along the camera's forward, as in Unity: a negative one is behind it.
         public Vector3 ScreenToWorldPoint(Vector3 position)
         {
-            Vector3 p = transform.position;
             float halfH = orthographicSize;
             float halfW = orthographicSize * aspect;
-            return new Vector3(
-                p.x + (position.x / ScreenW * 2f - 1f) * halfW,
-                p.y + (position.y / ScreenH * 2f - 1f) * halfH,
-                p.z + position.z);
+            return transform.position
+                + Right * ((position.x / ScreenW * 2f - 1f) * halfW)
+                + Up * ((position.y / ScreenH * 2f - 1f) * halfH)
+                + Forward * position.z;
         }
 
         public Ray ScreenPointToRay(Vector3 position)
         {
-            Vector3 origin = ScreenToWorldPoint(new Vector3(position.x, position.y, 0f));
-            return new Ray(origin, Vector3.forward);
+            Vector3 origin = ScreenToWorldPoint(new Vector3(position.x, position.y, nearClipPlane));
+            return new Ray(origin, Forward);
         }
 
-        // Whether a world box overlaps what this camera sees in x and y.
+        // Whether a world box overlaps what this camera sees across its view (its right and up).
         internal bool Sees(Vector3 center, Vector3 extents)
         {
-            Vector3 p = transform.position;
+            Vector3 d = center - transform.position;
+            Vector3 r = Right;
+            Vector3 u = Up;
             float halfH = orthographicSize;
             float halfW = orthographicSize * aspect;
-            return center.x + extents.x >= p.x - halfW && center.x - extents.x <= p.x + halfW
-                && center.y + extents.y >= p.y - halfH && center.y - extents.y <= p.y + halfH;
+            return Mathf.Abs(Dot(d, r)) <= halfW + Reach(r, extents) && Mathf.Abs(Dot(d, u)) <= halfH + Reach(u, extents);
+        }
+
+        private static float Dot(Vector3 a, Vector3 b)
+        {
+            return a.x * b.x + a.y * b.y + a.z * b.z;
+        }
+
+        // How far an axis-aligned box with these half sizes reaches along a direction.
+        private static float Reach(Vector3 dir, Vector3 extents)
+        {
+            return Mathf.Abs(dir.x) * extents.x + Mathf.Abs(dir.y) * extents.y + Mathf.Abs(dir.z) * extents.z;
         }
     }
 }

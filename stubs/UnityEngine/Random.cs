@@ -1,4 +1,5 @@
-// Stand-in for UnityEngine.Random (Unity engine): Range with an exclusive int maximum and an inclusive float maximum.
+// Stand-in for UnityEngine.Random (Unity engine): Range with an exclusive int maximum and an inclusive float maximum;
+// with the bounds the other way round, an int Range gives a value in (max, min], as Unity's does.
 namespace UnityEngine
 {
     public static class Random
@@ -7,9 +8,16 @@ namespace UnityEngine
 
         public static int Range(int minInclusive, int maxExclusive)
         {
-            if (maxExclusive <= minInclusive)
+            if (maxExclusive == minInclusive)
             {
                 return minInclusive;
+            }
+            if (maxExclusive < minInclusive)
+            {
+                lock (rng)
+                {
+                    return rng.Next(maxExclusive + 1, minInclusive + 1);
+                }
             }
             lock (rng)
             {

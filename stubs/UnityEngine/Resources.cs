@@ -1,5 +1,8 @@
-// Stand-in for UnityEngine.Resources (Unity engine): assets by path, as registered by the host.
+// Stand-in for UnityEngine.Resources (Unity engine): assets by path, as registered by the host, else the game's text
+// files under Resources/ beside the program (a CSV file as a TextAsset, as Unity builds the Resources folder in).
+using System;
 using System.Collections.Generic;
+using System.IO;
 
 namespace UnityEngine
 {
@@ -20,7 +23,14 @@ namespace UnityEngine
 
         public static Object Load(string path)
         {
-            s_Assets.TryGetValue(path, out Object asset);
+            if (!s_Assets.TryGetValue(path, out Object asset))
+            {
+                string file = Path.Combine(AppContext.BaseDirectory, "Resources", path + ".csv");
+                if (File.Exists(file))
+                {
+                    asset = new TextAsset(File.ReadAllText(file));
+                }
+            }
             return asset;
         }
 
