@@ -1,7 +1,7 @@
 // Typed lines, run on the frame loop's thread: what a tap does in NGUI (the OnClick message to the tapped
-// object, whose UIButton runs its onClick delegates), typing into a UIInput, moving a UISlider or picking a UIPopupList choice, a drag with the
-// pointer, or a direct call of the handler a scene button is wired to. A name may end in #n: the nth of the
-// active objects with that name or path (1-based).
+// object, whose UIButton runs its onClick delegates), typing into a UIInput, moving a UISlider or picking a
+// UIPopupList choice, a drag with the pointer, or a direct call of the handler a scene button is wired to. A name
+// may end in #n: the nth of the active objects with that name or path (1-based).
 using System;
 using System.Collections.Generic;
 using System.Linq;

@@ -64,7 +64,7 @@ namespace TrueSync
             set();
             foreach (TSTransform below in GetComponentsInChildren<TSTransform>(true))
             {
-                if (below == this || below.m_Woke)
+                if (below.m_Woke)
                 {
                     below.transform.position = ToVector3(below.m_Position);
                     below.transform.rotation = below.m_Rotation.ToQuaternion();

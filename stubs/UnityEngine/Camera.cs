@@ -72,12 +72,7 @@ namespace UnityEngine
             Vector3 u = Up;
             float halfH = orthographicSize;
             float halfW = orthographicSize * aspect;
-            return Mathf.Abs(Dot(d, r)) <= halfW + Reach(r, extents) && Mathf.Abs(Dot(d, u)) <= halfH + Reach(u, extents);
-        }
-
-        private static float Dot(Vector3 a, Vector3 b)
-        {
-            return a.x * b.x + a.y * b.y + a.z * b.z;
+            return Mathf.Abs(Vector3.Dot(d, r)) <= halfW + Reach(r, extents) && Mathf.Abs(Vector3.Dot(d, u)) <= halfH + Reach(u, extents);
         }
 
         // How far an axis-aligned box with these half sizes reaches along a direction.
