@@ -305,7 +305,6 @@ public class MatchManager : MonoBehaviour
                     {
                         try
                         {
-                            CounterManager.Instance.victoryTandemCount++;
                             CounterManager.Instance.victoryCount++;
 
                             SendVictoryTandem();
@@ -1883,10 +1882,9 @@ public class MatchManager : MonoBehaviour
             winAction(PlayerType.Other);
         }
 
-        // This is a second test on top of the first. If one side's efficient health is zero and
-        // the other's is not, the side with health left wins. winAction can therefore fire more
-        // than once from a single check.
-        if (playerEfficentHealth == 0)
+        // Only when the first test finds no result: if one side's efficient health is zero and
+        // the other's is not, the side with health left wins. winAction fires once per check.
+        else if (playerEfficentHealth == 0)
         {
             if (opponentEfficentHealth != 0)
             {

@@ -94,7 +94,7 @@ public class TournomentManager : MonoBehaviour {
 
 
     /// <summary>
-    /// Only the unwon grid is cleared here; Destroy takes effect at the end of the frame, so
+    /// Both grids are cleared here; Destroy takes effect at the end of the frame, so
     /// childCount does not change during the loop.
     /// </summary>
     public void DestroyRoadMaps() {
@@ -103,6 +103,9 @@ public class TournomentManager : MonoBehaviour {
                 Destroy(_roadmapParent.transform.GetChild(i).gameObject);
 
             }
+        }
+        for (int i = 0; i < _roadmapWinParent.transform.childCount; i++) {
+            Destroy(_roadmapWinParent.transform.GetChild(i).gameObject);
         }
     }
 

@@ -264,6 +264,11 @@ public class MenuTests
             Game.Type("press EnterButton");
             Assert.True(Dialog("lowMedalQ"));
             Assert.Equal(90, Player(game).Medal);
+            // Yes opens the shop on its medal tab and closes the dialog.
+            Game.Type("press YesButton");
+            Assert.True(game.RunUntil(() => Game.Find("ShopPanel/MedalsSection") != null));
+            Assert.Null(Game.Find("ShopPanel/OffersSection"));
+            Assert.False(Dialog("lowMedalQ"));
         }
     }
 

@@ -138,6 +138,36 @@ public class OnlineTests
     }
 
     [Fact]
+    public void J17_ASyncLeavingTheRivalNoHealth_EndsInOneWin_CountedOnceByEachVictoryAchievement()
+    {
+        using (var game = new Game())
+        using (var rival = new Rival(game.Server.RealtimeUrl, "device-0002"))
+        {
+            var tester = game.Server.State.FindByDevice("device-0001");
+            StartAgainst(rival, game);
+            int inARow = tester.Achievements["victory3"].Value, wins = tester.Achievements["victory50"].Value;
+            game.Server.State.Advance(game.Server.Realtime.TurnTimeout + game.Server.Realtime.TurnGrace);
+            Assert.True(game.RunUntil(() => MatchManager.turn == PlayerType.Player));
+            rival.Emit("endturn", 1, "not-the-same-hash");
+            rival.Next(game, "#publish", s => (string)s["type"] == "HealthUpdateRequest");
+
+            // The rival's state (its own units, the left grid's, first) has no health left; this side's next turn
+            // change checks the winner.
+            var state = UnityEngine.Object.FindObjectOfType<MatchManager>().GetGameState;
+            int left = Unit("MachineGun", PlayerType.Opponent).transform.parent.parent.childCount;
+            state.Take(left).ToList().ForEach(unit => unit.health = 0);
+            rival.Emit("synchealth", 1, new MatchManager.GameSyncStruct { turnNumber = 1, playerType = PlayerType.Opponent, armiesData = state });
+            game.Server.State.Advance(game.Server.Realtime.TurnTimeout + game.Server.Realtime.TurnGrace);
+            Assert.True(game.RunUntil(() => Game.Find("EndMatch") != null));
+            Assert.Equal("youWin", Game.Text("EndMatch/Win"));
+            Assert.True(game.RunUntil(() => tester.Achievements["victory50"].Value > wins));
+            Host.RunFrames(30);
+            Assert.Equal(wins + 1, tester.Achievements["victory50"].Value);
+            Assert.Equal(inARow + 1, tester.Achievements["victory3"].Value);
+        }
+    }
+
+    [Fact]
     public void J17_TheRivalLeaves_TheEndShowsTheServersRewards()
     {
         using (var game = new Game())
@@ -244,6 +274,22 @@ public class OnlineTests
             Assert.Equal(1, tester.Tour.Win);
             Assert.Equal(star + 100, tester.Star);
             Assert.NotNull(Game.Find("_tournomentStarGo"));
+
+            // Back in the menu, the tour page opened twice shows its five steps, the won one once.
+            Assert.True(game.RunUntil(() => Game.Find("EndMatch/OkButton") != null));
+            Game.Type("press OkButton");
+            Assert.True(game.RunUntil(() => Game.Find("FirstPage") != null && User.Instance.tour?.win == 1));
+            Game.Type("press scenarioButton");
+            for (int i = 0; i < 2; i++)
+            {
+                Assert.True(game.RunUntil(() => Game.Find("EnterButton") != null));
+                Game.Type("press EnterButton");
+                Assert.True(game.RunUntil(() => Game.Find("TournomentPanel") != null));
+                Host.RunFrames(2);
+                Assert.Equal(1, ConsoleCommands.FindAny("RoadmapWon").transform.childCount);
+                Assert.Equal(4, ConsoleCommands.FindAny("Roadmap").transform.childCount);
+                Game.Type("press BackButton");
+            }
         }
     }
 

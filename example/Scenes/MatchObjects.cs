@@ -1,6 +1,6 @@
 // The match part of a scene (the menu's GlobalManager.match, and the tutorial): the match managers, the bot,
-// the field with both teams' grids and areas, the camera, the match UI with its headers and end panels.
-// Unit prefabs (Prefabs.armies) are not built here.
+// the field with both teams' grids, the camera and the two areas on its pivot, the match UI with its headers and end
+// panels. Unit prefabs (Prefabs.armies) are not built here.
 using TrueSync;
 using UnityEngine;
 
@@ -13,7 +13,8 @@ namespace Example.Scenes
             GameObject match = Build.Obj(name, parent);
             // The camera sits on a pivot at the field's centre (MatchField puts it there, in the units' plane). The pivot is
             // MatchUIManager's rootsRotate: it is turned 180 degrees about Y when the player's own units must show on
-            // the other side than the one they hold on the field (PlayerSide), so the field is seen from behind.
+            // the other side than the one they hold on the field (PlayerSide), so the field is seen from behind. The
+            // screen's two halves of open ground (Area) turn with it.
             GameObject cameraRoot = Build.Obj("CameraRoot", match);
             GameObject camera = Build.Obj("MatchCamera", cameraRoot, typeof(Camera), typeof(CameraManager), typeof(Animator));
             camera.GetComponent<Camera>().orthographic = true;
@@ -29,8 +30,8 @@ namespace Example.Scenes
                 grid.trans = grid.GetComponent<TSTransform>();
                 grid.rootTransform = field.transform;
             }
-            Area leftArea = Build.Obj("LeftArea", field, typeof(Area)).GetComponent<Area>();
-            Area rightArea = Build.Obj("RightArea", field, typeof(Area)).GetComponent<Area>();
+            Area leftArea = Build.Obj("LeftArea", cameraRoot, typeof(Area)).GetComponent<Area>();
+            Area rightArea = Build.Obj("RightArea", cameraRoot, typeof(Area)).GetComponent<Area>();
             leftArea.PlayerType = PlayerType.Player;
             rightArea.PlayerType = PlayerType.Opponent;
 
@@ -71,6 +72,15 @@ namespace Example.Scenes
             Build.Set(ui, "preLoadGo", Build.Panel("MatchPreload", uiGo, false, typeof(TimeOutManager)));
             GameObject stickers = Build.Obj("Stickers", uiGo, typeof(StickerManager));
             Build.Set(stickers.GetComponent<StickerManager>(), "_grid", Build.Obj("Grid", stickers, typeof(UIGrid)));
+            // The screen's two sticker slots, by the left and right headers (ShowSticker puts one's own on one's own side).
+            foreach (string slot in new[] { "Left", "Right" })
+            {
+                StickerObject sticker = Build.Panel(slot + "Sticker", stickers, false, typeof(StickerObject)).GetComponent<StickerObject>();
+                Build.Set(sticker, "pic", Build.Obj("Pic", sticker.gameObject, typeof(UISprite)).GetComponent<UISprite>());
+                Build.Set(sticker, "label", Build.Label("Text", sticker.gameObject));
+                Build.Set(sticker, "_stikerPlace", Build.Obj("Place", sticker.gameObject));
+                Build.Set(stickers.GetComponent<StickerManager>(), slot.ToLower() + "Sticker", sticker);
+            }
             Build.Set(ui, "onlineGo", Build.Panel("Online", uiGo, false));
             GameObject end = Build.Panel("EndMatch", uiGo, false, typeof(EndMatchManager));
             Build.Set(end.GetComponent<EndMatchManager>(), "matchManager", manager);

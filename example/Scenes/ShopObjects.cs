@@ -1,7 +1,7 @@
-// The shop page's contents (ShopManager's pages: medal packs, star packs, backpacks, the daily offers, stickers,
-// the early-access card, the code field and its confirm panels), the Google button of the settings page, and the
-// sticker prefabs the match's StickerManager hands out (the shop's sticker offers show them), and what a purchase's
-// gain shows in the top bar (the particles, the counters' animations).
+// The shop page's contents (its three tabs and their sections: medal packs, star packs, backpacks, the daily
+// offers, stickers, the early-access card; the code field and the confirm panels), the Google button of the
+// settings page, and the sticker prefabs the match's StickerManager hands out (the shop's sticker offers show
+// them), and what a purchase's gain shows in the top bar (the particles, the counters' animations).
 using MainMenuUI;
 using UnityEngine;
 
@@ -17,15 +17,29 @@ namespace Example.Scenes
             GameObject menu = shopPage.transform.parent.gameObject;
             MainManager main = Child(menu.transform, "MainManager").GetComponent<MainManager>();
 
-            Build.Set(shop, "_medalObjectsParent", Packs(shopPage, "MedalPacks", "MedalPack", 3));
-            Build.Set(shop, "_starObjectsParent", Packs(shopPage, "StarPacks", "StarPack", 2));
-            Build.Set(shop, "_backPackObjectsParent", Packs(shopPage, "BackPacks", "BackPack", 2));
-            Build.Set(shop, "vipGo", Build.Obj("VipPack", shopPage));
-            Build.Set(shop, "recoveryShop", Build.Button("RecoveryButton", shopPage, shop.RecoveryPurchase).gameObject);
+            // The tabs (TabManager pairs tab and panel by index; ShopManager.SetTab picks one): 0 the daily offers,
+            // stickers and the early-access card, 1 the medals (lowMedalQ's Yes and the inbox's "shop1"), 2 the star
+            // packs and backpacks bought with medals. Nothing selects one when the page opens: all sections show.
+            TabManager tabManager = shopPage.GetComponent<TabManager>();
+            GameObject offersSection = Build.Panel("OffersSection", shopPage, true);
+            GameObject medalsSection = Build.Panel("MedalsSection", shopPage, true);
+            GameObject starsSection = Build.Panel("StarsSection", shopPage, true);
+            Build.Set(tabManager, "_panels", new[] { offersSection, medalsSection, starsSection });
+            Build.Set(tabManager, "_tabs", new[]
+            {
+                Tab(shopPage, tabManager, "OffersTab"), Tab(shopPage, tabManager, "MedalsTab"), Tab(shopPage, tabManager, "StarsTab"),
+            });
+            Build.Set(shop, "_tabManager", tabManager);
+
+            Build.Set(shop, "_medalObjectsParent", Packs(medalsSection, "MedalPacks", "MedalPack", 3));
+            Build.Set(shop, "_starObjectsParent", Packs(starsSection, "StarPacks", "StarPack", 2));
+            Build.Set(shop, "_backPackObjectsParent", Packs(starsSection, "BackPacks", "BackPack", 2));
+            Build.Set(shop, "vipGo", Build.Obj("VipPack", medalsSection));
+            Build.Set(shop, "recoveryShop", Build.Button("RecoveryButton", medalsSection, shop.RecoveryPurchase).gameObject);
             Build.Set(shop, "_inputField", Build.Obj("CodeField", shopPage, typeof(UIInput)).GetComponent<UIInput>());
             Build.Button("ClaimCodeButton", shopPage, shop.ClaimCode);
 
-            GameObject offers = Build.Obj("Offers", shopPage);
+            GameObject offers = Build.Obj("Offers", offersSection);
             Build.Set(shop, "_offerCards", new OfferShop[] { OfferCard(offers, "OfferCard1"), OfferCard(offers, "OfferCard2") });
             Build.Set(shop, "_offerItems", new OfferShop[]
             {
@@ -33,12 +47,12 @@ namespace Example.Scenes
                 Offer<OfferShopCurrency>(offers, "OfferItem3"), Offer<OfferShopCurrency>(offers, "OfferItem4"),
                 SpecialOffer(offers, "SpecialOffer"),
             });
-            GameObject stickers = Build.Obj("StickerOffers", shopPage);
+            GameObject stickers = Build.Obj("StickerOffers", offersSection);
             Offer<OfferShopCurrency>(stickers, "StickerOffer1");
             Offer<OfferShopCurrency>(stickers, "StickerOffer2");
             Build.Set(shop, "_stickerObjectsParent", stickers);
 
-            GameObject grid = Build.Obj("Grid", Build.Obj("EarlyAccess", shopPage, typeof(UIScrollView)));
+            GameObject grid = Build.Obj("Grid", Build.Obj("EarlyAccess", offersSection, typeof(UIScrollView)));
             OfferShopNewCard early = Build.Obj("EarlyAccessCard", grid, typeof(OfferShopNewCard)).GetComponent<OfferShopNewCard>();
             Build.Set(early, "_priceLabel", Build.Label("Price", early.gameObject));
             Build.Set(early, "_picTexture", Build.Obj("Picture", early.gameObject, typeof(UITexture)).GetComponent<UITexture>());
@@ -136,6 +150,16 @@ namespace Example.Scenes
                 }
             }
             return null;
+        }
+
+        // A tab of the shop page: its button selects it (its panel shows, the others hide); its back sprite turns
+        // yellow while it is selected.
+        private static TabObject Tab(GameObject page, TabManager tabManager, string name)
+        {
+            TabObject tab = Build.Button(name, page).gameObject.AddComponent<TabObject>();
+            EventDelegate.Add(tab.GetComponent<UIButton>().onClick, () => tabManager.SelectTab(tab));
+            Build.Set(tab, "backSprite", Build.Obj("BackSprite", tab.gameObject, typeof(UISprite)).GetComponent<UISprite>());
+            return tab;
         }
 
         // A row of shop packs: each a ShopObject whose tap (its own UIButton) runs what ShopManager set.

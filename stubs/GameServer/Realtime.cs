@@ -314,7 +314,10 @@ namespace GameServer
                     Input(m, side, msg);
                     break;
                 case "sticker":
-                    ServerMessage(m.Other(side).Conn, "sticker", body);
+                    foreach (var to in m.Sides)
+                    {
+                        ServerMessage(to.Conn, "sticker", body);
+                    }
                     break;
                 case "endturn":
                     EndTurn(m, side, (int?)msg["turn"] ?? 0, (string)body);
