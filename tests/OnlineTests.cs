@@ -110,6 +110,16 @@ public class OnlineTests
         }
     }
 
+    // The rival's turn runs out; a second after the turn change this side sends its state's hash for turn 1, which
+    // differs from the rival's: the server's request for the left side's state.
+    private static JObject HashesDiffer(Game game, Rival rival)
+    {
+        game.Server.State.Advance(game.Server.Realtime.TurnTimeout + game.Server.Realtime.TurnGrace);
+        Assert.True(game.RunUntil(() => MatchManager.turn == PlayerType.Player));
+        rival.Emit("endturn", 1, "not-the-same-hash");
+        return rival.Next(game, "#publish", s => (string)s["type"] == "HealthUpdateRequest");
+    }
+
     [Fact]
     public void J17_WhenTheTurnsHashesDiffer_TheLeftSidesStateIsSyncedHere()
     {
@@ -117,11 +127,7 @@ public class OnlineTests
         using (var rival = new Rival(game.Server.RealtimeUrl, "device-0002"))
         {
             StartAgainst(rival, game);
-            // The rival's turn runs out; a second after the turn change this side sends its state's hash for turn 1.
-            game.Server.State.Advance(game.Server.Realtime.TurnTimeout + game.Server.Realtime.TurnGrace);
-            Assert.True(game.RunUntil(() => MatchManager.turn == PlayerType.Player));
-            rival.Emit("endturn", 1, "not-the-same-hash");
-            JObject request = rival.Next(game, "#publish", s => (string)s["type"] == "HealthUpdateRequest");
+            JObject request = HashesDiffer(game, rival);
             Assert.Equal("device-0002", (string)request["targetUserDeviceId"]);
 
             // The left side (the rival) answers with its state: here the gunner has 50 health left and the turn is ours.
@@ -146,10 +152,7 @@ public class OnlineTests
             var tester = game.Server.State.FindByDevice("device-0001");
             StartAgainst(rival, game);
             int inARow = tester.Achievements["victory3"].Value, wins = tester.Achievements["victory50"].Value;
-            game.Server.State.Advance(game.Server.Realtime.TurnTimeout + game.Server.Realtime.TurnGrace);
-            Assert.True(game.RunUntil(() => MatchManager.turn == PlayerType.Player));
-            rival.Emit("endturn", 1, "not-the-same-hash");
-            rival.Next(game, "#publish", s => (string)s["type"] == "HealthUpdateRequest");
+            HashesDiffer(game, rival);
 
             // The rival's state (its own units, the left grid's, first) has no health left; this side's next turn
             // change checks the winner.
