@@ -1867,6 +1867,12 @@ public class MatchManager : MonoBehaviour
 
         yield return new WaitForEndOfFrame();
 
+        // A check still under way when the match stopped reports nothing.
+        if (stopGame)
+        {
+            yield break;
+        }
+
         // A side counts as beaten when all its units are dead or not efficient. Both beaten at
         // once is a draw.
         if (playerDeadNumber == maxCard && opponentDeadNumber != maxCard)

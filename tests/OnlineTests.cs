@@ -8,6 +8,7 @@ using System.Linq;
 using System.Net;
 using System.Net.Sockets;
 using System.Net.WebSockets;
+using System.Reflection;
 using System.Text;
 using System.Threading;
 using System.Threading.Tasks;
@@ -154,13 +155,17 @@ public class OnlineTests
             int inARow = tester.Achievements["victory3"].Value, wins = tester.Achievements["victory50"].Value;
             HashesDiffer(game, rival);
 
-            // The rival's state (its own units, the left grid's, first) has no health left; this side's next turn
-            // change checks the winner.
+            // The rival's state (its own units, the left grid's, first) has no health left; its sync and the next
+            // turn step both come in before the next frame, so both start a winner check.
             var state = UnityEngine.Object.FindObjectOfType<MatchManager>().GetGameState;
             int left = Unit("MachineGun", PlayerType.Opponent).transform.parent.parent.childCount;
             state.Take(left).ToList().ForEach(unit => unit.health = 0);
             rival.Emit("synchealth", 1, new MatchManager.GameSyncStruct { turnNumber = 1, playerType = PlayerType.Opponent, armiesData = state });
             game.Server.State.Advance(game.Server.Realtime.TurnTimeout + game.Server.Realtime.TurnGrace);
+            // The steps waiting in the game's queue (UnityThread), as their texts.
+            var queue = (List<Action>)typeof(UnityThread).GetField("queue", BindingFlags.NonPublic | BindingFlags.Static).GetValue(null);
+            Func<string, bool> queued = type => { lock (queue) { return queue.Any(a => a.Target?.GetType().GetField("data1")?.GetValue(a.Target).ToString().Contains(type) == true); } };
+            Assert.True(SpinWait.SpinUntil(() => queued("\"HealthUpdate\"") && queued("\"timeout\""), 5000));
             Assert.True(game.RunUntil(() => Game.Find("EndMatch") != null));
             Assert.Equal("youWin", Game.Text("EndMatch/Win"));
             Assert.True(game.RunUntil(() => tester.Achievements["victory50"].Value > wins));
