@@ -727,21 +727,22 @@ public class Army : MonoBehaviour, IArmy
             bloodGo.SetActive(true);
     }
     /// <summary>
-    /// These counters only count online hits on the local player's units.
+    /// These counters only count online hits: kills and head shots on the rival's units, heals and
+    /// fixes of the local player's units.
     /// </summary>
     private void RpgKillVehicle(Bullet bullet)
     {
-        if (ArmyType == ArmyType.VEHICLE && PlayerType == PlayerType.Player && MatchManager.ONLINE && Health <= 0 && bullet.ArmyName == "RPG")
+        if (ArmyType == ArmyType.VEHICLE && PlayerType == PlayerType.Opponent && MatchManager.ONLINE && Health <= 0 && bullet.ArmyName == "RPG")
             CounterManager.Instance.rpgKillCount++;
     }
     private void SniperKillHuman(Bullet bullet)
     {
-        if (ArmyType == ArmyType.HUMAN && PlayerType == PlayerType.Player && MatchManager.ONLINE && Health <= 0 && bullet.ArmyName == "Sniper")
+        if (ArmyType == ArmyType.HUMAN && PlayerType == PlayerType.Opponent && MatchManager.ONLINE && Health <= 0 && bullet.ArmyName == "Sniper")
             CounterManager.Instance.sniperKillCount++;
     }
     private void GrenadeKill(Bullet bullet)
     {
-        if (PlayerType == PlayerType.Player && MatchManager.ONLINE && Health <= 0 && bullet.ArmyName == "Grenade")
+        if (PlayerType == PlayerType.Opponent && MatchManager.ONLINE && Health <= 0 && bullet.ArmyName == "Grenade")
             CounterManager.Instance.grenadeKillCount++;
     }
     private void DoctorAlive(Bullet bullet)
@@ -757,7 +758,7 @@ public class Army : MonoBehaviour, IArmy
 
     private void HeadShotCount()
     {
-        if (PlayerType == PlayerType.Player && MatchManager.ONLINE)
+        if (PlayerType == PlayerType.Opponent && MatchManager.ONLINE)
             CounterManager.Instance.headShotCount++;
     }
     /// <summary>

@@ -106,20 +106,22 @@ public class MatchTests
     }
 
     // A unit from the example's prefabs with a one-degree card (damage 20), and a bullet of the other side.
-    private static Army NewUnit(string name, int health)
+    private static Army NewUnit(string name, int health, PlayerType side = PlayerType.Opponent)
     {
         var card = new Card { name = name, damages = new List<Damage> { new Damage { degree = 1, amount = 20 } }, healths = new List<Health> { new Health { degree = 1, amount = health } } };
         Army army = UnityEngine.Object.Instantiate(Prefabs.GetArmy(name)).transform.GetChild(0).GetComponent<Army>();
-        army.Set(new UserCard { ID = 1, card = card, degree = 1 }, PlayerType.Opponent);
+        army.Set(new UserCard { ID = 1, card = card, degree = 1 }, side);
         return army;
     }
 
-    private static int Hit(string unit, BulletDamageType type, int health = 100, bool head = false, string bulletName = "Bullet", Slot slot = null, bool dead = false)
+    private static int Hit(string unit, BulletDamageType type, int health = 100, bool head = false, string bulletName = "Bullet", Slot slot = null, bool dead = false,
+        PlayerType side = PlayerType.Opponent, string shooter = null)
     {
-        Army army = NewUnit(unit, 100);
+        Army army = NewUnit(unit, 100, side);
         army.Health = health;
         army.Dead = dead;
         var bullet = new GameObject(bulletName).AddComponent<Bullet>();
+        bullet.ArmyName = shooter;
         bullet.SetSlots(slot == null ? new List<Slot>() : new List<Slot> { slot });
         bullet.Damage = 20;
         bullet.BulletDamageType = type;
@@ -153,6 +155,32 @@ public class MatchTests
         shot.Damage = 25;
         shielded.CalculateHealth(shot);
         Assert.Equal(100 - 12, shielded.Health);
+        Host.Reset();
+    }
+
+    // Online, the kill and head-shot achievements count hits on the rival's units; the same hits on one's own count nothing.
+    [Fact]
+    public void J17_OnlineKillsAndHeadShotsCountOnTheRivalsUnitsOnly()
+    {
+        Host.Reset();
+        var prefabs = new GameObject("Prefabs").AddComponent<Prefabs>();
+        UnitPrefabs.Fill(prefabs);
+        prefabs.OnEnable();
+        CounterManager counters = CounterManager.Instance;
+        Func<int[]> counts = () => new[] { counters.sniperKillCount, counters.headShotCount, counters.rpgKillCount, counters.grenadeKillCount };
+        var after = new List<int[]> { counts() };
+        MatchManager.ONLINE = true;
+        foreach (PlayerType side in new[] { PlayerType.Player, PlayerType.Opponent })
+        {
+            Hit("SimpleSoldier", BulletDamageType.NORMAL, 20, side: side, shooter: "Sniper");
+            Hit("Sniper", BulletDamageType.HEADSHOOT, head: true, side: side);
+            Hit("SimpleTank", BulletDamageType.NORMAL, 20, side: side, shooter: "RPG");
+            Hit("SimpleTank", BulletDamageType.NORMAL, 20, side: side, shooter: "Grenade");
+            after.Add(counts());
+        }
+        MatchManager.ONLINE = false;
+        Assert.Equal(after[0], after[1]);
+        Assert.Equal(after[0].Select(n => n + 1), after[2]);
         Host.Reset();
     }
 
