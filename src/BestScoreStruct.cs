@@ -7,7 +7,7 @@ public class BestScoreStruct {
 
 	public BestScoreStruct () {
 		this.bestScore = 0;
-		this.targetArmy = new Army ();
+		this.targetArmy = null;
 		this.targetPosition = Vector3.zero;
 	}
 }

@@ -8,10 +8,10 @@ public class CameraManager : MonoBehaviour
     {
         get
         {
-            // Constructing a MonoBehaviour with new gives an object not attached to any
-            // GameObject; the constructor only records itself as the instance.
+            // The scene's camera manager records itself in its constructor; failing that, it is
+            // looked up among the active objects.
             if (_instance == null)
-                new CameraManager();
+                _instance = FindObjectOfType<CameraManager>();
             return _instance;
         }
     }

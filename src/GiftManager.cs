@@ -18,10 +18,10 @@ public class GiftManager : MonoBehaviour
     {
         get
         {
-            // The constructor stores the instance, but a MonoBehaviour made with new has no
-            // GameObject.
+            // The scene's GiftManager stores itself in its constructor; failing that, it is looked
+            // up among the active objects.
             if (_instance == null)
-                new GiftManager();
+                _instance = FindObjectOfType<GiftManager>();
             return _instance;
         }
     }

@@ -15,7 +15,7 @@ public class TaplighManager : MonoBehaviour
         {
             if (_instance == null)
             {
-                new TaplighManager();
+                _instance = FindObjectOfType<TaplighManager>();
             }
             return _instance;
         }

@@ -25,7 +25,7 @@ namespace Server
 		public static ServerManager Instance {
 			get {
 				if (_instance == null)
-					new ServerManager ();
+					_instance = FindObjectOfType<ServerManager> ();
 
 				return _instance;
 			}
