@@ -61,16 +61,17 @@ public class TaplighManager : MonoBehaviour
 
     public void ShowAd(string unitCode, Action<PWShowAdResult> onAdListener)
     {
-        // Only the reward callback counts as complete; open, close and error all report cancel, so
-        // one show may report more than once.
+        // Only the reward callback counts as complete; a close without the reward, or an error,
+        // reports cancel. Opening reports nothing.
+        bool rewarded = false;
         TapsellPlusSDK.TapsellPlus.showAd(unitCode, responseId =>
         {
-            onAdListener(PWShowAdResult.CANCLE);
         }, responseId =>
         {
-            onAdListener(PWShowAdResult.CANCLE);
+            if (!rewarded) onAdListener(PWShowAdResult.CANCLE);
         }, (responseId) =>
         {
+            rewarded = true;
             onAdListener(PWShowAdResult.AD_VIEW_COMPELETE);
 
         }, error =>

@@ -234,6 +234,8 @@ public class ShopTests
                 game.Launch();
                 Assert.True(game.RunUntil(() => Game.Find("FirstPage") != null && Game.Find("TopBar/VideoButton") != null));
                 Game.Type("press VideoButton");
+                // The watched ad reports one result: the loading box waits for the grant.
+                Assert.NotNull(Game.Find("Loading"));
                 Assert.True(game.RunUntil(() => User.Instance.star == 2020));
                 game.RunUntil(() => false, 1);
                 Assert.Equal(2020, Tester(game).Star);
