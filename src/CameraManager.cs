@@ -36,6 +36,6 @@ public class CameraManager : MonoBehaviour
 
     public void DactiveShake()
     {
-        _animator.SetBool("shake", false);
+        if (_animator != null) _animator.SetBool("shake", false);
     }
 }
