@@ -19,6 +19,7 @@ public class showUnityadTest : MonoBehaviour {
 	private bool _adReady;
 	public void ShowAd () {
 		if (_adReady) {
+			_adReady = false;
 			UnityAdManager.Instance.ShowAd("main", (result) => {
 				label.text = result.ToString ();
 			});
