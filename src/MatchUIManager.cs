@@ -157,9 +157,11 @@ public class MatchUIManager : MonoBehaviour
 
 
     public bool isLeft;
+
+    private System.Action<PlayerType> _onlineWin;
     /// <summary>
     /// All callbacks are assigned again on each enable; plain assignment replaces earlier handlers,
-    /// but winAction in online mode uses +=, so it stacks one more handler each time.
+    /// and winAction in online mode drops the handler of an earlier enable before adding its own.
     /// </summary>
     public void OnEnable()
     {
@@ -241,7 +243,8 @@ public class MatchUIManager : MonoBehaviour
 
         if (MatchManager.ONLINE)
         {
-            matchManager.winAction += type =>
+            matchManager.winAction -= _onlineWin;
+            _onlineWin = type =>
             {
                 endMatchGo.SetGraphic(type);
                 switch (type)
@@ -261,6 +264,7 @@ public class MatchUIManager : MonoBehaviour
                     break;
                 }
             };
+            matchManager.winAction += _onlineWin;
         
             matchManager.onEndMatch = (EndMatchRecieveStruct endData) =>
             {

@@ -61,6 +61,14 @@ public class OnlineTests
             Assert.True(RealtimeServerManager.Instance.MatchData.rival.is_robot);
             // The first request waits alone, so it is the left side and moves first.
             Assert.Equal("yourTurn", Game.Text("Turn"));
+
+            // The match screen hidden and shown again keeps one win handler of its own.
+            MatchManager manager = UnityEngine.Object.FindObjectOfType<MatchManager>();
+            int handlers = manager.winAction.GetInvocationList().Length;
+            GameObject ui = Game.Find("MatchUI");
+            ui.SetActive(false);
+            ui.SetActive(true);
+            Assert.Equal(handlers, manager.winAction.GetInvocationList().Length);
         }
     }
 
