@@ -299,7 +299,7 @@ public class Antiaircraft : Army
                     if (lasCol != go)
                     {
                         lasCol = go;
-                        StartCoroutine(NullLastCol());
+                        StartCoroutine(NullLastCol(go));
                         switch (colName)
                         {
                             case "head":
@@ -321,7 +321,7 @@ public class Antiaircraft : Army
                     NGUITools.SetActive(teslaAnim, true);
                     RunTeslaAnimation();
                     lasCol = go;
-                    StartCoroutine(NullLastCol());
+                    StartCoroutine(NullLastCol(go));
                     CalculateHealth(bul, false);
                 }
 
@@ -343,7 +343,7 @@ public class Antiaircraft : Army
                     if (lasCol != go)
                     {
                         lasCol = go;
-                        StartCoroutine(NullLastCol());
+                        StartCoroutine(NullLastCol(go));
                         switch (colName)
                         {
                             case "head":
@@ -364,7 +364,7 @@ public class Antiaircraft : Army
                     {
                         lasCol = go;
 
-                        StartCoroutine(NullLastCol());
+                        StartCoroutine(NullLastCol(go));
                         CalculateHealth(bul, false);
                     }
                 }
@@ -374,9 +374,10 @@ public class Antiaircraft : Army
         base.OnCollision(go, colName);
     }
 
-    IEnumerator NullLastCol()
+    IEnumerator NullLastCol(GameObject go)
     {
         yield return new WaitForSeconds(.5f);
-        lasCol = null;
+        if (lasCol == go)
+            lasCol = null;
     }
 }

@@ -248,7 +248,7 @@ public class Defence : Army
                     if (lasCol != go)
                     {
                         lasCol = go;
-                        StartCoroutine(NullLastCol());
+                        StartCoroutine(NullLastCol(go));
                         switch (colName)
                         {
                             case "head":
@@ -274,7 +274,7 @@ public class Defence : Army
                 NGUITools.SetActive(teslaAnim, true);
                 RunTeslaAnimation();
                 lasCol = go;
-                StartCoroutine(NullLastCol());
+                StartCoroutine(NullLastCol(go));
 
                 CalculateHealth(data, false);
             }
@@ -295,7 +295,7 @@ public class Defence : Army
                 if (lasCol != go)
                 {
                     lasCol = go;
-                    StartCoroutine(NullLastCol());
+                    StartCoroutine(NullLastCol(go));
                     switch (colName)
                     {
                         case "head":
@@ -315,7 +315,7 @@ public class Defence : Army
                 if (lasCol == null)
                 {
                     lasCol = go;
-                    StartCoroutine(NullLastCol());
+                    StartCoroutine(NullLastCol(go));
                     CalculateHealth(data, false);
                 }
 
@@ -329,9 +329,12 @@ public class Defence : Army
     /// <summary>
     /// Clears lasCol after half a second, so the same bullet can hit again after that.
     /// </summary>
-    IEnumerator NullLastCol()
+    IEnumerator NullLastCol(GameObject go)
     {
         yield return new WaitForSeconds(0.5f);
-        lasCol = null;
+        if (lasCol == go)
+        {
+            lasCol = null;
+        }
     }
 }

@@ -203,7 +203,7 @@ public class Laser : Army
                     if (lasCol != go)
                     {
                         lasCol = go;
-                        StartCoroutine(NullLastCol());
+                        StartCoroutine(NullLastCol(go));
                         switch (colName)
                         {
                             case "head":
@@ -227,7 +227,7 @@ public class Laser : Army
                 NGUITools.SetActive(teslaAnim, true);
                 RunTeslaAnimation();
                 lasCol = go;
-                StartCoroutine(NullLastCol());
+                StartCoroutine(NullLastCol(go));
 
                 CalculateHealth(data, false);
             }
@@ -248,7 +248,7 @@ public class Laser : Army
                 if (lasCol != go)
                 {
                     lasCol = go;
-                    StartCoroutine(NullLastCol());
+                    StartCoroutine(NullLastCol(go));
                     switch (colName)
                     {
                         case "head":
@@ -268,7 +268,7 @@ public class Laser : Army
                 if (lasCol == null)
                 {
                     lasCol = go;
-                    StartCoroutine(NullLastCol());
+                    StartCoroutine(NullLastCol(go));
                     CalculateHealth(data, false);
                 }
             }
@@ -277,9 +277,12 @@ public class Laser : Army
         base.OnCollision(go, colName);
     }
 
-    IEnumerator NullLastCol()
+    IEnumerator NullLastCol(GameObject go)
     {
         yield return new WaitForSeconds(0.5f);
-        lasCol = null;
+        if (lasCol == go)
+        {
+            lasCol = null;
+        }
     }
 }

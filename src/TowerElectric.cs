@@ -261,7 +261,7 @@ public class TowerElectric : Army
                 NGUITools.SetActive(teslaAnim, true);
                 this.RunTeslaAnimation();
                 lasCol = go;
-                StartCoroutine(NullLastCol());
+                StartCoroutine(NullLastCol(go));
                 this.CalculateHealth(bulletClone, false);
             }
             if (bulletClone.PlayerType != PlayerType && bulletClone.BulletType == BulletType.NORMAL)
@@ -278,7 +278,7 @@ public class TowerElectric : Army
                 if (lasCol != go)
                 {
                     lasCol = go;
-                    StartCoroutine(NullLastCol());
+                    StartCoroutine(NullLastCol(go));
                     switch (colName)
                     {
                         case "head":
@@ -300,7 +300,7 @@ public class TowerElectric : Army
                     if (lasCol == null)
                     {
                         lasCol = go;
-                        StartCoroutine(NullLastCol());
+                        StartCoroutine(NullLastCol(go));
                         this.CalculateHealth(bulletClone, false);
                     }
                 }
@@ -310,9 +310,12 @@ public class TowerElectric : Army
         base.OnCollision(go, colName);
     }
 
-    private IEnumerator NullLastCol()
+    private IEnumerator NullLastCol(GameObject go)
     {
         yield return new WaitForSeconds(.5f);
-        lasCol = null;
+        if (lasCol == go)
+        {
+            lasCol = null;
+        }
     }
 }

@@ -158,6 +158,35 @@ public class MatchTests
         Host.Reset();
     }
 
+    // A second bullet's half-second window is its own: the first bullet's timer ending does not let the second hit again.
+    [Fact]
+    public void J16_EachBulletHitsOnceInItsOwnHalfSecond()
+    {
+        Host.Reset();
+        var prefabs = new GameObject("Prefabs").AddComponent<Prefabs>();
+        UnitPrefabs.Fill(prefabs);
+        prefabs.OnEnable();
+        foreach (string name in new[] { "AntiAircraft", "Laser", "Defence", "TowerElectric" })
+        {
+            Army army = NewUnit(name, 100);
+            Func<GameObject> tesla = () =>
+            {
+                var bullet = new GameObject("TeslaBullet").AddComponent<Bullet>();
+                bullet.SetSlots(new List<Slot>());
+                bullet.Damage = 20;
+                return bullet.gameObject;
+            };
+            GameObject first = tesla(), second = tesla();
+            army.OnCollision(first, "body");
+            Host.RunFor(0.3f);
+            army.OnCollision(second, "body");
+            Host.RunFor(0.25f);
+            army.OnCollision(second, "body");
+            Assert.Equal(60, army.Health);
+        }
+        Host.Reset();
+    }
+
     // Online, the kill and head-shot achievements count hits on the rival's units; the same hits on one's own count nothing.
     [Fact]
     public void J17_OnlineKillsAndHeadShotsCountOnTheRivalsUnitsOnly()
