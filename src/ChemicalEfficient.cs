@@ -32,6 +32,7 @@ public class ChemicalEfficent : MonoBehaviour
     [SerializeField] int _currentTurnNumber;
 
     Bullet _bullet;
+    BulletData _bulletData;
 
     int _count;
 
@@ -55,6 +56,7 @@ public class ChemicalEfficent : MonoBehaviour
         _count = data.count;
         _currentTurnNumber = data.tunrNumber;
         _initTurnNumber = data.initTurnNumber;
+        _bulletData = data.bulletData;
         foreach (var bullet in _bullets)
         {
             bullet.Set(playerType, data.bulletData.fakeDamage, data.bulletData.armyName);
@@ -70,7 +72,7 @@ public class ChemicalEfficent : MonoBehaviour
                 count = _count,
                 initTurnNumber = _initTurnNumber,
                 tunrNumber = _currentTurnNumber,
-                bulletData = _bullet.GetData
+                bulletData = _bullet != null ? _bullet.GetData : _bulletData
             };
         }
     }

@@ -192,12 +192,13 @@ public class Defence : Army
     }
 
     /// <summary>
-    /// Uses _mySnap and _myGrid from CheckAround, so a card that dies before that delayed scan has
-    /// neither set.
+    /// Uses _mySnap and _myGrid from CheckAround; a card that dies before that delayed scan has
+    /// tagged no neighbour yet, so there is nothing to remove.
     /// </summary>
     public override void OnDead()
     {
         base.OnDead();
+        if (_mySnap == null) return;
 
         for (int i = _mySnap.x - 1; i < _mySnap.x + 2; i++)
         {

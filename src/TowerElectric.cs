@@ -217,11 +217,15 @@ public class TowerElectric : Army
     }
     /// <summary>
     /// Removes this tower's slot from the same 3x3 area and classes that CheckAround used. A unit
-    /// that moved out of the area keeps its slot.
+    /// that moved out of the area keeps its slot. Before CheckAround has run no unit holds the slot.
     /// </summary>
     public override void OnDead()
     {
         base.OnDead();
+        if (_mySnap == null)
+        {
+            return;
+        }
         for (int x = (_mySnap.x - 1); x < (_mySnap.x + 2); ++x)
         {
             for (int y = (_mySnap.y - 1); y < (_mySnap.y + 2); ++y)

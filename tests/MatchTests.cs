@@ -187,6 +187,35 @@ public class MatchTests
         Host.Reset();
     }
 
+    // A cloud rebuilt from a saved state is saved again as it was; a shield or tower killed before its neighbour scan
+    // dies without an error.
+    [Fact]
+    public void J17_RestoredCloudSavesAgain_UnitsKilledAtOnceDieCleanly()
+    {
+        Host.Reset();
+        var prefabs = new GameObject("Prefabs").AddComponent<Prefabs>();
+        UnitPrefabs.Fill(prefabs);
+        prefabs.OnEnable();
+        Army soldier = NewUnit("SimpleSoldier", 100);
+        ArmyData data = soldier.GetData;
+        data.chemicalData = new ChemicalEfficentData { count = 1, tunrNumber = 3, initTurnNumber = 2, bulletData = new BulletData { fakeDamage = 15, armyName = "Chemical" } };
+        soldier.Set(data);
+        Host.Frame();
+        Assert.Equal(15, soldier.GetData.chemicalData.bulletData.fakeDamage);
+
+        var errors = new List<string>();
+        Action<string> log = line => { if (line.StartsWith("[Exception]") && line.Contains(".OnDead()")) errors.Add(line); };
+        Debug.logged += log;
+        foreach (string name in new[] { "Defence", "TowerElectric" })
+        {
+            NewUnit(name, 100).Health = 0;
+        }
+        Host.RunFrames(2);
+        Debug.logged -= log;
+        Assert.Empty(errors);
+        Host.Reset();
+    }
+
     // Online, the kill and head-shot achievements count hits on the rival's units; the same hits on one's own count nothing.
     [Fact]
     public void J17_OnlineKillsAndHeadShotsCountOnTheRivalsUnitsOnly()
