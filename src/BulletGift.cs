@@ -8,7 +8,7 @@ public class BulletGift : MonoBehaviour {
 	}
 	
     void Update () {
-	    transform.position += transform.right* Time.fixedDeltaTime * 1f;
+	    transform.position += transform.right* Time.deltaTime * 1f;
 
 	}
 }

@@ -211,4 +211,15 @@ public class TutorialTests
             Assert.NotNull(Game.Find("GiftPanel/RemainingTime"));
         }
     }
+
+    // A gift shot flies one unit a second whatever the frame rate.
+    [Fact]
+    public void J21_GiftShotSpeedDoesNotFollowTheFrameRate()
+    {
+        Host.Reset();
+        Transform shot = new GameObject("BulletGift").AddComponent<BulletGift>().transform;
+        Host.RunFor(1f, 1f / 30f);
+        Assert.InRange(shot.position.x, 0.95f, 1.05f);
+        Host.Reset();
+    }
 }
