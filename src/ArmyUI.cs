@@ -39,7 +39,7 @@ public class ArmyUI : MonoBehaviour {
         }
         // Player side 0 keeps the summed parent yaw plus the match-side offset; any other side
         // adds a further 180 degrees.
-        transform.localRotation = Quaternion.Euler(MainMenuUI.SettingManager.PlayerSide == 0 ? new Vector3(0, transform.parent.localRotation.y+ transform.parent.parent.localRotation.y+degree, 0) : new Vector3(0, transform.parent.localRotation.y + transform.parent.parent.localRotation.y + degree+180, 0));
+        transform.localRotation = Quaternion.Euler(MainMenuUI.SettingManager.PlayerSide == 0 ? new Vector3(0, transform.parent.localRotation.eulerAngles.y+ transform.parent.parent.localRotation.eulerAngles.y+degree, 0) : new Vector3(0, transform.parent.localRotation.eulerAngles.y + transform.parent.parent.localRotation.eulerAngles.y + degree+180, 0));
     }
 
     public void ChangeColor()

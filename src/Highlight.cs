@@ -29,6 +29,7 @@ public class Highlight : MonoBehaviour
 
     private void OnEnable()
     {
+        _waitForTweenAlpha = false;
         GenerateTarget(_directionType);
     }
 

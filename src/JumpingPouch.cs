@@ -31,10 +31,10 @@ public class JumpingPouch : MonoBehaviour {
     {
         _run = true;
         _timer = 0;
+        // The curve is changed in place, so the last enable's offset is taken off before the last
+        // x key moves to time 1 with a new random offset.
+        float lastValue = _xCurve.keys[_xCurve.length - 1].value - _xTel;
         _xTel = Random.Range(-_xRandom, _xRandom);
-        float lastValue = _xCurve.keys[_xCurve.length - 1].value;
-        // Moves the last x key to time 1 with a random offset. The curve asset is changed in
-        // place, so the offset adds up over each enable.
         _xCurve.RemoveKey(_xCurve.length - 1);
         _xCurve.AddKey(1, lastValue + _xTel);
     }

@@ -9,9 +9,7 @@ public class MeshSorting : MonoBehaviour
 
     public void Start()
     {
-        // Always uses the last sorting layer in the project list, so the serialized
-        // sortingLayerName has no effect.
-        renderer.sortingLayerName = SortingLayer.layers[SortingLayer.layers.Length - 1].name;
+        renderer.sortingLayerName = sortingLayerName;
         renderer.sortingOrder = sortingOrder;
     }
 }
