@@ -192,12 +192,13 @@ public class Defence : Army
     }
 
     /// <summary>
-    /// Uses _mySnap and _myGrid from CheckAround, so a card that dies before that delayed scan has
-    /// neither set.
+    /// Uses _mySnap and _myGrid from CheckAround; a card that dies before that delayed scan has
+    /// tagged no neighbour yet, so there is nothing to remove.
     /// </summary>
     public override void OnDead()
     {
         base.OnDead();
+        if (_mySnap == null) return;
 
         for (int i = _mySnap.x - 1; i < _mySnap.x + 2; i++)
         {
@@ -248,7 +249,7 @@ public class Defence : Army
                     if (lasCol != go)
                     {
                         lasCol = go;
-                        StartCoroutine(NullLastCol());
+                        StartCoroutine(NullLastCol(go));
                         switch (colName)
                         {
                             case "head":
@@ -274,7 +275,7 @@ public class Defence : Army
                 NGUITools.SetActive(teslaAnim, true);
                 RunTeslaAnimation();
                 lasCol = go;
-                StartCoroutine(NullLastCol());
+                StartCoroutine(NullLastCol(go));
 
                 CalculateHealth(data, false);
             }
@@ -295,7 +296,7 @@ public class Defence : Army
                 if (lasCol != go)
                 {
                     lasCol = go;
-                    StartCoroutine(NullLastCol());
+                    StartCoroutine(NullLastCol(go));
                     switch (colName)
                     {
                         case "head":
@@ -315,7 +316,7 @@ public class Defence : Army
                 if (lasCol == null)
                 {
                     lasCol = go;
-                    StartCoroutine(NullLastCol());
+                    StartCoroutine(NullLastCol(go));
                     CalculateHealth(data, false);
                 }
 
@@ -329,9 +330,12 @@ public class Defence : Army
     /// <summary>
     /// Clears lasCol after half a second, so the same bullet can hit again after that.
     /// </summary>
-    IEnumerator NullLastCol()
+    IEnumerator NullLastCol(GameObject go)
     {
         yield return new WaitForSeconds(0.5f);
-        lasCol = null;
+        if (lasCol == go)
+        {
+            lasCol = null;
+        }
     }
 }

@@ -217,11 +217,15 @@ public class TowerElectric : Army
     }
     /// <summary>
     /// Removes this tower's slot from the same 3x3 area and classes that CheckAround used. A unit
-    /// that moved out of the area keeps its slot.
+    /// that moved out of the area keeps its slot. Before CheckAround has run no unit holds the slot.
     /// </summary>
     public override void OnDead()
     {
         base.OnDead();
+        if (_mySnap == null)
+        {
+            return;
+        }
         for (int x = (_mySnap.x - 1); x < (_mySnap.x + 2); ++x)
         {
             for (int y = (_mySnap.y - 1); y < (_mySnap.y + 2); ++y)
@@ -261,7 +265,7 @@ public class TowerElectric : Army
                 NGUITools.SetActive(teslaAnim, true);
                 this.RunTeslaAnimation();
                 lasCol = go;
-                StartCoroutine(NullLastCol());
+                StartCoroutine(NullLastCol(go));
                 this.CalculateHealth(bulletClone, false);
             }
             if (bulletClone.PlayerType != PlayerType && bulletClone.BulletType == BulletType.NORMAL)
@@ -278,7 +282,7 @@ public class TowerElectric : Army
                 if (lasCol != go)
                 {
                     lasCol = go;
-                    StartCoroutine(NullLastCol());
+                    StartCoroutine(NullLastCol(go));
                     switch (colName)
                     {
                         case "head":
@@ -300,7 +304,7 @@ public class TowerElectric : Army
                     if (lasCol == null)
                     {
                         lasCol = go;
-                        StartCoroutine(NullLastCol());
+                        StartCoroutine(NullLastCol(go));
                         this.CalculateHealth(bulletClone, false);
                     }
                 }
@@ -310,9 +314,12 @@ public class TowerElectric : Army
         base.OnCollision(go, colName);
     }
 
-    private IEnumerator NullLastCol()
+    private IEnumerator NullLastCol(GameObject go)
     {
         yield return new WaitForSeconds(.5f);
-        lasCol = null;
+        if (lasCol == go)
+        {
+            lasCol = null;
+        }
     }
 }
