@@ -213,7 +213,7 @@ public class AirecraftCarrier : Army
                     if (lasCol != go)
                     {
                         lasCol = go;
-                        StartCoroutine(NullLastCol());
+                        StartCoroutine(NullLastCol(go));
                         // Zone names other than head and body still start the window but deal no
                         // damage.
                         switch (colName)
@@ -237,7 +237,7 @@ public class AirecraftCarrier : Army
                     NGUITools.SetActive(teslaAnim, true);
                     RunTeslaAnimation();
                     lasCol = go;
-                    StartCoroutine(NullLastCol());
+                    StartCoroutine(NullLastCol(go));
                     CalculateHealth(bul, false);
                 }
 
@@ -259,7 +259,7 @@ public class AirecraftCarrier : Army
                     if (lasCol != go)
                     {
                         lasCol = go;
-                        StartCoroutine(NullLastCol());
+                        StartCoroutine(NullLastCol(go));
                         switch (colName)
                         {
                             case "head":
@@ -280,7 +280,7 @@ public class AirecraftCarrier : Army
                     {
                         lasCol = go;
 
-                        StartCoroutine(NullLastCol());
+                        StartCoroutine(NullLastCol(go));
                         CalculateHealth(bul, false);
                     }
                 }
@@ -290,9 +290,10 @@ public class AirecraftCarrier : Army
         base.OnCollision(go, colName);
     }
 
-    IEnumerator NullLastCol()
+    IEnumerator NullLastCol(GameObject go)
     {
         yield return new WaitForSeconds(.5f);
-        lasCol = null;
+        if (lasCol == go)
+            lasCol = null;
     }
 }

@@ -581,7 +581,7 @@ public class Army : MonoBehaviour, IArmy
                             NGUITools.SetActive(teslaAnim, true);
                             RunTeslaAnimation();
                             SetHealth(Health - slot.amount, true);
-                            StartCoroutine(RemoveLastCol());
+                            StartCoroutine(RemoveLastCol(go));
                         }
                     }
                 }
@@ -597,9 +597,10 @@ public class Army : MonoBehaviour, IArmy
     /// <summary>
     /// Clears the last tesla hit after 0.3 seconds so the same bullet object can hit again later.
     /// </summary>
-    System.Collections.IEnumerator RemoveLastCol(){
+    System.Collections.IEnumerator RemoveLastCol(GameObject go){
         yield return new WaitForSeconds(.3f);
-        _lastCol = null;
+        if(_lastCol == go)
+            _lastCol = null;
     }
     /// <summary>
     /// Doubles the current damage each call, so two calls without DefaultDamge give four times the

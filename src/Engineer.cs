@@ -183,7 +183,7 @@ public class Engineer : Army
                 if (lasCol != go)
                 {
                     lasCol = go;
-                    StartCoroutine(NullLastCol());
+                    StartCoroutine(NullLastCol(go));
                     switch (colName)
                     {
                         case "head":
@@ -204,7 +204,7 @@ public class Engineer : Army
             go.name == "TeslaBullet" &&  lasCol != go)
         {
             lasCol = go;
-            StartCoroutine(NullLastCol());
+            StartCoroutine(NullLastCol(go));
             
             CalculateHealth(data, false);
 
@@ -228,7 +228,7 @@ public class Engineer : Army
             if (lasCol != go)
             {
                 lasCol = go;
-                StartCoroutine(NullLastCol());
+                StartCoroutine(NullLastCol(go));
                 switch (colName)
                 {
                     case "head":
@@ -246,7 +246,7 @@ public class Engineer : Army
             if (lasCol == null)
             {
                 lasCol = go;
-                StartCoroutine(NullLastCol());
+                StartCoroutine(NullLastCol(go));
                 CalculateHealth(data, false);
                 
             }
@@ -258,9 +258,10 @@ public class Engineer : Army
     /// <summary>
     /// Opens the window again so the same bullet can be counted after 0.5 s.
     /// </summary>
-    IEnumerator NullLastCol()
+    IEnumerator NullLastCol(GameObject go)
     {
         yield return new WaitForSeconds(0.5f);
-        lasCol = null;
+        if (lasCol == go)
+            lasCol = null;
     }
 }

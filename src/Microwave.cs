@@ -220,7 +220,7 @@ public class Microwave : Army
                     if (lasCol != go)
                     {
                         lasCol = go;
-                        StartCoroutine(NullLastCol());
+                        StartCoroutine(NullLastCol(go));
                         switch (colName)
                         {
                             case "head":
@@ -239,7 +239,7 @@ public class Microwave : Army
                 NGUITools.SetActive(teslaAnim, true);
                 RunTeslaAnimation();
                 lasCol = go;
-                StartCoroutine(NullLastCol());
+                StartCoroutine(NullLastCol(go));
                 CalculateHealth(bullet, false);
             }
             else if (go.GetComponent<Bullet>().PlayerType != PlayerType && go.GetComponent<Bullet>().BulletType == 0)
@@ -257,7 +257,7 @@ public class Microwave : Army
                 if (lasCol != go)
                 {
                     lasCol = go;
-                    StartCoroutine(NullLastCol());
+                    StartCoroutine(NullLastCol(go));
                     switch (colName)
                     {
                         case "head":
@@ -277,7 +277,7 @@ public class Microwave : Army
                 if (lasCol == null)
                 {
                     lasCol = go;
-                    StartCoroutine(NullLastCol());
+                    StartCoroutine(NullLastCol(go));
                     CalculateHealth(b, false);
                 }
             }
@@ -286,9 +286,10 @@ public class Microwave : Army
         base.OnCollision(go, colName);
     }
 
-    IEnumerator NullLastCol()
+    IEnumerator NullLastCol(GameObject go)
     {
         yield return new WaitForSeconds(0.5f);
-        lasCol = null;
+        if (lasCol == go)
+            lasCol = null;
     }
 }

@@ -268,7 +268,7 @@ public class Submarine : Army {
                 NGUITools.SetActive(teslaAnim, true);
                 RunTeslaAnimation();
                 lasCol = go;
-                StartCoroutine(NullLastCol());
+                StartCoroutine(NullLastCol(go));
                 CalculateHealth(bullet, false);
                 if (PlayerType == PlayerType.Opponent)
                     ShowThenHide();
@@ -289,7 +289,7 @@ public class Submarine : Army {
                     if (lasCol != go)
                     {
                         lasCol = go;
-                        StartCoroutine(NullLastCol());
+                        StartCoroutine(NullLastCol(go));
                         switch (colName)
                         {
                             case "head":
@@ -313,7 +313,7 @@ public class Submarine : Army {
                 if (lasCol == null)
                 {
                     lasCol = go;
-                    StartCoroutine(NullLastCol());
+                    StartCoroutine(NullLastCol(go));
                     CalculateHealth(bullet, false);
                     if (PlayerType == PlayerType.Opponent)
                         ShowThenHide();
@@ -328,9 +328,10 @@ public class Submarine : Army {
     /// Clears the repeat-hit guard after 0.5 s so the same bullet object can hit again once it is
     /// reused.
     /// </summary>
-    IEnumerator NullLastCol()
+    IEnumerator NullLastCol(GameObject go)
     {
         yield return new WaitForSeconds(0.5f);
-        lasCol = null;
+        if (lasCol == go)
+            lasCol = null;
     }
 }

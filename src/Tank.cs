@@ -144,10 +144,11 @@ public class Tank : Army {
 
     }
 
-    IEnumerator NullLastCol()
+    IEnumerator NullLastCol(GameObject go)
     {
         yield return new WaitForSeconds(0.5f);
-        lasCol = null;
+        if (lasCol == go)
+            lasCol = null;
     }
 
     public override void OnCollision(GameObject go, string colName)
@@ -174,7 +175,7 @@ public class Tank : Army {
                     if (lasCol != go)
                     {
                         lasCol = go;
-                        StartCoroutine(NullLastCol());
+                        StartCoroutine(NullLastCol(go));
                         switch (colName)
                         {
                             case "head":
@@ -200,7 +201,7 @@ public class Tank : Army {
                     NGUITools.SetActive(teslaAnim, true);
                     RunTeslaAnimation();
                     lasCol = go;
-                    StartCoroutine(NullLastCol());
+                    StartCoroutine(NullLastCol(go));
                     CalculateHealth(bullet, false);
                 }
 
@@ -219,7 +220,7 @@ public class Tank : Army {
                     if (lasCol != go)
                     {
                         lasCol = go;
-                        StartCoroutine(NullLastCol());
+                        StartCoroutine(NullLastCol(go));
                         switch (colName)
                         {
                             case "head":
@@ -239,7 +240,7 @@ public class Tank : Army {
                 if (lasCol == null)
                 {
                     lasCol = go;
-                    StartCoroutine(NullLastCol());
+                    StartCoroutine(NullLastCol(go));
                     CalculateHealth(bullet, false);
                 }
             }

@@ -163,7 +163,7 @@ public class Terrorist : Army
                     if (lasCol != go)
                     {
                         lasCol = go;
-                        StartCoroutine(NullLastCol());
+                        StartCoroutine(NullLastCol(go));
                         switch (colName)
                         {
                             case "head":
@@ -185,7 +185,7 @@ public class Terrorist : Army
                     NGUITools.SetActive(teslaAnim, true);
                     this.RunTeslaAnimation();
                     lasCol = go;
-                    StartCoroutine(NullLastCol());
+                    StartCoroutine(NullLastCol(go));
                     this.CalculateHealth(bulletClone, false);
                 }
                 if (go.GetComponent<Bullet>().PlayerType != PlayerType && go.GetComponent<Bullet>().BulletType == BulletType.NORMAL)
@@ -204,7 +204,7 @@ public class Terrorist : Army
                     if (lasCol != go)
                     {
                         lasCol = go;
-                        StartCoroutine(NullLastCol());
+                        StartCoroutine(NullLastCol(go));
                         // Head hits pass true to CalculateHealth, body hits false; any other
                         // collider name deals no damage.
                         switch (colName)
@@ -228,7 +228,7 @@ public class Terrorist : Army
                         if (lasCol == null)
                         {
                             lasCol = go;
-                            StartCoroutine(NullLastCol());
+                            StartCoroutine(NullLastCol(go));
                             this.CalculateHealth(bulletClone, false);
                         }
                     }
@@ -238,10 +238,11 @@ public class Terrorist : Army
         base.OnCollision(go, colName);
     }
 
-    private IEnumerator NullLastCol()
+    private IEnumerator NullLastCol(GameObject go)
     {
         yield return new WaitForSeconds(.5f);
-        lasCol = null;
+        if (lasCol == go)
+            lasCol = null;
     }
 }
 

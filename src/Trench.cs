@@ -37,7 +37,7 @@ public class Trench : Army
             if (go.GetComponent<Bullet>().PlayerType == PlayerType && (go.name == "TeslaBullet") && lasCol != go)
             {
                 lasCol = go;
-                StartCoroutine(NullLastCol());
+                StartCoroutine(NullLastCol(go));
                 this.CalculateHealth(bulletClone, false);
                 NGUITools.SetActive(teslaAnim, true);
             }
@@ -69,14 +69,14 @@ public class Trench : Army
                         if (!lasCol.name.Contains("CBomb"))
                         {
                             lasCol = go;
-                            StartCoroutine(NullLastCol());
+                            StartCoroutine(NullLastCol(go));
                             this.CalculateHealth(bulletClone, false);
                         }
                     }
                     else
                     {
                         lasCol = go;
-                        StartCoroutine(NullLastCol());
+                        StartCoroutine(NullLastCol(go));
                         this.CalculateHealth(bulletClone, false);
                     }
 
@@ -91,7 +91,7 @@ public class Trench : Army
                     if (lasCol != go)
                     {
                         lasCol = go;
-                        StartCoroutine(NullLastCol());
+                        StartCoroutine(NullLastCol(go));
                         this.CalculateHealth(bulletClone, false);
                     }
                 }
@@ -104,7 +104,7 @@ public class Trench : Army
     /// A recorded LaserBullet clears after 0.03 seconds so repeated laser contact keeps dealing
     /// damage; anything else locks for one second. lasCol must be set before this starts.
     /// </summary>
-    private IEnumerator NullLastCol()
+    private IEnumerator NullLastCol(GameObject go)
     {
         var time = 1f;
         if (lasCol.name == "LaserBullet")
@@ -112,6 +112,7 @@ public class Trench : Army
             time = .03f;
         }
         yield return new WaitForSeconds(time);
-        lasCol = null;
+        if (lasCol == go)
+            lasCol = null;
     }
 }

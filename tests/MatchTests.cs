@@ -166,7 +166,7 @@ public class MatchTests
         var prefabs = new GameObject("Prefabs").AddComponent<Prefabs>();
         UnitPrefabs.Fill(prefabs);
         prefabs.OnEnable();
-        foreach (string name in new[] { "AntiAircraft", "Laser", "Defence", "TowerElectric" })
+        foreach (string name in new[] { "AntiAircraft", "Laser", "Defence", "TowerElectric", "AircraftCarrier", "Engineer", "Microwave", "Submarine", "SimpleTank", "Terrorist" })
         {
             Army army = NewUnit(name, 100);
             Func<GameObject> tesla = () =>
