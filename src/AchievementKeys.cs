@@ -34,6 +34,7 @@ public class AchievementKeys : MonoBehaviour
     public void SetAchievementJobZero()
     {
         _achievementJobs = 0;
+        _achievementJobsCompelete = 0;
     }
 
     public void AddAchievement(string achievementName, int number = 1)

@@ -204,6 +204,15 @@ public class MenuTests
             Host.RunFrames(30);
             Assert.False(paid);
             Assert.Equal(2050, Player(game).Star);
+
+            // A match starts a new batch (MatchManager): its end event waits for both of its replies.
+            AchievementKeys.Instance.SetAchievementJobZero();
+            var ends = new System.Collections.Generic.List<bool>();
+            AchievementKeys.Instance.OnAchievementJobEnd = () => ends.Add(UserAchievement.FindAchievement("kill50").value == 50 && UserAchievement.FindAchievement("insta").value == 1);
+            AchievementKeys.Instance.AddAchievement("kill50", 50);
+            AchievementKeys.Instance.AddAchievement("insta");
+            Assert.True(game.RunUntil(() => ends.Contains(true)));
+            Assert.Equal(new[] { true }, ends);
         }
     }
 
