@@ -58,8 +58,8 @@ public class ArmyManager : MonoBehaviour
     private void Start()
     {
         Set();
-        // Subscribed once here; OnDisable replaces the whole delegate with an empty one, which
-        // drops every other subscriber too.
+        // Subscribed once here and removed in OnDestroy; while the page is hidden, Set skips the
+        // rebuild.
         Server.User.OnUserUpdated += Set;
         // Sets MatchManager.CAN_SHOOT back to true every 3 seconds, starting at once, so a preview
         // unit can be tapped again after it was selected.
@@ -67,9 +67,9 @@ public class ArmyManager : MonoBehaviour
     }
 
 
-    private void OnDisable()
+    private void OnDestroy()
     {
-        Server.User.OnUserUpdated = (() => { });
+        Server.User.OnUserUpdated -= Set;
     }
 
     private void Set()
@@ -83,7 +83,7 @@ public class ArmyManager : MonoBehaviour
             var cards = MainMenuUI.MainManager.CARDS;
             // Ordering by "order" makes the index passed to Select, and kept in lastSelect, refer
             // to this sorted list.
-            cards = cards.OrderBy(t => t.order).ToList();
+            cards = cards.Where(t => t.cardState != CardState.HIDEEN).OrderBy(t => t.order).ToList();
             for (var i = 0; i < cards.Count; i++)
                 if (cards[i].cardState != CardState.HIDEEN)
                 {
@@ -96,8 +96,7 @@ public class ArmyManager : MonoBehaviour
                     StartCoroutine(ResetPosition(cardsParent));
                 }
 
-            // Selects from the full list, hidden cards included, so lastSelect may point at a card
-            // that has no button.
+            // Hidden cards are left out above, so lastSelect always points at a card with a button.
             Select(cards[lastSelect],lastSelect);
         }
         catch (System.Exception e)

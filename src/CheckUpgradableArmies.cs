@@ -12,7 +12,7 @@ public class CheckUpgradableArmies : MonoBehaviour
     private void OnEnable()
     {
         // Same card-count rule as CardInfoPanel, but the star price is not checked here.
-        if (User.Instance.cards.Any(t => t.number >= t.card.upgradeNumber[t.degree - 1 ]))
+        if (User.Instance.cards.Any(t => t.degree != t.card.max_degree && t.number >= t.card.upgradeNumber[t.degree - 1 ]))
         {
             NGUITools.SetActive(_upgradeAvailableGo,true);
         }

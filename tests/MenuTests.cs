@@ -100,6 +100,28 @@ public class MenuTests
         }
     }
 
+    [Fact]
+    public void J5_AHiddenCardIsLeftOut_ACardAtItsTopDegreeOffersNoUpgradeNorBuy()
+    {
+        using (var game = new Game())
+        {
+            // The first card by order is hidden; the next, the Sniper, is at its top degree with 100 copies.
+            game.Server.State.Seed["cards"][0]["cardState"] = "HIDEEN";
+            GameServer.Player.OwnedCard sniper = Player(game).Cards.First(c => c.CardId == 2);
+            sniper.Degree = 6;
+            sniper.Number = 100;
+            game.Launch();
+            Assert.True(game.RunUntil(() => Game.Find("FirstPage") != null));
+            Open(game, "armiesButton", "ArmiesPanel");
+            Assert.Equal("Sniper", Game.Text("Copies/CopyRow(Clone)/Name"));
+            Assert.Null(Game.Find("Copies/CopyRow(Clone)/BuyButton"));
+            Assert.Null(Game.Find("Copies/CopyRow(Clone)/_upgradeAvailableGo"));
+            Assert.Equal("Sniper", Game.Text("Cards/CardRow(Clone)/Name"));
+            Transform[] firstRow = Game.Find("Cards/CardRow(Clone)").GetComponentsInChildren<Transform>(true);
+            Assert.False(firstRow.First(t => t.name == "_upgradeCardPreAvailableGo").gameObject.activeSelf);
+        }
+    }
+
     // Taps the reward panel through every reward (the card animation's end allows the next), then closes it.
     private static void TakeRewards(Game game, bool watchAd = false)
     {

@@ -57,7 +57,7 @@ namespace MainMenuUI
                 if (card.card.ID != cardId) continue;
                 // Degree is 1-based, so upgradeNumber[degree - 1] is the card count needed to
                 // leave the current degree; a degree of 0 would index -1 and throw.
-                if (card.number >= card.card.upgradeNumber[card.degree - 1])
+                if (card.degree != card.card.max_degree && card.number >= card.card.upgradeNumber[card.degree - 1])
                 {
                     return true;
                 }
@@ -85,7 +85,7 @@ namespace MainMenuUI
             // Fill fraction of the upgrade goal, e.g. 3 cards of 10 needed gives 0.3; values above
             // 1 are possible when the user holds more than needed.
             _progressBar.value = (float) userCard.number / userCard.card.upgradeNumber[userCard.degree - 1];
-            NGUITools.SetActive(_upgradeAvailableGo, userCard.number >= userCard.card.upgradeNumber[userCard.degree - 1]);
+            NGUITools.SetActive(_upgradeAvailableGo, userCard.degree != userCard.card.max_degree && userCard.number >= userCard.card.upgradeNumber[userCard.degree - 1]);
             
             nameLabel.text = Localization.Get(userCard.card.name);
             degreeLabel.text = string.Format(Localization.Get("degree"), Localization.Get(userCard.degree.ToString()));
@@ -106,8 +106,7 @@ namespace MainMenuUI
             }
             else
             {
-                // The buy button is not touched here, so it keeps whatever state it had from
-                // earlier calls.
+                NGUITools.SetActive(buyBtn.gameObject, false);
                 NGUITools.SetActive(upgradeBtn.gameObject, false);
             }
         }
