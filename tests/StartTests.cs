@@ -62,8 +62,13 @@ public class StartTests
     {
         using (var game = new Game())
         {
+            // The server lists victory3 three times in a row: the user keeps one.
+            var achievements = (JArray)game.Server.State.Seed["achievements"];
+            achievements.Insert(1, achievements[1].DeepClone());
+            achievements.Insert(1, achievements[1].DeepClone());
             game.Launch();
             Assert.True(game.RunUntil(() => Game.Find("FirstPage") != null && MainManager.USERSHOP != null));
+            Assert.Single(User.Instance.achievements, a => a.achievement.key == "victory3");
             Assert.Equal("Tester", User.Instance.name);
             Assert.NotEmpty(MainManager.CARDS);
             Assert.NotEmpty(MainManager.ACHIEVEMENTS);

@@ -146,7 +146,7 @@ namespace MainMenuUI
                 User.Instance = user;
                 // Only neighbouring entries are compared, so a repeated achievement key is removed
                 // only when it sits right after an entry with the same key. After a removal, the
-                // next item shifts into position count and is compared on the next pass.
+                // next item shifts into position count and is compared with the same entry again.
                 for (int i = 0; i < User.Instance.achievements.Count; i++)
                 {
                     int count = i + 1;
@@ -156,6 +156,7 @@ namespace MainMenuUI
                             User.Instance.achievements[count].achievement.key)
                         {
                             User.Instance.achievements.RemoveAt(count);
+                            i--;
                         }
                     }
                 }
