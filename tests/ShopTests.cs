@@ -1,6 +1,7 @@
 // J7 shop, J13 Google account link, J14 rewarded video for stars: through the menu's shop page, settings page
 // and video button, against the stand-in server in-process. Store stand-ins answer unpaid unless the test says paid.
 using MainMenuUI;
+using Newtonsoft.Json.Linq;
 using Server;
 using UnityEngine;
 using UnityEngine.Advertisements;
@@ -10,9 +11,10 @@ using Xunit;
 public class ShopTests
 {
     // Logs in as the seed's "Tester" (2000 stars, 100 medals) on the given market and opens the shop.
-    private static Game OpenShop(MarketType market = MarketType.GOOGLE_PLAY)
+    private static Game OpenShop(MarketType market = MarketType.GOOGLE_PLAY, System.Action<JObject> shop = null)
     {
         var game = new Game();
+        shop?.Invoke((JObject)game.Server.State.Seed["shop"]);
         GameConstants.Market = market;
         game.Launch();
         Assert.True(game.RunUntil(() => Game.Find("FirstPage") != null && MainManager.USERSHOP != null));
@@ -68,6 +70,28 @@ public class ShopTests
             Game.Type("press StarBuyButton");
             Assert.True(game.RunUntil(() => Game.Text("Dialog/Message") == "lowMedal"));
             Assert.Equal(stars, Tester(game).Star);
+        }
+        finally
+        {
+            Done(game);
+        }
+    }
+
+    [Fact]
+    public void J7_MoreDailyCardsAndStickersThanSlotsStillSetTheOtherOffers()
+    {
+        Game game = OpenShop(shop: s =>
+        {
+            ((JArray)s["shopCards"]).Add(new JObject { ["ID"] = 3, ["cardId"] = 3, ["number"] = 2, ["price"] = 200 });
+            for (int id = 7; id <= 8; id++)
+            {
+                ((JArray)s["myShopItems"]).Add(new JObject { ["ID"] = id, ["shopItemId"] = 6, ["myShopItemType"] = "Sticker", ["number"] = 1, ["price"] = 5000, ["stickerId"] = 4 });
+            }
+        });
+        try
+        {
+            Assert.Equal("pw_stickers1", Game.Text("StickerOffer1/Price"));
+            Assert.Equal("pw_newarmy", Game.Text("EarlyAccessCard/Price"));
         }
         finally
         {

@@ -124,7 +124,7 @@ namespace MainMenuUI
         {
             var offerObjectCounter = 0;
             _stickerProducts = new List<MyShopItem>();
-            for (int i = 0; i < MainManager.USERSHOP.shopCards.Count; i++)
+            for (int i = 0; i < MainManager.USERSHOP.shopCards.Count && i < _offerCards.Length; i++)
             {
                 ((IShopOffer)_offerCards[i]).Set(MainManager.USERSHOP.shopCards[i]);
             }
@@ -142,7 +142,7 @@ namespace MainMenuUI
                     _stickerProducts.Add(MainManager.USERSHOP.myShopItems[i]);
 
             }
-            for (int i = 0; i < _stickerProducts.Count; i++)
+            for (int i = 0; i < _stickerProducts.Count && i < _stickerObjectsParent.transform.childCount; i++)
             {
                 _stickerObjectsParent.transform.GetChild(i).GetComponent<IShopOffer>().Set(_stickerProducts[i]);
             }
