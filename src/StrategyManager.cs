@@ -88,10 +88,13 @@ public class StrategyManager : MonoBehaviour {
     public void SetStrategyOne() {
         if (tab2Select)
             PlayerPrefs.SetString("deck", JsonConvert.SerializeObject(NewDeck));
+        tab2Select = false;
         SetTeam(deckCards(user.grids), user.grids);
         SetOtherDeck(deckCards(user.grids));
     }
     public void SetStrategyTwo() {
+        if (tab2Select)
+            return;
         // Before the local layout is shown, the current formation is pushed to the server, so
         // unsaved edits on tab one are committed.
         DialogBox.Instance.ShowLoading();
@@ -177,7 +180,7 @@ public class StrategyManager : MonoBehaviour {
         }
 
         // The "no army" notice appears when every owned card is already in the formation.
-        NGUITools.SetActive(noArmyGo, deckParent.transform.childCount == 0);
+        NGUITools.SetActive(noArmyGo, !user.cards.Except(decks, new IdComparer()).Any());
     }
     /// <summary>
     /// The waits give NGUI a frame or so to register the new children before the table is laid out

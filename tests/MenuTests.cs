@@ -58,6 +58,15 @@ public class MenuTests
             Game.Type("press SaveButton");
             Assert.Equal(1, Cell(JsonConvert.DeserializeObject<Deck[]>(PlayerPrefs.GetString("deck")), first.ID).x);
             Assert.Contains(Player(game).Grids, g => g.UserCardId == first.ID && g.X == 3);
+            // A second click on the shown tab keeps both layouts: tab one's is not stored as tab two's, tab two's is not sent.
+            Game.Type("press Tab1");
+            Game.Type("press Tab1");
+            Assert.Equal(1, Cell(JsonConvert.DeserializeObject<Deck[]>(PlayerPrefs.GetString("deck")), first.ID).x);
+            Game.Type("press Tab2");
+            Assert.True(game.RunUntil(() => Game.Find("Loading") == null));
+            Game.Type("press Tab2");
+            Assert.True(game.RunUntil(() => Game.Find("Loading") == null));
+            Assert.Contains(Player(game).Grids, g => g.UserCardId == first.ID && g.X == 3);
 
             // The next login shows the saved deck.
             game.Launch();
