@@ -58,6 +58,15 @@ public class MenuTests
             Game.Type("press SaveButton");
             Assert.Equal(1, Cell(JsonConvert.DeserializeObject<Deck[]>(PlayerPrefs.GetString("deck")), first.ID).x);
             Assert.Contains(Player(game).Grids, g => g.UserCardId == first.ID && g.X == 3);
+            // A second click on the shown tab keeps both layouts: tab one's is not stored as tab two's, tab two's is not sent.
+            Game.Type("press Tab1");
+            Game.Type("press Tab1");
+            Assert.Equal(1, Cell(JsonConvert.DeserializeObject<Deck[]>(PlayerPrefs.GetString("deck")), first.ID).x);
+            Game.Type("press Tab2");
+            Assert.True(game.RunUntil(() => Game.Find("Loading") == null));
+            Game.Type("press Tab2");
+            Assert.True(game.RunUntil(() => Game.Find("Loading") == null));
+            Assert.Contains(Player(game).Grids, g => g.UserCardId == first.ID && g.X == 3);
 
             // The next login shows the saved deck.
             game.Launch();
@@ -97,6 +106,28 @@ public class MenuTests
             Assert.Equal("1850", Game.Text("TopBar/Stars"));
             Assert.Equal(1850, Player(game).Star);
             Assert.Equal(3, Player(game).Cards.First(c => c.ID == soldier.ID).Degree);
+        }
+    }
+
+    [Fact]
+    public void J5_AHiddenCardIsLeftOut_ACardAtItsTopDegreeOffersNoUpgradeNorBuy()
+    {
+        using (var game = new Game())
+        {
+            // The first card by order is hidden; the next, the Sniper, is at its top degree with 100 copies.
+            game.Server.State.Seed["cards"][0]["cardState"] = "HIDEEN";
+            GameServer.Player.OwnedCard sniper = Player(game).Cards.First(c => c.CardId == 2);
+            sniper.Degree = 6;
+            sniper.Number = 100;
+            game.Launch();
+            Assert.True(game.RunUntil(() => Game.Find("FirstPage") != null));
+            Open(game, "armiesButton", "ArmiesPanel");
+            Assert.Equal("Sniper", Game.Text("Copies/CopyRow(Clone)/Name"));
+            Assert.Null(Game.Find("Copies/CopyRow(Clone)/BuyButton"));
+            Assert.Null(Game.Find("Copies/CopyRow(Clone)/_upgradeAvailableGo"));
+            Assert.Equal("Sniper", Game.Text("Cards/CardRow(Clone)/Name"));
+            Transform[] firstRow = Game.Find("Cards/CardRow(Clone)").GetComponentsInChildren<Transform>(true);
+            Assert.False(firstRow.First(t => t.name == "_upgradeCardPreAvailableGo").gameObject.activeSelf);
         }
     }
 
@@ -204,6 +235,15 @@ public class MenuTests
             Host.RunFrames(30);
             Assert.False(paid);
             Assert.Equal(2050, Player(game).Star);
+
+            // A match starts a new batch (MatchManager): its end event waits for both of its replies.
+            AchievementKeys.Instance.SetAchievementJobZero();
+            var ends = new System.Collections.Generic.List<bool>();
+            AchievementKeys.Instance.OnAchievementJobEnd = () => ends.Add(UserAchievement.FindAchievement("kill50").value == 50 && UserAchievement.FindAchievement("insta").value == 1);
+            AchievementKeys.Instance.AddAchievement("kill50", 50);
+            AchievementKeys.Instance.AddAchievement("insta");
+            Assert.True(game.RunUntil(() => ends.Contains(true)));
+            Assert.Equal(new[] { true }, ends);
         }
     }
 
