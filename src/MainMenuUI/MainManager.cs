@@ -488,9 +488,9 @@ namespace MainMenuUI
                                     {
                                         if (adViewResult == PWShowAdResult.AD_VIEW_COMPELETE)
                                         {
-                                            // The failure callback only closes the loading box.
-                                            // The ad button stays hidden until TaplighCheck runs
-                                            // again.
+                                            // The failure callback only closes the loading box;
+                                            // the ad button keeps its shown ad until TaplighCheck
+                                            // runs again.
                                             ServerManager.Instance.MainVideo(star =>
                                                 {
                                                     // The server returns the new total, not the amount
