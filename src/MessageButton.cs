@@ -28,6 +28,9 @@ public class MessageButton : MonoBehaviour
 
     public void OpenMessagePanel()
     {
+        // An empty or null list has no message to show, so the panel does not open.
+        if (MainManager.MESSAGES == null || MainManager.MESSAGES.Count == 0)
+            return;
         _animator.SetBool("open", true);
         _animator.SetBool("newMessage", false);
         StartCoroutine(OpenPanelDelay());

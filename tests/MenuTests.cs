@@ -240,6 +240,14 @@ public class MenuTests
             Assert.True(game.RunUntil(() => Game.Find("InboxPanel") == null));
             Assert.True(MainManager.MESSAGES.Last().seen);
             Assert.Contains(4L, Player(game).SeenMessages);
+
+            // An empty inbox opens no panel.
+            ((Newtonsoft.Json.Linq.JArray)game.Server.State.Seed["messages"]).Clear();
+            game.Launch();
+            Assert.True(game.RunUntil(() => Game.Find("FirstPage") != null && MainManager.MESSAGES.Count == 0));
+            Game.Type("press MessageButton");
+            Host.RunFor(2);
+            Assert.Null(Game.Find("InboxPanel"));
         }
     }
 
