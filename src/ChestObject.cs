@@ -206,18 +206,18 @@ public class ChestObject : MonoBehaviour
                 {
                     
 
-                    // Reads the dictionary without ContainsKey, so an OPENING backpack must
-                    // already have its entry in TimeManager.
-                    if (User.Instance.medal >=
-                        GameConstants.MedalCountForOpenChest((float) TimeManager.Instance.ChestRemainingTime[_userChest.ID]))
+                    // The cost is taken once, at the tap; a countdown that ended meanwhile (its
+                    // entry removed by Update) costs nothing.
+                    TimeManager.Instance.ChestRemainingTime.TryGetValue(_userChest.ID, out var remainingTime);
+                    var medalCost = GameConstants.MedalCountForOpenChest((float) remainingTime);
+                    if (User.Instance.medal >= medalCost)
                     {
                         ServerManager.Instance.OpenChest(_userChest.ID,true, result =>
                         {
-                            // The cost is recomputed from the remaining time at reply time, which
-                            // can be lower than the cost that was checked.
-                            User.Instance.medal -=
-                                GameConstants.MedalCountForOpenChest(
-                                    (float) TimeManager.Instance.ChestRemainingTime[_userChest.ID]);
+                            // The medals checked are the medals taken, and the opened backpack no
+                            // longer counts down, so another one may be unlocked.
+                            User.Instance.medal -= medalCost;
+                            TimeManager.Instance.ChestRemainingTime.Remove(_userChest.ID);
                             
                             NGUITools.SetActive(OpenChestManager.Instance.gameObject,true);
                             OpenChestManager.Instance.Set(result, true);

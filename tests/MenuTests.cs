@@ -146,6 +146,36 @@ public class MenuTests
     }
 
     [Fact]
+    public void J6_AnUnlockingChestOpenedForMedalsLetsAnotherUnlock_ItsCostIsTheOneChecked()
+    {
+        using (var game = Menu())
+        {
+            // woodBackpack, while it unlocks, opens for ceil(3 * 5) = 15 medals; it counts down no more, so silverBackpack unlocks.
+            var chest2 = Player(game).Chests.First(c => c.Slot == 2);
+            Game.Type("press Chest1/ChestButton");
+            Game.Type("press ChestPanelButton");
+            Assert.True(game.RunUntil(() => Game.Text("Chest1/_gemLabel") == "15"));
+            Game.Type("press Chest1/ChestButton");
+            Game.Type("press ChestPanelButton");
+            TakeRewards(game);
+            Assert.Equal(85, Player(game).Medal);
+            Game.Type("press Chest2/ChestButton");
+            Game.Type("press ChestPanelButton");
+            Assert.True(game.RunUntil(() => TimeManager.Instance.ChestRemainingTime.ContainsKey(chest2.ID)));
+            Assert.Equal(85, Player(game).Medal);
+
+            // Its countdown ends before the reply: the 40 medals checked are taken, then its medal reward (2).
+            Game.Type("press Chest2/ChestButton");
+            Game.Type("press ChestPanelButton");
+            TimeManager.Instance.ChestRemainingTime[chest2.ID] = 0;
+            Assert.True(game.RunUntil(() => Game.Find("OpenChestPanel") != null));
+            Assert.Equal(45, User.Instance.medal);
+            TakeRewards(game);
+            Assert.Equal(47, User.Instance.medal);
+        }
+    }
+
+    [Fact]
     public void J6_OpenFreeAndWarChestsGiveTheirRewards_TheVideoBonusOnce()
     {
         using (var game = Menu())
