@@ -479,7 +479,7 @@ public class OpenChestManager : MonoBehaviour {
 
             switch (card.rewardType) {
                 case RewardType.STAR:
-                    var starNumber = card.newNumber - User.Instance.star;
+                    var starNumber = card.newNumber;
                     NGUITools.SetActive(_counterGo, true);
                     NGUITools.SetActive(_newCardGo, false);
 
@@ -494,7 +494,7 @@ public class OpenChestManager : MonoBehaviour {
                         SetEventCategory("Finance").SetEventAction("Source Star Backpack: " + starNumber));
                     break;
                 case RewardType.MEDAL:
-                    var medalNumber = card.newNumber - User.Instance.medal;
+                    var medalNumber = card.newNumber;
                     NGUITools.SetActive(_counterGo, true);
                     NGUITools.SetActive(_newCardGo, false);
                     _cardCountLabel.text = string.Format(Localization.Get("cardCountChest"), card.newNumber);

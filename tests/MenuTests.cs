@@ -165,6 +165,7 @@ public class MenuTests
             Assert.Equal(85, Player(game).Medal);
 
             // Its countdown ends before the reply: the 40 medals checked are taken, then its medal reward (2).
+            int star = User.Instance.star;
             Game.Type("press Chest2/ChestButton");
             Game.Type("press ChestPanelButton");
             TimeManager.Instance.ChestRemainingTime[chest2.ID] = 0;
@@ -172,6 +173,9 @@ public class MenuTests
             Assert.Equal(45, User.Instance.medal);
             TakeRewards(game);
             Assert.Equal(47, User.Instance.medal);
+            var logged = GoogleAnalyticManager.Instance.googleAnalytics.events.Select(e => e.action).ToList();
+            Assert.Contains("Source Medal Backpack: 2", logged);
+            Assert.Contains("Source Star Backpack: " + (User.Instance.star - star), logged);
         }
     }
 
