@@ -28,6 +28,8 @@ public class RoadmapObject : MonoBehaviour {
         if (reward.type == TourRewardType.Star)
         {
             NGUITools.SetActive(_stGo,true);
+            NGUITools.SetActive(_mdGo, false);
+            NGUITools.SetActive(_cdGo, false);
             NGUITools.SetActive(_starGo, true);
             NGUITools.SetActive(_medalGo, false);
             NGUITools.SetActive(_cardGo, false);
@@ -35,6 +37,8 @@ public class RoadmapObject : MonoBehaviour {
         else if (reward.type == TourRewardType.Medal)
         {
             NGUITools.SetActive(_mdGo, true);
+            NGUITools.SetActive(_stGo, false);
+            NGUITools.SetActive(_cdGo, false);
             NGUITools.SetActive(_starGo, false);
             NGUITools.SetActive(_medalGo, true);
             NGUITools.SetActive(_cardGo, false);
@@ -42,6 +46,8 @@ public class RoadmapObject : MonoBehaviour {
         else if (reward.type == TourRewardType.Card)
         {
             NGUITools.SetActive(_cdGo, true);
+            NGUITools.SetActive(_stGo, false);
+            NGUITools.SetActive(_mdGo, false);
             NGUITools.SetActive(_starGo, false);
             NGUITools.SetActive(_medalGo, false);
             NGUITools.SetActive(_cardGo, true);

@@ -299,6 +299,8 @@ public class MenuTests
             Assert.Equal("soldierTour", User.Instance.tour.tour.name);
             Assert.Equal(1, Player(game).Tour.TourId);
             Assert.Equal("soldierTour", Game.Text("TournomentPanel/Name"));
+            // Each step shows its own reward's mark only: the first medal mark is on the second step (stars, medals, ...).
+            Assert.Equal(Game.Find("TournomentPanel/Roadmap").transform.GetChild(1), Game.Find("Roadmap/RoadmapStep(Clone)/_mdGo").transform.parent);
 
             User.Instance.tour = null;
             User.Instance.medal = 5;
