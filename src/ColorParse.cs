@@ -9,7 +9,7 @@ public class ColorParse : MonoBehaviour
     public static Color Parse(string colorString)
     {
         var start = colorString.IndexOf("(");
-        var count = colorString.IndexOf(")") - start - 2;
+        var count = colorString.IndexOf(")") - start - 1;
         var array = colorString.Substring(start+1,count).Split(',');
         float.TryParse(array[0], out var r);
         float.TryParse(array[1], out var g);

@@ -12,4 +12,11 @@ public class RulesTests
         Assert.Equal(text, UnixTimeStamp.SecondToStringDate(seconds));
         Assert.Equal(text, UnixTimeStamp.SecondToStringDateNormal(seconds));
     }
+
+    [Fact]
+    public void MatchTimeAndTheKeptColourReadTheirLastField()
+    {
+        Assert.Equal("02:05", UnixTimeStamp.MatchTimeFormat(125));
+        Assert.Equal(UnityEngine.Color.red, ColorParse.Parse("RGBA(1, 0, 0, 1)"));
+    }
 }
