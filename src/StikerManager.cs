@@ -139,9 +139,9 @@ public class StickerManager : MonoBehaviour
         var stickerData = new StickerData();
         stickerData.userId = User.Instance.ID;
         stickerData.stickerName = stickerName;
-        // Picks one of ten localized description variants; Random.Range with ints excludes the
-        // upper bound, so the suffix is 1 to 10.
-        stickerData.descriptionKey = Localization.Get("sticker_" + stickerName + "_" + UnityEngine.Random.Range(1, 11));
+        // Picks one of ten description keys, localized by ShowSticker on each screen; Random.Range
+        // with ints excludes the upper bound, so the suffix is 1 to 10.
+        stickerData.descriptionKey = "sticker_" + stickerName + "_" + UnityEngine.Random.Range(1, 11);
         // Listeners receive the whole StickerData, not just the name. The default is an empty
         // lambda, so this call never hits a null delegate.
         this.onSendSticker(stickerData);
