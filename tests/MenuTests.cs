@@ -177,6 +177,40 @@ public class MenuTests
     }
 
     [Fact]
+    public void J6_AnUnlockingChestOpenedForMedalsLetsAnotherUnlock_ItsCostIsTheOneChecked()
+    {
+        using (var game = Menu())
+        {
+            // woodBackpack, while it unlocks, opens for ceil(3 * 5) = 15 medals; it counts down no more, so silverBackpack unlocks.
+            var chest2 = Player(game).Chests.First(c => c.Slot == 2);
+            Game.Type("press Chest1/ChestButton");
+            Game.Type("press ChestPanelButton");
+            Assert.True(game.RunUntil(() => Game.Text("Chest1/_gemLabel") == "15"));
+            Game.Type("press Chest1/ChestButton");
+            Game.Type("press ChestPanelButton");
+            TakeRewards(game);
+            Assert.Equal(85, Player(game).Medal);
+            Game.Type("press Chest2/ChestButton");
+            Game.Type("press ChestPanelButton");
+            Assert.True(game.RunUntil(() => TimeManager.Instance.ChestRemainingTime.ContainsKey(chest2.ID)));
+            Assert.Equal(85, Player(game).Medal);
+
+            // Its countdown ends before the reply: the 40 medals checked are taken, then its medal reward (2).
+            int star = User.Instance.star;
+            Game.Type("press Chest2/ChestButton");
+            Game.Type("press ChestPanelButton");
+            TimeManager.Instance.ChestRemainingTime[chest2.ID] = 0;
+            Assert.True(game.RunUntil(() => Game.Find("OpenChestPanel") != null));
+            Assert.Equal(45, User.Instance.medal);
+            TakeRewards(game);
+            Assert.Equal(47, User.Instance.medal);
+            var logged = GoogleAnalyticManager.Instance.googleAnalytics.events.Select(e => e.action).ToList();
+            Assert.Contains("Source Medal Backpack: 2", logged);
+            Assert.Contains("Source Star Backpack: " + (User.Instance.star - star), logged);
+        }
+    }
+
+    [Fact]
     public void J6_OpenFreeAndWarChestsGiveTheirRewards_TheVideoBonusOnce()
     {
         using (var game = Menu())
@@ -280,6 +314,14 @@ public class MenuTests
             Assert.True(game.RunUntil(() => Game.Find("InboxPanel") == null));
             Assert.True(MainManager.MESSAGES.Last().seen);
             Assert.Contains(4L, Player(game).SeenMessages);
+
+            // An empty inbox opens no panel.
+            ((Newtonsoft.Json.Linq.JArray)game.Server.State.Seed["messages"]).Clear();
+            game.Launch();
+            Assert.True(game.RunUntil(() => Game.Find("FirstPage") != null && MainManager.MESSAGES.Count == 0));
+            Game.Type("press MessageButton");
+            Host.RunFor(2);
+            Assert.Null(Game.Find("InboxPanel"));
         }
     }
 
@@ -297,6 +339,8 @@ public class MenuTests
             Assert.Equal("soldierTour", User.Instance.tour.tour.name);
             Assert.Equal(1, Player(game).Tour.TourId);
             Assert.Equal("soldierTour", Game.Text("TournomentPanel/Name"));
+            // Each step shows its own reward's mark only: the first medal mark is on the second step (stars, medals, ...).
+            Assert.Equal(Game.Find("TournomentPanel/Roadmap").transform.GetChild(1), Game.Find("Roadmap/RoadmapStep(Clone)/_mdGo").transform.parent);
 
             User.Instance.tour = null;
             User.Instance.medal = 5;
