@@ -75,6 +75,10 @@ public class StartTests
             Assert.Equal("2000", Game.Text("TopBar/Stars"));
             Assert.Equal("100", Game.Text("TopBar/Medals"));
             Assert.Equal("450", Game.Text("TopBar/Trophies"));
+
+            // A login the server refuses (401: no device id to name the player) shows the connection error.
+            game.Launch("");
+            Assert.True(game.RunUntil(() => Game.Text("Dialog/Message") == "connectError"));
         }
     }
 }

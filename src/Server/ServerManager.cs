@@ -62,7 +62,7 @@ namespace Server
 						onSucceed(JsonConvert.DeserializeObject<User>(data));
 						break;
 					case 401:
-
+						onError();
 						break;
 					case 404:
 						onNotRegister();
