@@ -80,7 +80,7 @@ namespace Server
 			public string name;
 			public MarketType marketType;
 		}
-		public void Register(string nickName, Action onError)
+		public void Register(string nickName, Action onError, int retries = 3)
 		{
 			string uri = serverUri + "/user";
 
@@ -104,7 +104,10 @@ namespace Server
 						onError();
 						break;
 					case 404:
-						Register(nickName, ()=> { });
+						if (retries > 0)
+							Register(nickName, onError, retries - 1);
+						else
+							onError();
 						break;
 					case 500:
 						onError();
