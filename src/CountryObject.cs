@@ -13,7 +13,7 @@ public class CountryObject : MonoBehaviour {
             User.Instance.country = gameObject.name;
             MainMenuUI.SettingManager.Instance.RefreshCountry();
         },()=> 
-        { });
+        { DialogBox.Instance.CloseLoading(); });
     }
 
 }

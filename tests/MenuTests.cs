@@ -309,6 +309,14 @@ public class MenuTests
             Assert.Equal("Germany", Player(game).Country);
             Assert.Null(Game.Find("CountryPanel"));
             Assert.Equal("Germany", Game.Find("SettingPanel/Country").GetComponent<UISprite>().spriteName);
+
+            // A change the server refuses (404: it does not know the device) closes the loading view.
+            ServerManager.Instance.deviceId = "device-unknown";
+            Game.Type("press CountryButton");
+            Game.Type("press Brazil");
+            Assert.NotNull(Game.Find("DialogBox/Loading"));
+            Assert.True(game.RunUntil(() => Game.Find("DialogBox/Loading") == null));
+            Assert.Equal("Germany", User.Instance.country);
         }
     }
 
