@@ -58,7 +58,7 @@ public class RequestManager : MonoBehaviour {
 
 	IEnumerator PostRequest (string uri, string postData, string authorization, Newtonsoft.Json.Serialization.Action<long, string> response) {
 		byte[] postArray = Encoding.UTF8.GetBytes (postData);
-		using (UnityWebRequest www = UnityWebRequest.Post (uri, "POST")) {
+		using (UnityWebRequest www = UnityWebRequest.Post (uri, string.Empty)) {
 			if (!string.IsNullOrEmpty (postData)) {
 				UploadHandlerRaw uH = new UploadHandlerRaw (postArray);
 				www.uploadHandler = uH;

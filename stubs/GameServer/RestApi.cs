@@ -131,7 +131,7 @@ namespace GameServer
             }
             catch (JsonReaderException)
             {
-                // MainVideo/MatchVideo post the form text "POST": no JSON, no fields.
+                // A body that is not JSON (form text) carries no fields.
                 body = new JObject();
             }
             Reply reply;
