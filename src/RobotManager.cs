@@ -55,7 +55,7 @@ public class RobotManager : MonoBehaviour
         {
             a = -1;
         }
-        Vector3 temp = new Vector3(other.x + 100 * a, m * (other.x + 100 * a));
+        Vector3 temp = new Vector3(other.x + 100 * a, other.y + m * 100 * a);
         float x1 = (float)(Math.Cos(deg * Math.PI / 180) * temp.x - Math.Sin(deg * Math.PI / 180) * temp.y);
         float y1 = (float)(Math.Sin(deg * Math.PI / 180) * temp.x + Math.Cos(deg * Math.PI / 180) * temp.y);
         return new Vector3(x1, y1);
@@ -534,7 +534,7 @@ public class RobotManager : MonoBehaviour
                 for (int j = 0; j < 7; j++)
                 {
                     RaycastHit hit;
-                    if (Physics.Linecast(myArmy.transform.position, RayTarget(origin, target, 0), out hit))
+                    if (Physics.Linecast(origin.position, RayTarget(origin, target, 0), out hit))
                     {
                         Army hitArmy = hit.collider.GetComponent<Army>();
                         if (hitArmy != null)
@@ -552,7 +552,7 @@ public class RobotManager : MonoBehaviour
 
                             float y1 = -m * (x1);
                             origin = hitArmy.transform;
-                            target = new Vector3(x1, y1);
+                            target = new Vector3(origin.position.x + x1, origin.position.y + y1);
                             sum += EstimateScore(myArmy, hitArmy);
                         }
                         else
@@ -687,7 +687,7 @@ public class RobotManager : MonoBehaviour
                             myArmy.transform.position.y + b + y);
                         RaycastHit hit;
                         if (Physics.Linecast(origin,
-                            new Vector3(x * (origin.x + 20), y * (origin.y + 20)),
+                            new Vector3(origin.x + x * 20, origin.y + y * 20),
                             out hit))
                         {
                             Army hitArmy = hit.collider.GetComponent<Army>();

@@ -1,9 +1,10 @@
 // J16 offline match against the bot, through the menu scene's match objects and the example's unit prefabs, with
 // shots aimed by touches at screen points (the example's touch input); and the damage rules of Army.CalculateHealth
-// on units built from those prefabs.
+// and the bot's scoring of shots, on units built from those prefabs.
 using System;
 using System.Collections.Generic;
 using System.Linq;
+using System.Reflection;
 using Example;
 using Example.Units;
 using Server;
@@ -155,6 +156,42 @@ public class MatchTests
         shot.Damage = 25;
         shielded.CalculateHealth(shot);
         Assert.Equal(100 - 12, shielded.Health);
+        Host.Reset();
+    }
+
+    // A unit as NewUnit makes it (damage 20), at a point of the field.
+    private static Army At(string name, PlayerType side, float x, float y, int health = 100)
+    {
+        Army army = NewUnit(name, 100, side);
+        army.Health = health;
+        army.transform.parent.position = new Vector3(x, y);
+        return army;
+    }
+
+    // The bot's score of a shot by the first unit at the units of the other side (one of RobotManager's scorings), on a
+    // fresh field of the given units.
+    private static BestScoreStruct BotScore(string scoring, Func<Army[]> units)
+    {
+        Host.Reset();
+        var prefabs = new GameObject("Prefabs").AddComponent<Prefabs>();
+        UnitPrefabs.Fill(prefabs);
+        prefabs.OnEnable();
+        Army[] armies = units();
+        var args = new object[] { armies[0], armies.Where(a => a.PlayerType == armies[0].PlayerType).ToList(), armies.Where(a => a.PlayerType != armies[0].PlayerType).ToList(), 1, 0 };
+        MethodInfo method = typeof(RobotManager).GetMethod(scoring, BindingFlags.NonPublic | BindingFlags.Instance);
+        return (BestScoreStruct)method.Invoke(new GameObject("Bot").AddComponent<RobotManager>(), args.Take(method.GetParameters().Length).ToArray());
+    }
+
+    [Fact]
+    public void J16_BotScoresEachShotWhereItFlies()
+    {
+        const PlayerType P = PlayerType.Player, O = PlayerType.Opponent;
+        // The same shot scores alike wherever the field lies: a soldier's line and a firecracker's sparks meet the tank, a
+        // laser goes on from the tank to the soldier above it.
+        Func<float, int> soldier = y => BotScore("DefaultScore", () => new[] { At("SimpleSoldier", P, -3, y), At("SimpleTank", O, 3, y) }).bestScore;
+        Func<float, int> firecracker = y => BotScore("FireCrackerScore", () => new[] { At("Firecracker", P, -3, y), At("SimpleTank", O, 3, y) }).bestScore;
+        Func<float, int> laser = y => BotScore("LaserScore", () => new[] { At("Laser", P, -3, y - 1), At("SimpleTank", O, 3, y + 1), At("SimpleSoldier", O, 0, y + 2) }).bestScore;
+        Assert.Equal(new[] { 20, 20, 20, 20, 40, 40 }, new[] { soldier(0), soldier(20), firecracker(0), firecracker(20), laser(0), laser(20) });
         Host.Reset();
     }
 
