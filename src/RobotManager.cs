@@ -938,9 +938,10 @@ public class RobotManager : MonoBehaviour
             }
         }
 
-        // Tesla hits both sides. A hit on a unit of the shooter's own side gives the same value,
-        // but negative.
-        if (bot.armyName == "Tesla")
+        // Tesla hits both sides. For it and the Microwave, whose lines TeslaScore also casts
+        // through own units, a hit on a unit of the shooter's own side gives the same value, but
+        // negative.
+        if (bot.armyName == "Tesla" || bot.armyName == "Microwave")
         {
             if (player.PlayerType == bot.PlayerType)
             {

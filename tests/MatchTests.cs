@@ -192,6 +192,8 @@ public class MatchTests
         Func<float, int> firecracker = y => BotScore("FireCrackerScore", () => new[] { At("Firecracker", P, -3, y), At("SimpleTank", O, 3, y) }).bestScore;
         Func<float, int> laser = y => BotScore("LaserScore", () => new[] { At("Laser", P, -3, y - 1), At("SimpleTank", O, 3, y + 1), At("SimpleSoldier", O, 0, y + 2) }).bestScore;
         Assert.Equal(new[] { 20, 20, 20, 20, 40, 40 }, new[] { soldier(0), soldier(20), firecracker(0), firecracker(20), laser(0), laser(20) });
+        // A microwave's line through an own unit to the tank: the own unit counts against it, as for a Tesla.
+        Assert.Equal(0, BotScore("TeslaScore", () => new[] { At("Microwave", P, -3, 0), At("SimpleSoldier", P, -2, 0), At("SimpleTank", O, 3, 0) }).bestScore);
         Host.Reset();
     }
 
