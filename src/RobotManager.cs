@@ -1272,7 +1272,7 @@ public class RobotManager : MonoBehaviour
                 out hit))
             {
                 Army army = hit.collider.GetComponent<Army>();
-                if (army.ArmyType == ArmyType.HUMAN && army.gameObject.activeSelf && army.Health < army.MaxHealth)
+                if (army != null && army.ArmyType == ArmyType.HUMAN && army.gameObject.activeSelf && army.Health < army.MaxHealth)
                 {
                     sum = EstimateScore(myArmy, army);
                 }
@@ -1305,7 +1305,9 @@ public class RobotManager : MonoBehaviour
     public void EngineerBullet(Army botArmy)
     {
         BestScoreStruct result = EngineerScore(botArmy, _botArmies, _playerArmies);
-        if (result.bestScore > maxScore)
+        // With no damaged vehicle the best score stays 0 and no target is recorded, so the
+        // Engineer is not chosen.
+        if (result.bestScore > maxScore && result.bestScore > 0)
         {
             _targetArmy = result.targetArmy;
             _selectedArmy = botArmy;

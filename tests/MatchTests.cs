@@ -194,6 +194,18 @@ public class MatchTests
         Assert.Equal(new[] { 20, 20, 20, 20, 40, 40 }, new[] { soldier(0), soldier(20), firecracker(0), firecracker(20), laser(0), laser(20) });
         // A microwave's line through an own unit to the tank: the own unit counts against it, as for a Tesla.
         Assert.Equal(0, BotScore("TeslaScore", () => new[] { At("Microwave", P, -3, 0), At("SimpleSoldier", P, -2, 0), At("SimpleTank", O, 3, 0) }).bestScore);
+        // A doctor whose line to a wounded soldier meets a wall first scores nothing.
+        Assert.Equal(0, BotScore("DoctorScore", () =>
+        {
+            new GameObject("Wall").AddComponent<BoxCollider>().transform.position = new Vector3(-1.9f, 0);
+            return new[] { At("Doctor", O, -3, 0), At("SimpleSoldier", O, -1, 0, 50), At("SimpleTank", P, 3, 0) };
+        }).bestScore);
+        // An engineer with no damaged vehicle has nothing to repair, and the bot does not choose it.
+        Army engineer = null;
+        Assert.Equal(0, BotScore("EngineerScore", () => new[] { engineer = At("Engineer", O, 3, 0), At("SimpleTank", O, 4, 0), At("SimpleTank", P, -3, 0) }).bestScore);
+        var bot = UnityEngine.Object.FindObjectOfType<RobotManager>();
+        bot.EngineerBullet(engineer);
+        Assert.Null(typeof(RobotManager).GetField("_selectedArmy", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(bot));
         Host.Reset();
     }
 
