@@ -55,7 +55,7 @@ public class RobotManager : MonoBehaviour
         {
             a = -1;
         }
-        Vector3 temp = new Vector3(other.x + 100 * a, m * (other.x + 100 * a));
+        Vector3 temp = new Vector3(other.x + 100 * a, other.y + m * 100 * a);
         float x1 = (float)(Math.Cos(deg * Math.PI / 180) * temp.x - Math.Sin(deg * Math.PI / 180) * temp.y);
         float y1 = (float)(Math.Sin(deg * Math.PI / 180) * temp.x + Math.Cos(deg * Math.PI / 180) * temp.y);
         return new Vector3(x1, y1);
@@ -534,7 +534,7 @@ public class RobotManager : MonoBehaviour
                 for (int j = 0; j < 7; j++)
                 {
                     RaycastHit hit;
-                    if (Physics.Linecast(myArmy.transform.position, RayTarget(origin, target, 0), out hit))
+                    if (Physics.Linecast(origin.position, RayTarget(origin, target, 0), out hit))
                     {
                         Army hitArmy = hit.collider.GetComponent<Army>();
                         if (hitArmy != null)
@@ -552,7 +552,7 @@ public class RobotManager : MonoBehaviour
 
                             float y1 = -m * (x1);
                             origin = hitArmy.transform;
-                            target = new Vector3(x1, y1);
+                            target = new Vector3(origin.position.x + x1, origin.position.y + y1);
                             sum += EstimateScore(myArmy, hitArmy);
                         }
                         else
@@ -687,7 +687,7 @@ public class RobotManager : MonoBehaviour
                             myArmy.transform.position.y + b + y);
                         RaycastHit hit;
                         if (Physics.Linecast(origin,
-                            new Vector3(x * (origin.x + 20), y * (origin.y + 20)),
+                            new Vector3(origin.x + x * 20, origin.y + y * 20),
                             out hit))
                         {
                             Army hitArmy = hit.collider.GetComponent<Army>();
@@ -938,9 +938,10 @@ public class RobotManager : MonoBehaviour
             }
         }
 
-        // Tesla hits both sides. A hit on a unit of the shooter's own side gives the same value,
-        // but negative.
-        if (bot.armyName == "Tesla")
+        // Tesla hits both sides. For it and the Microwave, whose lines TeslaScore also casts
+        // through own units, a hit on a unit of the shooter's own side gives the same value, but
+        // negative.
+        if (bot.armyName == "Tesla" || bot.armyName == "Microwave")
         {
             if (player.PlayerType == bot.PlayerType)
             {
@@ -1271,7 +1272,7 @@ public class RobotManager : MonoBehaviour
                 out hit))
             {
                 Army army = hit.collider.GetComponent<Army>();
-                if (army.ArmyType == ArmyType.HUMAN && army.gameObject.activeSelf && army.Health < army.MaxHealth)
+                if (army != null && army.ArmyType == ArmyType.HUMAN && army.gameObject.activeSelf && army.Health < army.MaxHealth)
                 {
                     sum = EstimateScore(myArmy, army);
                 }
@@ -1304,7 +1305,9 @@ public class RobotManager : MonoBehaviour
     public void EngineerBullet(Army botArmy)
     {
         BestScoreStruct result = EngineerScore(botArmy, _botArmies, _playerArmies);
-        if (result.bestScore > maxScore)
+        // With no damaged vehicle the best score stays 0 and no target is recorded, so the
+        // Engineer is not chosen.
+        if (result.bestScore > maxScore && result.bestScore > 0)
         {
             _targetArmy = result.targetArmy;
             _selectedArmy = botArmy;
