@@ -123,7 +123,8 @@ public class DialogBox : MonoBehaviour
         NGUITools.SetActive(wifiGo, true);
         GoogleAnalyticManager.Instance.googleAnalytics.LogEvent(new EventHitBuilder().SetEventCategory("Dialog Box").SetEventAction("Show WIFI"));
         // If the wifi notice is still up after 60 seconds, the client gives up and returns to the
-        // menu with an error.
+        // menu with an error. An earlier notice's wait stops, so the 60 seconds count from this one.
+        StopAllCoroutines();
         StartCoroutine(ShowDisconnect());
     }
 

@@ -243,10 +243,24 @@ public class OnlineTests
 
             relay.DropAll();
             Assert.True(game.RunUntil(() => Game.Find("WifiDialog") != null));
+            float shown = Time.time;
             // The socket reconnects by itself (3 s later), closes the dialog and repeats the same request.
+            // (Waits on the socket run no frames, so the game's clock stays near the drop.)
+            Assert.True(SpinWait.SpinUntil(() => relay.Accepted >= 2, 15000));
             Assert.True(game.RunUntil(() => Game.Find("WifiDialog") == null, 15));
-            Assert.True(relay.Accepted >= 2);
             Assert.Equal(1, PendingOnServer(game));
+
+            // Dropped again half a minute later: the dialog's minute counts from this drop, not from the first.
+            Host.RunFor(30f);
+            relay.Refuse = true;
+            relay.DropAll();
+            Assert.True(game.RunUntil(() => Game.Find("WifiDialog") != null));
+            Host.RunFor(shown + 61f - Time.time);
+            Assert.NotNull(Game.Find("WifiDialog"));
+            Assert.NotNull(Game.Find("MatchMaking"));
+            relay.Refuse = false;
+            Assert.True(SpinWait.SpinUntil(() => relay.Accepted >= 3, 15000));
+            Assert.True(game.RunUntil(() => Game.Find("WifiDialog") == null, 15));
 
             game.Server.Realtime.RobotWait = TimeSpan.Zero;
             WaitForFirstTurn(game);
@@ -423,6 +437,8 @@ public class OnlineTests
         private readonly TcpListener _listener = new TcpListener(IPAddress.Loopback, 0);
         private readonly List<TcpClient> _open = new List<TcpClient>();
         public int Accepted;
+        // While set, a new connection is closed at once, as with no network.
+        public bool Refuse;
 
         public Relay(int serverPort)
         {
@@ -432,6 +448,11 @@ public class OnlineTests
                 while (true)
                 {
                     TcpClient client = await _listener.AcceptTcpClientAsync();
+                    if (Refuse)
+                    {
+                        client.Close();
+                        continue;
+                    }
                     var server = new TcpClient();
                     await server.ConnectAsync(IPAddress.Loopback, serverPort);
                     lock (_open)
