@@ -70,6 +70,7 @@ public class Firecracker : Army
                             data = JsonConvert.SerializeObject(data)
                         };
 
+                        Deselect();
                         sendData.Invoke(dataSend);
                     }
                     

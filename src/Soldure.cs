@@ -79,6 +79,7 @@ public class Soldure : Army
                                 // range) is sent, and the shot plays when the data comes back
                                 // through ShowOnline.
                                 ReleaseSelect();
+                                Deselect();
                                 TankBulletData tankBulletData = new TankBulletData();
                                 var quaternion = Quaternion.Euler(0f, 0f, Mathf.Atan2(hit.collider.transform.position.y - transform.position.y, hit.collider.transform.position.x - transform.position.x) * Mathf.Rad2Deg).ToTSQuaternion();
                                 tankBulletData.x = quaternion.x;
@@ -130,6 +131,8 @@ public class Soldure : Army
                         }
                         else
                         {
+                            ReleaseSelect();
+                            Deselect();
                             TankBulletData tankBulletData = new TankBulletData();
                             var quaternion = Quaternion.Euler(0f, 0f, Mathf.Atan2(hit.point.y - transform.position.y, hit.point.x - transform.position.x) * Mathf.Rad2Deg).ToTSQuaternion();
                             tankBulletData.x = quaternion.x;

@@ -111,6 +111,40 @@ public class OnlineTests
         }
     }
 
+    [Fact]
+    public void J17_APointUnitsShotIsSentOnce_FurtherTapsBeforeItComesBackSendNothing()
+    {
+        using (var game = new Game())
+        using (var rival = new Rival(game.Server.RealtimeUrl, "device-0002"))
+        {
+            // The grenade thrower (it aims at any point) in the tank's place, beside the sniper (it aims at enemies).
+            var tester = game.Server.State.FindByDevice("device-0001");
+            uint Owned(uint card) => tester.Cards.First(c => c.CardId == card).ID;
+            tester.Grids.First(g => g.UserCardId == Owned(7)).UserCardId = Owned(8);
+            StartAgainst(rival, game);
+            Army gunner = Unit("MachineGun", PlayerType.Opponent);
+            foreach (string name in new[] { "Sniper", "Grenade" })
+            {
+                game.Server.State.Advance(game.Server.Realtime.TurnTimeout + game.Server.Realtime.TurnGrace);
+                Assert.True(game.RunUntil(() => MatchManager.turn == PlayerType.Player));
+                // Select the unit, tap the rival's gunner, tap it again; what the unit sends is held back until then.
+                Army unit = Unit(name, PlayerType.Player);
+                Action<object> send = unit.sendData;
+                var sent = new List<object>();
+                unit.sendData = sent.Add;
+                foreach (Army at in new[] { unit, gunner, gunner })
+                {
+                    Touches.Tap(Touches.OnScreen(at.transform.position));
+                }
+                Assert.True(game.RunUntil(() => Touches.Pending == 0));
+                Host.RunFrames(2);
+                Assert.Single(sent);
+                send(sent[0]);
+                Assert.True(game.RunUntil(() => MatchManager.turn == PlayerType.Opponent), name);
+            }
+        }
+    }
+
     // The rival's turn runs out; a second after the turn change this side sends its state's hash for turn 1, which
     // differs from the rival's: the server's request for the left side's state.
     private static JObject HashesDiffer(Game game, Rival rival)
