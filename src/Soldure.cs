@@ -245,12 +245,11 @@ public class Soldure : Army
                     if (!_cowBoy)
                     {
                         // The second phase drops the random offset and settles on the exact aim.
-                        // The cowboy branch keeps the offset.
                         helper[i].transform.rotation = Quaternion.Lerp(helper[i].transform.rotation, Quaternion.Euler(new Vector3(transform.rotation.eulerAngles.x, transform.rotation.eulerAngles.y, rotate + (etta * endQuaternion.eulerAngles.z))), elapsedTime2 / GameConstants.ElapsedTimeFake2);
                     }
                     else
                     {
-                        helper[i].transform.rotation = Quaternion.Lerp(helper[i].transform.rotation, Quaternion.Euler(new Vector3(transform.rotation.eulerAngles.x, transform.rotation.eulerAngles.y, random + (etta * endQuaternions[i].eulerAngles.z))), elapsedTime2 / GameConstants.ElapsedTimeFake2);
+                        helper[i].transform.rotation = Quaternion.Lerp(helper[i].transform.rotation, Quaternion.Euler(new Vector3(transform.rotation.eulerAngles.x, transform.rotation.eulerAngles.y, rotate + (etta * endQuaternions[i].eulerAngles.z))), elapsedTime2 / GameConstants.ElapsedTimeFake2);
                     }
                 }
                 yield return new WaitForEndOfFrame();
