@@ -187,7 +187,7 @@ public class DragAndDropSnap : UIDragDropItem
                 Restart();
             }
         }
-        else
+        else if (!GameConstants.TutorialMode)
         {
             // Trenches use a bounds check with 7 and 6 passed instead of the defaults.
             if (!snap.grid.IsInsideGridBounds(snap.col,snap.row,7,6))

@@ -143,6 +143,20 @@ public class TutorialTests
             GameObject reserve = Game.Find("Reserve/ReserveCard(Clone)");
             Animator hand = Game.Find("DragHand").GetComponent<Animator>();
 
+            // Slot 1 as a trench (as a Trench card sets it; slot 2 stands above it) dropped on an empty cell: the page
+            // gets the drop once, and the slot goes back.
+            GameObject slot1 = Game.Find("Slot1");
+            DragAndDropSnap snap = slot1.GetComponent<DragAndDropSnap>();
+            System.Action<Vector3> drop = snap.onDragEnd;
+            int drops = 0;
+            snap.onDragEnd = p => { drops++; drop(p); };
+            slot1.GetComponent<ArmyStrategyObject>().isTrench = true;
+            Game.Type("move Slot1 2 2");
+            Assert.Equal(1, drops);
+            Assert.Equal(1, slot1.GetComponent<SnapNormal>().row);
+            slot1.GetComponent<ArmyStrategyObject>().isTrench = false;
+            snap.onDragEnd = drop;
+
             Server.UserCard moved = Game.Find("Slot1").GetComponent<ArmyStrategyObject>().Card;
             DragOnto(Game.Find("Slot1"), reserve, () => Assert.True(hand.GetBool("drag")));
             Assert.False(hand.GetBool("drag"));
