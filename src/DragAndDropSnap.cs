@@ -72,7 +72,7 @@ public class DragAndDropSnap : UIDragDropItem
     {
         get
         {
-            if (snap.lastRow <= 6 && snap.grid.CheckUpEmpty(snap.col, snap.row))
+            if (snap.row <= 6 && snap.grid.CheckUpEmpty(snap.col, snap.row))
             {
                 return true;
             }
