@@ -79,6 +79,7 @@ public class Soldure : Army
                                 // range) is sent, and the shot plays when the data comes back
                                 // through ShowOnline.
                                 ReleaseSelect();
+                                Deselect();
                                 TankBulletData tankBulletData = new TankBulletData();
                                 var quaternion = Quaternion.Euler(0f, 0f, Mathf.Atan2(hit.collider.transform.position.y - transform.position.y, hit.collider.transform.position.x - transform.position.x) * Mathf.Rad2Deg).ToTSQuaternion();
                                 tankBulletData.x = quaternion.x;
@@ -130,6 +131,8 @@ public class Soldure : Army
                         }
                         else
                         {
+                            ReleaseSelect();
+                            Deselect();
                             TankBulletData tankBulletData = new TankBulletData();
                             var quaternion = Quaternion.Euler(0f, 0f, Mathf.Atan2(hit.point.y - transform.position.y, hit.point.x - transform.position.x) * Mathf.Rad2Deg).ToTSQuaternion();
                             tankBulletData.x = quaternion.x;
@@ -242,12 +245,11 @@ public class Soldure : Army
                     if (!_cowBoy)
                     {
                         // The second phase drops the random offset and settles on the exact aim.
-                        // The cowboy branch keeps the offset.
                         helper[i].transform.rotation = Quaternion.Lerp(helper[i].transform.rotation, Quaternion.Euler(new Vector3(transform.rotation.eulerAngles.x, transform.rotation.eulerAngles.y, rotate + (etta * endQuaternion.eulerAngles.z))), elapsedTime2 / GameConstants.ElapsedTimeFake2);
                     }
                     else
                     {
-                        helper[i].transform.rotation = Quaternion.Lerp(helper[i].transform.rotation, Quaternion.Euler(new Vector3(transform.rotation.eulerAngles.x, transform.rotation.eulerAngles.y, random + (etta * endQuaternions[i].eulerAngles.z))), elapsedTime2 / GameConstants.ElapsedTimeFake2);
+                        helper[i].transform.rotation = Quaternion.Lerp(helper[i].transform.rotation, Quaternion.Euler(new Vector3(transform.rotation.eulerAngles.x, transform.rotation.eulerAngles.y, rotate + (etta * endQuaternions[i].eulerAngles.z))), elapsedTime2 / GameConstants.ElapsedTimeFake2);
                     }
                 }
                 yield return new WaitForEndOfFrame();

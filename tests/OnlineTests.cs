@@ -119,6 +119,40 @@ public class OnlineTests
         }
     }
 
+    [Fact]
+    public void J17_APointUnitsShotIsSentOnce_FurtherTapsBeforeItComesBackSendNothing()
+    {
+        using (var game = new Game())
+        using (var rival = new Rival(game.Server.RealtimeUrl, "device-0002"))
+        {
+            // The grenade thrower (it aims at any point) in the tank's place, beside the sniper (it aims at enemies).
+            var tester = game.Server.State.FindByDevice("device-0001");
+            uint Owned(uint card) => tester.Cards.First(c => c.CardId == card).ID;
+            tester.Grids.First(g => g.UserCardId == Owned(7)).UserCardId = Owned(8);
+            StartAgainst(rival, game);
+            Army gunner = Unit("MachineGun", PlayerType.Opponent);
+            foreach (string name in new[] { "Sniper", "Grenade" })
+            {
+                game.Server.State.Advance(game.Server.Realtime.TurnTimeout + game.Server.Realtime.TurnGrace);
+                Assert.True(game.RunUntil(() => MatchManager.turn == PlayerType.Player));
+                // Select the unit, tap the rival's gunner, tap it again; what the unit sends is held back until then.
+                Army unit = Unit(name, PlayerType.Player);
+                Action<object> send = unit.sendData;
+                var sent = new List<object>();
+                unit.sendData = sent.Add;
+                foreach (Army at in new[] { unit, gunner, gunner })
+                {
+                    Touches.Tap(Touches.OnScreen(at.transform.position));
+                }
+                Assert.True(game.RunUntil(() => Touches.Pending == 0));
+                Host.RunFrames(2);
+                Assert.Single(sent);
+                send(sent[0]);
+                Assert.True(game.RunUntil(() => MatchManager.turn == PlayerType.Opponent), name);
+            }
+        }
+    }
+
     // The rival's turn runs out; a second after the turn change this side sends its state's hash for turn 1, which
     // differs from the rival's: the server's request for the left side's state.
     private static JObject HashesDiffer(Game game, Rival rival)
@@ -251,10 +285,24 @@ public class OnlineTests
 
             relay.DropAll();
             Assert.True(game.RunUntil(() => Game.Find("WifiDialog") != null));
+            float shown = Time.time;
             // The socket reconnects by itself (3 s later), closes the dialog and repeats the same request.
+            // (Waits on the socket run no frames, so the game's clock stays near the drop.)
+            Assert.True(SpinWait.SpinUntil(() => relay.Accepted >= 2, 15000));
             Assert.True(game.RunUntil(() => Game.Find("WifiDialog") == null, 15));
-            Assert.True(relay.Accepted >= 2);
             Assert.Equal(1, PendingOnServer(game));
+
+            // Dropped again half a minute later: the dialog's minute counts from this drop, not from the first.
+            Host.RunFor(30f);
+            relay.Refuse = true;
+            relay.DropAll();
+            Assert.True(game.RunUntil(() => Game.Find("WifiDialog") != null));
+            Host.RunFor(shown + 61f - Time.time);
+            Assert.NotNull(Game.Find("WifiDialog"));
+            Assert.NotNull(Game.Find("MatchMaking"));
+            relay.Refuse = false;
+            Assert.True(SpinWait.SpinUntil(() => relay.Accepted >= 3, 15000));
+            Assert.True(game.RunUntil(() => Game.Find("WifiDialog") == null, 15));
 
             game.Server.Realtime.RobotWait = TimeSpan.Zero;
             WaitForFirstTurn(game);
@@ -431,6 +479,8 @@ public class OnlineTests
         private readonly TcpListener _listener = new TcpListener(IPAddress.Loopback, 0);
         private readonly List<TcpClient> _open = new List<TcpClient>();
         public int Accepted;
+        // While set, a new connection is closed at once, as with no network.
+        public bool Refuse;
 
         public Relay(int serverPort)
         {
@@ -440,6 +490,11 @@ public class OnlineTests
                 while (true)
                 {
                     TcpClient client = await _listener.AcceptTcpClientAsync();
+                    if (Refuse)
+                    {
+                        client.Close();
+                        continue;
+                    }
                     var server = new TcpClient();
                     await server.ConnectAsync(IPAddress.Loopback, serverPort);
                     lock (_open)
