@@ -168,7 +168,7 @@ public class Firecracker : Army
                     if (lasCol != go)
                     {
                         lasCol = go;
-                        StartCoroutine(NullLastCol());
+                        StartCoroutine(NullLastCol(go));
                         switch (colName)
                         {
                             case "head":
@@ -193,7 +193,7 @@ public class Firecracker : Army
                 NGUITools.SetActive(teslaAnim, true);
                 RunTeslaAnimation();
                 lasCol = go;
-                StartCoroutine(NullLastCol());
+                StartCoroutine(NullLastCol(go));
 
                 CalculateHealth(data, false);
             }
@@ -214,7 +214,7 @@ public class Firecracker : Army
                 if (lasCol != go)
                 {
                     lasCol = go;
-                    StartCoroutine(NullLastCol());
+                    StartCoroutine(NullLastCol(go));
                     switch (colName)
                     {
                         case "head":
@@ -234,7 +234,7 @@ public class Firecracker : Army
                 if (lasCol == null)
                 {
                     lasCol = go;
-                    StartCoroutine(NullLastCol());
+                    StartCoroutine(NullLastCol(go));
                     CalculateHealth(data, false);
                 }
             }
@@ -246,9 +246,10 @@ public class Firecracker : Army
     /// <summary>
     /// After 0.5 s the same bullet may be counted again.
     /// </summary>
-    IEnumerator NullLastCol()
+    IEnumerator NullLastCol(GameObject go)
     {
         yield return new WaitForSeconds(0.5f);
-        lasCol = null;
+        if (lasCol == go)
+            lasCol = null;
     }
 }

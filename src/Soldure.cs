@@ -600,7 +600,7 @@ public class Soldure : Army
                     if (lasCol != go)
                     {
                         lasCol = go;
-                        StartCoroutine(NullLastCol());
+                        StartCoroutine(NullLastCol(go));
                         // Head hits pass true to CalculateHealth; any colName other than head or
                         // body deals no damage.
                         switch (colName)
@@ -623,7 +623,7 @@ public class Soldure : Army
                 NGUITools.SetActive(teslaAnim, true);
                 RunTeslaAnimation();
                 lasCol = go;
-                StartCoroutine(NullLastCol());
+                StartCoroutine(NullLastCol(go));
                 CalculateHealth(b);
             }
             if (go.GetComponent<Bullet>().PlayerType != PlayerType && go.GetComponent<Bullet>().BulletType == BulletType.NORMAL)
@@ -643,7 +643,7 @@ public class Soldure : Army
                 if (lasCol != go)
                 {
                     lasCol = go;
-                    StartCoroutine(NullLastCol());
+                    StartCoroutine(NullLastCol(go));
                     switch (colName)
                     {
                         case "head":
@@ -662,7 +662,7 @@ public class Soldure : Army
                 if (lasCol == null)
                 {
                     lasCol = go;
-                    StartCoroutine(NullLastCol());
+                    StartCoroutine(NullLastCol(go));
                     CalculateHealth(bullet);
                 }
             }
@@ -670,9 +670,10 @@ public class Soldure : Army
         base.OnCollision(go, colName);
     }
 
-    private IEnumerator NullLastCol()
+    private IEnumerator NullLastCol(GameObject go)
     {
         yield return new WaitForSeconds(.5f);
-        lasCol = null;
+        if (lasCol == go)
+            lasCol = null;
     }
 }

@@ -167,7 +167,7 @@ public class MatchTests
         var prefabs = new GameObject("Prefabs").AddComponent<Prefabs>();
         UnitPrefabs.Fill(prefabs);
         prefabs.OnEnable();
-        foreach (string name in new[] { "AntiAircraft", "Laser", "Defence", "TowerElectric", "AircraftCarrier", "Engineer", "Microwave", "Submarine", "SimpleTank", "Terrorist" })
+        foreach (string name in new[] { "AntiAircraft", "Laser", "Defence", "TowerElectric", "AircraftCarrier", "Engineer", "Microwave", "Submarine", "SimpleTank", "Terrorist", "Firecracker", "SimpleSoldier" })
         {
             Army army = NewUnit(name, 100);
             Func<GameObject> tesla = () =>
