@@ -141,6 +141,7 @@ public class Defence : Army
                             data = JsonConvert.SerializeObject(data)
                         };
 
+                        Deselect();
                         sendData.Invoke(dataSend);
                     }
                 }

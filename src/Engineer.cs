@@ -66,6 +66,7 @@ public class Engineer : Army
                             // Online, selection is released at once, and the repair only happens
                             // when the sent target ID comes back.
                             Army.ReleaseSelect.Invoke();
+                            Deselect();
                             var data = new TerroristData(){attackId = hit.collider.GetComponent<Army>().ID};
                             var dataSend = new BulletOnlineData()
                             {
