@@ -18,7 +18,7 @@ public class AchievementKeys : MonoBehaviour
 
     [SerializeField] private int _achievementJobsCompelete;
 
-    public static AchievementKeys Instance => _instance ?? (_instance = new AchievementKeys());
+    public static AchievementKeys Instance => _instance ?? (_instance = FindObjectOfType<AchievementKeys>());
 
     AchievementKeys()
     {

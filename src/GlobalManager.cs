@@ -13,7 +13,7 @@ public class GlobalManager : MonoBehaviour {
 	public static GlobalManager Instance {
 		get {
 			if (_instance == null) {
-				new GlobalManager ();
+				_instance = FindObjectOfType<GlobalManager> ();
 			}
 
 			return _instance;

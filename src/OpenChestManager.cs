@@ -26,7 +26,7 @@ public class OpenChestManager : MonoBehaviour {
     public static OpenChestManager Instance {
         get {
             if (_instance == null) {
-                new OpenChestManager();
+                _instance = FindObjectOfType<OpenChestManager>();
             }
             return _instance;
         }

@@ -56,7 +56,7 @@ public class RealtimeServerManager : MonoBehaviour {
 	public static RealtimeServerManager Instance {
 		get {
 			if (_instance == null) {
-				new RealtimeServerManager ();
+				_instance = FindObjectOfType<RealtimeServerManager> ();
 			}
 
 			return _instance;

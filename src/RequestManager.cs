@@ -18,7 +18,7 @@ public class RequestManager : MonoBehaviour {
 	public static RequestManager Instance {
 		get {
 			if (_instance == null) {
-				new RequestManager ();
+				_instance = FindObjectOfType<RequestManager> ();
 			}
 
 			return _instance;

@@ -75,7 +75,7 @@ public class StickerManager : MonoBehaviour
         get
         {
             if (_instance == null)
-                new StickerManager();
+                _instance = FindObjectOfType<StickerManager>();
 
             return _instance;
         }

@@ -17,9 +17,9 @@ public class TimeManager : MonoBehaviour {
     public static TimeManager Instance {
         get {
             if (_instance == null) {
-                // A MonoBehaviour built with new is not attached to a GameObject; the usable
-                // instance is the one assigned in Start.
-                new TimeManager();
+                // The scene's TimeManager assigns itself in its constructor and in Start; failing
+                // that, it is looked up among the active objects.
+                _instance = FindObjectOfType<TimeManager>();
             }
 
             return _instance;

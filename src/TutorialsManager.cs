@@ -19,7 +19,7 @@ public class TutorialsManager : MonoBehaviour {
     public static TutorialsManager Instance {
         get {
             if (_instance == null) {
-                new TutorialsManager();
+                _instance = FindObjectOfType<TutorialsManager>();
             }
 
             return _instance;

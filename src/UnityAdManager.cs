@@ -16,9 +16,9 @@ public class UnityAdManager : MonoBehaviour, IUnityAdsListener
         {
             if (_instance == null)
             {
-                // A constructor call on a MonoBehaviour; the private constructor sets _instance,
-                // and Unity also runs it for the scene component.
-                new UnityAdManager();
+                // The private constructor sets _instance when Unity makes the scene component;
+                // failing that, it is looked up among the active objects.
+                _instance = FindObjectOfType<UnityAdManager>();
             }
             return _instance;
         }

@@ -92,7 +92,7 @@ namespace MainMenuUI
             get
             {
                 if (_instance == null)
-                    new MainManager();
+                    _instance = FindObjectOfType<MainManager>();
 
                 return _instance;
             }

@@ -23,7 +23,7 @@ namespace MainMenuUI
             {
                 if (_instance == null)
                 {
-                    new SettingManager();
+                    _instance = FindObjectOfType<SettingManager>();
                 }
                 return _instance;
             }

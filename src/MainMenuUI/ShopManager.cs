@@ -38,7 +38,7 @@ namespace MainMenuUI
             {
                 if (_instance == null)
                 {
-                    new ShopManager();
+                    _instance = FindObjectOfType<ShopManager>();
                 }
                 return _instance;
             }
