@@ -85,16 +85,14 @@ public class ArmyManager : MonoBehaviour
             // to this sorted list.
             cards = cards.Where(t => t.cardState != CardState.HIDEEN).OrderBy(t => t.order).ToList();
             for (var i = 0; i < cards.Count; i++)
-                if (cards[i].cardState != CardState.HIDEEN)
-                {
-
-                    var go = NGUITools.AddChild(cardsParent, defaultArmy.gameObject).GetComponent<MainMenuUI.ArmyObject>();
-                    // Copies the loop variable so each click handler keeps its own index instead
-                    // of the final value of i.
-                    var index = i;
-                    go.Set(cards[i],()=> Select(cards[index],index));
-                    StartCoroutine(ResetPosition(cardsParent));
-                }
+            {
+                var go = NGUITools.AddChild(cardsParent, defaultArmy.gameObject).GetComponent<MainMenuUI.ArmyObject>();
+                // Copies the loop variable so each click handler keeps its own index instead
+                // of the final value of i.
+                var index = i;
+                go.Set(cards[i],()=> Select(cards[index],index));
+                StartCoroutine(ResetPosition(cardsParent));
+            }
 
             // Hidden cards are left out above, so lastSelect always points at a card with a button.
             Select(cards[lastSelect],lastSelect);
