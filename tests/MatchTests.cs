@@ -107,6 +107,15 @@ public class MatchTests
     }
 
     // A unit from the example's prefabs with a one-degree card (damage 20), and a bullet of the other side.
+    // An empty field whose prefabs hold every unit.
+    private static void NewField()
+    {
+        Host.Reset();
+        var prefabs = new GameObject("Prefabs").AddComponent<Prefabs>();
+        UnitPrefabs.Fill(prefabs);
+        prefabs.OnEnable();
+    }
+
     private static Army NewUnit(string name, int health, PlayerType side = PlayerType.Opponent)
     {
         var card = new Card { name = name, damages = new List<Damage> { new Damage { degree = 1, amount = 20 } }, healths = new List<Health> { new Health { degree = 1, amount = health } } };
@@ -133,10 +142,7 @@ public class MatchTests
     [Fact]
     public void J16_DamageTypes_SlotsAndHeadShots()
     {
-        Host.Reset();
-        var prefabs = new GameObject("Prefabs").AddComponent<Prefabs>();
-        UnitPrefabs.Fill(prefabs);
-        prefabs.OnEnable();
+        NewField();
         // Plain damage; double damage on the named kind only; a head shot doubles on a human's head alone.
         Assert.Equal(new[] { 80, 80 }, new[] { Hit("SimpleSoldier", BulletDamageType.NORMAL), Hit("SimpleTank", BulletDamageType.NORMAL) });
         Assert.Equal(new[] { 60, 80 }, new[] { Hit("SimpleSoldier", BulletDamageType.DOUBLE_HUMAN), Hit("SimpleTank", BulletDamageType.DOUBLE_HUMAN) });
@@ -163,10 +169,7 @@ public class MatchTests
     [Fact]
     public void J16_EachBulletHitsOnceInItsOwnHalfSecond()
     {
-        Host.Reset();
-        var prefabs = new GameObject("Prefabs").AddComponent<Prefabs>();
-        UnitPrefabs.Fill(prefabs);
-        prefabs.OnEnable();
+        NewField();
         foreach (string name in new[] { "AntiAircraft", "Laser", "Defence", "TowerElectric", "AircraftCarrier", "Engineer", "Microwave", "Submarine", "SimpleTank", "Terrorist", "Firecracker", "SimpleSoldier" })
         {
             Army army = NewUnit(name, 100);
@@ -193,10 +196,7 @@ public class MatchTests
     [Fact]
     public void J17_RestoredCloudSavesAgain_UnitsKilledAtOnceDieCleanly()
     {
-        Host.Reset();
-        var prefabs = new GameObject("Prefabs").AddComponent<Prefabs>();
-        UnitPrefabs.Fill(prefabs);
-        prefabs.OnEnable();
+        NewField();
         Army soldier = NewUnit("SimpleSoldier", 100);
         ArmyData data = soldier.GetData;
         data.chemicalData = new ChemicalEfficentData { count = 1, tunrNumber = 3, initTurnNumber = 2, bulletData = new BulletData { fakeDamage = 15, armyName = "Chemical" } };
@@ -230,10 +230,7 @@ public class MatchTests
     // fresh field of the given units.
     private static BestScoreStruct BotScore(string scoring, Func<Army[]> units)
     {
-        Host.Reset();
-        var prefabs = new GameObject("Prefabs").AddComponent<Prefabs>();
-        UnitPrefabs.Fill(prefabs);
-        prefabs.OnEnable();
+        NewField();
         Army[] armies = units();
         var args = new object[] { armies[0], armies.Where(a => a.PlayerType == armies[0].PlayerType).ToList(), armies.Where(a => a.PlayerType != armies[0].PlayerType).ToList(), 1, 0 };
         MethodInfo method = typeof(RobotManager).GetMethod(scoring, BindingFlags.NonPublic | BindingFlags.Instance);
@@ -271,10 +268,7 @@ public class MatchTests
     [Fact]
     public void J17_OnlineKillsAndHeadShotsCountOnTheRivalsUnitsOnly()
     {
-        Host.Reset();
-        var prefabs = new GameObject("Prefabs").AddComponent<Prefabs>();
-        UnitPrefabs.Fill(prefabs);
-        prefabs.OnEnable();
+        NewField();
         CounterManager counters = CounterManager.Instance;
         Func<int[]> counts = () => new[] { counters.sniperKillCount, counters.headShotCount, counters.rpgKillCount, counters.grenadeKillCount };
         var after = new List<int[]> { counts() };
