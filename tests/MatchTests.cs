@@ -106,7 +106,6 @@ public class MatchTests
         }
     }
 
-    // A unit from the example's prefabs with a one-degree card (damage 20), and a bullet of the other side.
     // An empty field whose prefabs hold every unit.
     private static void NewField()
     {
@@ -116,6 +115,7 @@ public class MatchTests
         prefabs.OnEnable();
     }
 
+    // A unit from the example's prefabs with a one-degree card (damage 20), and a bullet of the other side.
     private static Army NewUnit(string name, int health, PlayerType side = PlayerType.Opponent)
     {
         var card = new Card { name = name, damages = new List<Damage> { new Damage { degree = 1, amount = 20 } }, healths = new List<Health> { new Health { degree = 1, amount = health } } };
