@@ -1,4 +1,4 @@
-// The scripted tutorial shots missing from ArmyTutorial.cs, each sending the same data as its RobotManager match.
+// The scripted tutorial shots of the remaining unit types, each sending the same data as its RobotManager match.
 using System;
 using System.Collections.Generic;
 using Newtonsoft.Json;
