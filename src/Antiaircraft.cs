@@ -108,7 +108,7 @@ public class Antiaircraft : Army
                         Mathf.Atan2(
                             _followPipe.transform.position.y - _targetBullets[i].transform.GetChild(0).position.y,
                             _followPipe.transform.position.x - _targetBullets[i].transform.GetChild(0).position.x) *
-                        57.29578f +
+                        Mathf.Rad2Deg +
                         180f));
                 }
             }

@@ -212,13 +212,13 @@ public class BotManager : MonoBehaviour
     }
 
     /// <summary>
-    /// Angle from the shooter to the target in degrees (57.29578 is the radians-to-degrees factor).
+    /// Angle from the shooter to the target in degrees.
     /// Atan2 of shooter minus target points back at the shooter, so 180 is added to face the
     /// target; e.g. a target straight to the right gives 180 + 180 = 360, that is 0 degrees.
     /// </summary>
     Quaternion RotationCalculate(int telorence)
     {
-        return Quaternion.Euler(new Vector3(0,0,(Mathf.Atan2((selectedArmy.transform.position.y) - (opponentArmy.transform.position.y), (selectedArmy.transform.position.x) - (opponentArmy.transform.position.x)) * 57.29578f) + 180 +telorence));
+        return Quaternion.Euler(new Vector3(0,0,(Mathf.Atan2((selectedArmy.transform.position.y) - (opponentArmy.transform.position.y), (selectedArmy.transform.position.x) - (opponentArmy.transform.position.x)) * Mathf.Rad2Deg) + 180 +telorence));
     }
     /// <summary>
     /// Same aim as RotationCalculate with no random spread, used by the exact-aim units.
@@ -227,7 +227,7 @@ public class BotManager : MonoBehaviour
     {
         get
         {
-            return Quaternion.Euler(new Vector3(0,0,(Mathf.Atan2((selectedArmy.transform.position.y) - (opponentArmy.transform.position.y), (selectedArmy.transform.position.x) - (opponentArmy.transform.position.x)) * 57.29578f) + 180));
+            return Quaternion.Euler(new Vector3(0,0,(Mathf.Atan2((selectedArmy.transform.position.y) - (opponentArmy.transform.position.y), (selectedArmy.transform.position.x) - (opponentArmy.transform.position.x)) * Mathf.Rad2Deg) + 180));
         }
     }
 
@@ -236,7 +236,7 @@ public class BotManager : MonoBehaviour
     /// </summary>
     Quaternion RotationCalculateOffset(float degreeOffset, int telorence)
     {
-        return Quaternion.Euler(new Vector3(0, 0, (Mathf.Atan2((selectedArmy.transform.position.y) - (opponentArmy.transform.position.y), (selectedArmy.transform.position.x) - (opponentArmy.transform.position.x)) * 57.29578f) + 180 + degreeOffset+telorence));
+        return Quaternion.Euler(new Vector3(0, 0, (Mathf.Atan2((selectedArmy.transform.position.y) - (opponentArmy.transform.position.y), (selectedArmy.transform.position.x) - (opponentArmy.transform.position.x)) * Mathf.Rad2Deg) + 180 + degreeOffset+telorence));
     }
 
     float RangeCalculate
