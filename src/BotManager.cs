@@ -150,20 +150,20 @@ public class BotManager : MonoBehaviour
             }
             else
             {
-                var range = 0;
+                var index = 0;
                 while (true)
                 {
                     // The index is drawn from OpponentArmies.Count but used on armies, which only
                     // holds while both lists have the same length, as SetArmies builds them.
-                    range = UnityEngine.Random.Range(0, OpponentArmies.Count);
-                    if (!armies[range].Dead &&
-                        armies[range].armyName != "Trench")
+                    index = UnityEngine.Random.Range(0, OpponentArmies.Count);
+                    if (!armies[index].Dead &&
+                        armies[index].armyName != "Trench")
                     {
                         break;
                     }
                 }
 
-                return armies[range];
+                return armies[index];
             }
         }
     }
@@ -194,19 +194,19 @@ public class BotManager : MonoBehaviour
             }
             else
             {
-                var range = 0;
+                var index = 0;
                 // Unlike UnDeadArmy this accepts a Trench as a target, while DeadAll ignores
                 // Trenches, so a side whose only living units are Trenches returns null here.
                 while (true)
                 {
-                    range = UnityEngine.Random.Range(0, OpponentArmies.Count);
-                    if (!OpponentArmies[range].Dead)
+                    index = UnityEngine.Random.Range(0, OpponentArmies.Count);
+                    if (!OpponentArmies[index].Dead)
                     {
                         break;
                     }
                 }
 
-                return OpponentArmies[range];
+                return OpponentArmies[index];
             }
         }
     }
@@ -216,9 +216,9 @@ public class BotManager : MonoBehaviour
     /// Atan2 of shooter minus target points back at the shooter, so 180 is added to face the
     /// target; e.g. a target straight to the right gives 180 + 180 = 360, that is 0 degrees.
     /// </summary>
-    Quaternion RotationCalculate(int telorence)
+    Quaternion RotationCalculate(int spread)
     {
-        return Quaternion.Euler(new Vector3(0,0,(Mathf.Atan2((selectedArmy.transform.position.y) - (opponentArmy.transform.position.y), (selectedArmy.transform.position.x) - (opponentArmy.transform.position.x)) * Mathf.Rad2Deg) + 180 +telorence));
+        return Quaternion.Euler(new Vector3(0,0,(Mathf.Atan2((selectedArmy.transform.position.y) - (opponentArmy.transform.position.y), (selectedArmy.transform.position.x) - (opponentArmy.transform.position.x)) * Mathf.Rad2Deg) + 180 +spread));
     }
     /// <summary>
     /// Same aim as RotationCalculate with no random spread, used by the exact-aim units.
@@ -234,9 +234,9 @@ public class BotManager : MonoBehaviour
     /// <summary>
     /// Aim plus a fixed angle, used to fan several shots out around the line to the target.
     /// </summary>
-    Quaternion RotationCalculateOffset(float degreeOffset, int telorence)
+    Quaternion RotationCalculateOffset(float degreeOffset, int spread)
     {
-        return Quaternion.Euler(new Vector3(0, 0, (Mathf.Atan2((selectedArmy.transform.position.y) - (opponentArmy.transform.position.y), (selectedArmy.transform.position.x) - (opponentArmy.transform.position.x)) * Mathf.Rad2Deg) + 180 + degreeOffset+telorence));
+        return Quaternion.Euler(new Vector3(0, 0, (Mathf.Atan2((selectedArmy.transform.position.y) - (opponentArmy.transform.position.y), (selectedArmy.transform.position.x) - (opponentArmy.transform.position.x)) * Mathf.Rad2Deg) + 180 + degreeOffset+spread));
     }
 
     float RangeCalculate
@@ -269,18 +269,18 @@ public class BotManager : MonoBehaviour
     /// </summary>
     public void RpgThink()
     {
-        var dada = new TankBulletData();
-        var data = PosCalculate.ToTSQuaternion();
-        dada.x = data.x;
-        dada.y = data.y;
-        dada.z = data.z;
-        dada.w = data.w;
-        dada.range = RangeCalculate;
+        var shot = new TankBulletData();
+        var aim = PosCalculate.ToTSQuaternion();
+        shot.x = aim.x;
+        shot.y = aim.y;
+        shot.z = aim.z;
+        shot.w = aim.w;
+        shot.range = RangeCalculate;
         var onlineData = new BulletOnlineData()
         {
             id = System.Guid.NewGuid().ToString(),
             cardId = selectedArmy.Card.ID,
-            data = JsonConvert.SerializeObject(dada),
+            data = JsonConvert.SerializeObject(shot),
         };
 
         StartCoroutine(SendDataDelay(onlineData));
@@ -288,19 +288,19 @@ public class BotManager : MonoBehaviour
 
     public void SniperThink()
     {
-        var dada = new TankBulletData();
-        var data = PosCalculate.ToTSQuaternion();
-        dada.x = data.x;
-        dada.y = data.y;
-        dada.z = data.z;
-        dada.w = data.w;
-        dada.range = RangeCalculate;
+        var shot = new TankBulletData();
+        var aim = PosCalculate.ToTSQuaternion();
+        shot.x = aim.x;
+        shot.y = aim.y;
+        shot.z = aim.z;
+        shot.w = aim.w;
+        shot.range = RangeCalculate;
 
         var onlineData = new BulletOnlineData()
         {
             id = System.Guid.NewGuid().ToString(),
             cardId = selectedArmy.Card.ID,
-            data = JsonConvert.SerializeObject(dada),
+            data = JsonConvert.SerializeObject(shot),
         };
 
         StartCoroutine(SendDataDelay(onlineData));
@@ -308,20 +308,20 @@ public class BotManager : MonoBehaviour
 
    public void GrenadeThink()
     {
-        var dada = new TankBulletData();
-        var data = PosCalculate.ToTSQuaternion();
-        dada.x = data.x;
-        dada.y = data.y;
-        dada.z = data.z;
-        dada.w = data.w;
-        dada.range = RangeCalculate;
+        var shot = new TankBulletData();
+        var aim = PosCalculate.ToTSQuaternion();
+        shot.x = aim.x;
+        shot.y = aim.y;
+        shot.z = aim.z;
+        shot.w = aim.w;
+        shot.range = RangeCalculate;
 
 
         var onlineData = new BulletOnlineData()
         {
             id = System.Guid.NewGuid().ToString(),
             cardId = selectedArmy.Card.ID,
-            data = JsonConvert.SerializeObject(dada),
+            data = JsonConvert.SerializeObject(shot),
         };
 
         StartCoroutine(SendDataDelay(onlineData));
@@ -329,20 +329,20 @@ public class BotManager : MonoBehaviour
 
     public void RocketLuncherThink()
     {
-        var dada = new TankBulletData();
-        var data = PosCalculate.ToTSQuaternion();
-        dada.x = data.x;
-        dada.y = data.y;
-        dada.z = data.z;
-        dada.w = data.w;
-        dada.range = RangeCalculate;
+        var shot = new TankBulletData();
+        var aim = PosCalculate.ToTSQuaternion();
+        shot.x = aim.x;
+        shot.y = aim.y;
+        shot.z = aim.z;
+        shot.w = aim.w;
+        shot.range = RangeCalculate;
 
 
         var onlineData = new BulletOnlineData()
         {
             id = System.Guid.NewGuid().ToString(),
             cardId = selectedArmy.Card.ID,
-            data = JsonConvert.SerializeObject(dada),
+            data = JsonConvert.SerializeObject(shot),
         };
 
         StartCoroutine(SendDataDelay(onlineData));
@@ -353,19 +353,19 @@ public class BotManager : MonoBehaviour
     /// </summary>
     public void SoldierThink()
     {
-        var telirence = CalculateTelorance;
-        var d = new SoldureBulletData();
-        var deget = RotationCalculate(telirence).ToTSQuaternion();
-        d.x = deget.x;
-        d.y = deget.y;
-        d.z = deget.z;
-        d.w = deget.w;
+        var spread = CalculateTelorance;
+        var shot = new SoldureBulletData();
+        var aim = RotationCalculate(spread).ToTSQuaternion();
+        shot.x = aim.x;
+        shot.y = aim.y;
+        shot.z = aim.z;
+        shot.w = aim.w;
 
-        var dt = new List<SoldureBulletData>();
-        dt.Add(d);
+        var shots = new List<SoldureBulletData>();
+        shots.Add(shot);
         var onlineData = new BulletOnlineData()
         {
-            data = JsonConvert.SerializeObject(dt),
+            data = JsonConvert.SerializeObject(shots),
             cardId = selectedArmy.Card.ID,
             id = System.Guid.NewGuid().ToString(),
         };
@@ -375,19 +375,19 @@ public class BotManager : MonoBehaviour
 
     public void JetThink()
     {
-        var telirence = CalculateTelorance;
-        var d = new SoldureBulletData();
-        var deget = RotationCalculate(telirence).ToTSQuaternion();
-        d.x = deget.x;
-        d.y = deget.y;
-        d.z = deget.z;
-        d.w = deget.w;
+        var spread = CalculateTelorance;
+        var shot = new SoldureBulletData();
+        var aim = RotationCalculate(spread).ToTSQuaternion();
+        shot.x = aim.x;
+        shot.y = aim.y;
+        shot.z = aim.z;
+        shot.w = aim.w;
 
-        var dt = new List<SoldureBulletData>();
-        dt.Add(d);
+        var shots = new List<SoldureBulletData>();
+        shots.Add(shot);
         var onlineData = new BulletOnlineData()
         {
-            data = JsonConvert.SerializeObject(dt),
+            data = JsonConvert.SerializeObject(shots),
             cardId = selectedArmy.Card.ID,
             id = System.Guid.NewGuid().ToString(),
         };
@@ -397,19 +397,19 @@ public class BotManager : MonoBehaviour
 
     public void TeslaThink()
     {
-        var telirence = CalculateTelorance;
-        var d = new SoldureBulletData();
-        var deget = RotationCalculate(telirence).ToTSQuaternion();
-        d.x = deget.x;
-        d.y = deget.y;
-        d.z = deget.z;
-        d.w = deget.w;
+        var spread = CalculateTelorance;
+        var shot = new SoldureBulletData();
+        var aim = RotationCalculate(spread).ToTSQuaternion();
+        shot.x = aim.x;
+        shot.y = aim.y;
+        shot.z = aim.z;
+        shot.w = aim.w;
 
-        var dt = new List<SoldureBulletData>();
-        dt.Add(d);
+        var shots = new List<SoldureBulletData>();
+        shots.Add(shot);
         var onlineData = new BulletOnlineData()
         {
-            data = JsonConvert.SerializeObject(dt),
+            data = JsonConvert.SerializeObject(shots),
             cardId = selectedArmy.Card.ID,
             id = System.Guid.NewGuid().ToString(),
         };
@@ -419,37 +419,37 @@ public class BotManager : MonoBehaviour
 
     public void TerroristThink()
     {
-        var d = new TerroristData();
+        var attack = new TerroristData();
         // Sends the target's ID instead of an angle.
-        d.attackId = opponentArmy.GetComponent<Army>().ID;
+        attack.attackId = opponentArmy.GetComponent<Army>().ID;
         var onlineData = new BulletOnlineData
         {
             id = System.Guid.NewGuid().ToString(),
             cardId = selectedArmy.Card.ID,
-            data = JsonConvert.SerializeObject(d)
+            data = JsonConvert.SerializeObject(attack)
         };
         StartCoroutine(SendDataDelay(onlineData));
     }
     public void MachineGunThink()
     {
-        var dt = new List<SoldureBulletData>();
+        var shots = new List<SoldureBulletData>();
         // One spread value is drawn and shared, so all five bullets get the same rotation.
-        var telirence = CalculateTelorance;
+        var spread = CalculateTelorance;
         for (int i = 0; i < 5; i++)
         {
-            var d = new SoldureBulletData();
-            var deget = RotationCalculate(telirence).ToTSQuaternion();
-            d.x = deget.x;
-            d.y = deget.y;
-            d.z = deget.z;
-            d.w = deget.w;
-            dt.Add(d);
+            var shot = new SoldureBulletData();
+            var aim = RotationCalculate(spread).ToTSQuaternion();
+            shot.x = aim.x;
+            shot.y = aim.y;
+            shot.z = aim.z;
+            shot.w = aim.w;
+            shots.Add(shot);
         }
         var onlineData = new BulletOnlineData
         {
             id = System.Guid.NewGuid().ToString(),
             cardId = selectedArmy.Card.ID,
-            data = JsonConvert.SerializeObject(dt)
+            data = JsonConvert.SerializeObject(shots)
 
         };
         StartCoroutine(SendDataDelay(onlineData));
@@ -459,53 +459,53 @@ public class BotManager : MonoBehaviour
     /// </summary>
     public void HelicopterThink()
     {
-        var sold = new List<SoldureBulletData>();
-        var telirence = CalculateTelorance;
+        var shots = new List<SoldureBulletData>();
+        var spread = CalculateTelorance;
 
         var r1 = new SoldureBulletData();
-        var d1 = RotationCalculateOffset(10, telirence).ToTSQuaternion();
+        var d1 = RotationCalculateOffset(10, spread).ToTSQuaternion();
         r1.x = d1.x;
         r1.y = d1.y;
         r1.z = d1.z;
         r1.w = d1.w;
 
         var r2 = new SoldureBulletData();
-        var d2 = RotationCalculate(telirence).ToTSQuaternion();
+        var d2 = RotationCalculate(spread).ToTSQuaternion();
         r2.x = d2.x;
         r2.y = d2.y;
         r2.z = d2.z;
         r2.w = d2.w;
 
         var r3 = new SoldureBulletData();
-        var d3 = RotationCalculateOffset(-10, telirence).ToTSQuaternion();
+        var d3 = RotationCalculateOffset(-10, spread).ToTSQuaternion();
         r3.x = d3.x;
         r3.y = d3.y;
         r3.z = d3.z;
         r3.w = d3.w;
 
-        sold.Add(r1);
-        sold.Add(r2);
-        sold.Add(r3);
+        shots.Add(r1);
+        shots.Add(r2);
+        shots.Add(r3);
 
         var onlineData = new BulletOnlineData
         {
             id = System.Guid.NewGuid().ToString(),
             cardId = selectedArmy.Card.ID,
-            data = JsonConvert.SerializeObject(sold)
+            data = JsonConvert.SerializeObject(shots)
 
         };
         StartCoroutine(SendDataDelay(onlineData));
     }
     public void TankThink()
     {
-        var telirence = CalculateTelorance;
+        var spread = CalculateTelorance;
         var tankData = new TankBulletData();
 
-        var x = RotationCalculate(telirence).ToTSQuaternion();
-        tankData.x = x.x;
-        tankData.y = x.y;
-        tankData.z = x.z;
-        tankData.w = x.w;
+        var aim = RotationCalculate(spread).ToTSQuaternion();
+        tankData.x = aim.x;
+        tankData.y = aim.y;
+        tankData.z = aim.z;
+        tankData.w = aim.w;
 
         tankData.range = RangeCalculate;
 
@@ -521,37 +521,37 @@ public class BotManager : MonoBehaviour
 
     public void TankDoubleThink()
     {
-        var telirence = CalculateTelorance;
-        var td = new List<TankBulletData>();
+        var spread = CalculateTelorance;
+        var shots = new List<TankBulletData>();
         var tankData = new TankBulletData();
 
         // The second shell is 20 degrees below the first; both carry the full distance to the
         // target.
-        var x = RotationCalculateOffset(0,telirence).ToTSQuaternion();
-        tankData.x = x.x;
-        tankData.y = x.y;
-        tankData.z = x.z;
-        tankData.w = x.w;
+        var aim = RotationCalculateOffset(0,spread).ToTSQuaternion();
+        tankData.x = aim.x;
+        tankData.y = aim.y;
+        tankData.z = aim.z;
+        tankData.w = aim.w;
         tankData.range = RangeCalculate;
 
-        td.Add(tankData);
+        shots.Add(tankData);
 
         var tankData2 = new TankBulletData();
 
-        var x2 = RotationCalculateOffset(-20, telirence).ToTSQuaternion();
-        tankData2.x = x2.x;
-        tankData2.y = x2.y;
-        tankData2.z = x2.z;
-        tankData2.w = x2.w;
+        var aim2 = RotationCalculateOffset(-20, spread).ToTSQuaternion();
+        tankData2.x = aim2.x;
+        tankData2.y = aim2.y;
+        tankData2.z = aim2.z;
+        tankData2.w = aim2.w;
         tankData2.range = RangeCalculate;
 
-        td.Add(tankData2);
+        shots.Add(tankData2);
 
         var onlineData = new BulletOnlineData
         {
             id = System.Guid.NewGuid().ToString(),
             cardId = selectedArmy.Card.ID,
-            data = JsonConvert.SerializeObject(td)
+            data = JsonConvert.SerializeObject(shots)
         };
         StartCoroutine(SendDataDelay(onlineData));
     }
