@@ -40,12 +40,12 @@ public class AirecraftCarrier : Army
 
             // rotateMode mirrors the replay: the base angle becomes 180 and the received angle is
             // negated.
-            var etta = 1;
+            var sign = 1;
             var rotate = 0f;
             if (rotateMode)
             {
                 rotate = 180f;
-                etta = -1;
+                sign = -1;
             }
 
             // Phase one swings to a point within 20 degrees of the base, and phase two settles on
@@ -59,7 +59,7 @@ public class AirecraftCarrier : Army
                 //Rotate helper to initial direction
                 helper.transform.rotation = Quaternion.Lerp(helper.transform.rotation,
                     Quaternion.Euler(new UnityEngine.Vector3(transform.rotation.eulerAngles.x,
-                        transform.rotation.eulerAngles.y, random + etta * endQuaternion.eulerAngles.z)), elapsedTime / GameConstants.ElapsedTimeFake1);
+                        transform.rotation.eulerAngles.y, random + sign * endQuaternion.eulerAngles.z)), elapsedTime / GameConstants.ElapsedTimeFake1);
                 yield return new WaitForEndOfFrame();
             }
 
@@ -70,7 +70,7 @@ public class AirecraftCarrier : Army
                 //Rotate helper to initial direction
                 helper.transform.rotation = Quaternion.Lerp(helper.transform.rotation,
                     Quaternion.Euler(new UnityEngine.Vector3(transform.rotation.eulerAngles.x,
-                        transform.rotation.eulerAngles.y, rotate + etta * endQuaternion.eulerAngles.z)), elapsedTime2 / GameConstants.ElapsedTimeFake2);
+                        transform.rotation.eulerAngles.y, rotate + sign * endQuaternion.eulerAngles.z)), elapsedTime2 / GameConstants.ElapsedTimeFake2);
                 yield return new WaitForEndOfFrame();
             }
 

@@ -128,14 +128,14 @@ public class Antiaircraft : Army
             endQuaternion = new Quaternion((float) data.x, (float) data.y, (float) data.z, (float) data.w);
             float elapsedTime = 0;
 
-            var etta = 1;
+            var sign = 1;
             var rotate = 0f;
             // rotateMode mirrors the replay: the base angle becomes 180 and the received angle is
             // negated.
             if (rotateMode)
             {
                 rotate = 180f;
-                etta = -1;
+                sign = -1;
             }
 
             // Phase one swings to a point within 20 degrees of the base, and phase two settles on
@@ -148,7 +148,7 @@ public class Antiaircraft : Army
                 //Rotate helper to initial direction
                 helper.transform.rotation = Quaternion.Lerp(helper.transform.rotation,
                     Quaternion.Euler(new UnityEngine.Vector3(transform.rotation.eulerAngles.x,
-                        transform.rotation.eulerAngles.y, random + etta * endQuaternion.eulerAngles.z)), elapsedTime / GameConstants.ElapsedTimeFake1);
+                        transform.rotation.eulerAngles.y, random + sign * endQuaternion.eulerAngles.z)), elapsedTime / GameConstants.ElapsedTimeFake1);
                 yield return new WaitForEndOfFrame();
             }
 
@@ -159,7 +159,7 @@ public class Antiaircraft : Army
                 //Rotate helper to initial direction
                 helper.transform.rotation = Quaternion.Lerp(helper.transform.rotation,
                     Quaternion.Euler(new UnityEngine.Vector3(transform.rotation.eulerAngles.x,
-                        transform.rotation.eulerAngles.y, rotate + etta * endQuaternion.eulerAngles.z)), elapsedTime2 / GameConstants.ElapsedTimeFake2);
+                        transform.rotation.eulerAngles.y, rotate + sign * endQuaternion.eulerAngles.z)), elapsedTime2 / GameConstants.ElapsedTimeFake2);
                 yield return new WaitForEndOfFrame();
             }
 
