@@ -104,7 +104,7 @@ public class AirecraftCarrier : Army
                 // Built from the same four components the sender wrote in ShowHelper.
                 var q = new TSQuaternion(datas.x, datas.y, datas.z, datas.w);
 
-                ((AirecraftCarrierBullet) one.GetComponent<AirecraftCarrierBullet>()).Direction = q;
+                one.GetComponent<AirecraftCarrierBullet>().Direction = q;
                 // Blocks further shots once this one is fired.
                 MatchManager.CAN_SHOOT = false;
             }));
@@ -135,7 +135,7 @@ public class AirecraftCarrier : Army
 
                     ColliderManager.SetActiveColider(bullet.gameObject, true);
 
-                    ((AirecraftCarrierBullet) bullet.GetComponent<AirecraftCarrierBullet>()).Direction = quaternion;
+                    bullet.GetComponent<AirecraftCarrierBullet>().Direction = quaternion;
                     MatchManager.CAN_SHOOT = false;
                 };
             }

@@ -191,7 +191,7 @@ public class Antiaircraft : Army
 
                 var q = new TSQuaternion(bData.x, bData.y, bData.z, bData.w);
 
-                ((SoldureBullet) one.GetComponent<SoldureBullet>()).Direction = q;
+                one.GetComponent<SoldureBullet>().Direction = q;
                 // Blocks further shots once this one is fired.
                 MatchManager.CAN_SHOOT = false;
             }));
@@ -222,7 +222,7 @@ public class Antiaircraft : Army
 
                     ColliderManager.SetActiveColider(bullet.gameObject, true);
 
-                    ((SoldureBullet) bullet.GetComponent<SoldureBullet>()).Direction = quaternion;
+                    bullet.GetComponent<SoldureBullet>().Direction = quaternion;
                     MatchManager.CAN_SHOOT = false;
                 };
             }
