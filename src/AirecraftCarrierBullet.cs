@@ -111,8 +111,7 @@ public class AirecraftCarrierBullet : Bullet
                 sn.Set(PlayerType, Damage, ArmyName);
                 sn.SetSlots(Slots);
                 sn.transform.GetChild(0).GetComponent<Bullet>().Set(PlayerType, Damage, ArmyName);
-                float range = Vector3.Distance(_targets[i].transform.position, transform.position);
-                sn.Rang = range;
+                sn.Rang = Vector3.Distance(_targets[i].transform.position, transform.position);
                 sn.Target = r;
                 sn.Run = true;
 
@@ -232,7 +231,7 @@ public class AirecraftCarrierBullet : Bullet
                         }
 
                         //To See
-                        _seeCatchGo = (GameObject)Instantiate(_seeGo, gameObject.transform.position, q);
+                        _seeCatchGo = Instantiate(_seeGo, gameObject.transform.position, q);
                         ColliderManager.SetActiveColider(_seeCatchGo, true);
                         FillSeeActions(_seeCatchGo);
 
