@@ -92,28 +92,28 @@ public class AirecraftCarrierBullet : Bullet
 
             for (int i = 0; i < _targets.Count; i++)
             {
-                var r = TSQuaternion.Euler(0, 0, 0);
+                var aim = TSQuaternion.Euler(0, 0, 0);
 
                 //Flip Mode
                 if (rotateMode)
                 {
-                    r = TSQuaternion.Euler(0, 0, 180);
+                    aim = TSQuaternion.Euler(0, 0, 180);
                 }
 
                 // This replaces both values above, so the flip setting has no effect on the aim.
-                r = TSQuaternion.Euler(0, 0, (FP.Atan2((FP)((transform.position.y) - (_targets[i].transform.position.y)), (FP)((transform.position.x) - (_targets[i].transform.position.x))) * FP.Rad2Deg) + 180);
+                aim = TSQuaternion.Euler(0, 0, (FP.Atan2((FP)((transform.position.y) - (_targets[i].transform.position.y)), (FP)((transform.position.x) - (_targets[i].transform.position.x))) * FP.Rad2Deg) + 180);
 
 
 
-                var sn = NGUITools.AddChild(gameObject.transform, _bulletShoot).GetComponent<SniperBullet>();
-                sn.name = "AJetBullet";
-                ColliderManager.SetActiveColider(sn.gameObject, true);
-                sn.Set(PlayerType, Damage, ArmyName);
-                sn.SetSlots(Slots);
-                sn.transform.GetChild(0).GetComponent<Bullet>().Set(PlayerType, Damage, ArmyName);
-                sn.Rang = Vector3.Distance(_targets[i].transform.position, transform.position);
-                sn.Target = r;
-                sn.Run = true;
+                var shot = NGUITools.AddChild(gameObject.transform, _bulletShoot).GetComponent<SniperBullet>();
+                shot.name = "AJetBullet";
+                ColliderManager.SetActiveColider(shot.gameObject, true);
+                shot.Set(PlayerType, Damage, ArmyName);
+                shot.SetSlots(Slots);
+                shot.transform.GetChild(0).GetComponent<Bullet>().Set(PlayerType, Damage, ArmyName);
+                shot.Rang = Vector3.Distance(_targets[i].transform.position, transform.position);
+                shot.Target = aim;
+                shot.Run = true;
 
                 yield return new WaitForSeconds(1);
             }
@@ -143,8 +143,8 @@ public class AirecraftCarrierBullet : Bullet
     /// </summary>
     void AddTarget(GameObject go)
     {
-        var ar = go.transform.parent.GetComponent<Army>();
-        if (ar && ar.PlayerType != PlayerType && !HasInstance(go))
+        var army = go.transform.parent.GetComponent<Army>();
+        if (army && army.PlayerType != PlayerType && !HasInstance(go))
         {
             if (go.name == "body" || go.name == "head")
             {
@@ -163,10 +163,10 @@ public class AirecraftCarrierBullet : Bullet
 
     bool IsDead(GameObject go)
     {
-        var ar = go.transform.parent.GetComponent<Army>();
-        if (ar)
+        var army = go.transform.parent.GetComponent<Army>();
+        if (army)
         {
-            if (ar.Dead || ar.Health <= 0)
+            if (army.Dead || army.Health <= 0)
             {
                 return true;
             }
