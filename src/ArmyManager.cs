@@ -272,9 +272,9 @@ public class ArmyManager : MonoBehaviour
     }
 
 
-    void CheckCardAchievement(UserCard currentCard, int maxLevel, string cardName, string key)
+    void CheckCardAchievement(UserCard currentCard, int minDegree, string cardName, string key)
     {
-        if (currentCard.degree >= maxLevel)
+        if (currentCard.degree >= minDegree)
         {
             if (currentCard.card.name == cardName)
             {
