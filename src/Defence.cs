@@ -209,10 +209,10 @@ public class Defence : Army
                 if (army != null && army != this && army.ArmyClass != ArmyClass.BUILD)
                 {
                     // Only the first slot carrying this card's ID is removed from each neighbour.
-                    var id =army.Slots.FindIndex(t => t.id == ID);
-                    if (id > -1)
+                    var index =army.Slots.FindIndex(t => t.id == ID);
+                    if (index > -1)
                     {
-                        army.Slots.RemoveAt(id);
+                        army.Slots.RemoveAt(index);
                     }
                 }
             }
