@@ -123,11 +123,11 @@ public class Engineer : Army
         base.ShowOnline(data);
         bullets[0].gameObject.SetActive(true);
         var datas = JsonConvert.DeserializeObject<TerroristData>(data);
-        var colId = MatchManager.GetArmy(datas.attackId);
-        acharSprite.transform.position = colId.transform.position;
+        var target = MatchManager.GetArmy(datas.attackId);
+        acharSprite.transform.position = target.transform.position;
         acharSprite.SetActive(true);
-        colId.GetComponent<Army>()
-            .SetHealth(colId.GetComponent<Army>().Health + Damage,false);
+        target.GetComponent<Army>()
+            .SetHealth(target.GetComponent<Army>().Health + Damage,false);
         CounterManager.Instance.enginFixCount++;
         bullets[0].Restart();
         bullets[0].gameObject.SetActive(false);
