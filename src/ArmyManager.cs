@@ -86,11 +86,11 @@ public class ArmyManager : MonoBehaviour
             cards = cards.Where(t => t.cardState != CardState.HIDEEN).OrderBy(t => t.order).ToList();
             for (var i = 0; i < cards.Count; i++)
             {
-                var go = NGUITools.AddChild(cardsParent, defaultArmy.gameObject).GetComponent<MainMenuUI.ArmyObject>();
+                var cardObject = NGUITools.AddChild(cardsParent, defaultArmy.gameObject).GetComponent<MainMenuUI.ArmyObject>();
                 // Copies the loop variable so each click handler keeps its own index instead
                 // of the final value of i.
                 var index = i;
-                go.Set(cards[i],()=> Select(cards[index],index));
+                cardObject.Set(cards[i],()=> Select(cards[index],index));
                 StartCoroutine(ResetPosition(cardsParent));
             }
 
@@ -144,14 +144,14 @@ public class ArmyManager : MonoBehaviour
 
         colliderManager.UpdateColliders();
         
-      var army =  NGUITools.AddChild(armyTestParent, Prefabs.GetArmy(card.name)).GetComponent<Snap>();
+      var preview =  NGUITools.AddChild(armyTestParent, Prefabs.GetArmy(card.name)).GetComponent<Snap>();
       // Preview units get 1 of 1 health, so the bar shows full whatever the real stats are.
-      army.transform.GetChild(0).GetComponent<Army>().MaxHealth = 1;
-        army.transform.GetChild(0).GetComponent<Army>().Health = 1;
-        army.transform.GetChild(0).GetComponent<Army>().ChangeColor(GetColor);
-      army.SnapTo(1,1);
+      preview.transform.GetChild(0).GetComponent<Army>().MaxHealth = 1;
+        preview.transform.GetChild(0).GetComponent<Army>().Health = 1;
+        preview.transform.GetChild(0).GetComponent<Army>().ChangeColor(GetColor);
+      preview.SnapTo(1,1);
 
-      if (army.name.Contains("Engineer"))
+      if (preview.name.Contains("Engineer"))
       {
           sibleArmy.Set(10, ArmyType.VEHICLE, PlayerType.Player);
       }
