@@ -784,20 +784,20 @@ public class Army : MonoBehaviour, IArmy
                     slot.expireTime = item.expireTime;
                     slot.type = SlotType.DEFENCE_DAMAGE;
                     AddSlot(slot);
-                    var spa = Prefabs.GetParticle("defenceDamage");
-                    var slta = NGUITools.AddChild(gameObject, spa).GetComponent<SlotParticle>();
-                    slta.Set(this, this, item.expireTime);
+                    var particle = Prefabs.GetParticle("defenceDamage");
+                    var slotParticle = NGUITools.AddChild(gameObject, particle).GetComponent<SlotParticle>();
+                    slotParticle.Set(this, this, item.expireTime);
                 }
                 // Reduces damage by the slot amount, from the bullet's base damage each time, so
                 // several such slots do not add up; FakeDamage zeroes it. Example: damage 30,
                 // amount 10 gives 20.
                 if (item.type == SlotType.DEFENCE_DAMAGE && item.expireTime > MatchManager.CHANGE_TURN_NUMBER)
                 {
-                    int damn = bullet.Damage - item.amount;
+                    int reduced = bullet.Damage - item.amount;
                     if(bullet.FakeDamage > 0){
-                        damn = 0; 
+                        reduced = 0; 
                     }
-                    dmg = Math.Max(0, damn);
+                    dmg = Math.Max(0, reduced);
                 }
             }
         }
@@ -806,13 +806,13 @@ public class Army : MonoBehaviour, IArmy
             // Halves damage, rounding down, when the unit holds any DEFENCE_HEAL slot; heals from
             // AMPOOL are not halved. Example: 25 becomes 12.
             if(_slots.Any(t => t.type == SlotType.DEFENCE_HEAL) && bullet.BulletDamageType != BulletDamageType.AMPOOL){
-                int damn = dmg / 2;
+                int reduced = dmg / 2;
                 if(bullet.FakeDamage > 0){
-                    damn = 0;
+                    reduced = 0;
                 }
-                dmg = Math.Max(0, damn);
-                var spa = Prefabs.GetParticle("defenceHeal");
-                NGUITools.AddChild(gameObject, spa);
+                dmg = Math.Max(0, reduced);
+                var particle = Prefabs.GetParticle("defenceHeal");
+                NGUITools.AddChild(gameObject, particle);
             }
         }
 
