@@ -131,7 +131,7 @@ public class Army : MonoBehaviour, IArmy
     /// holds two slots with the same id and type.
     /// </summary>
     public void AddSlot(Slot slot){
-        int index = hasSlot(slot);
+        int index = IndexOfSlot(slot);
         if(index > -1){
             _slots[index] = slot;
         }else{
@@ -211,7 +211,7 @@ public class Army : MonoBehaviour, IArmy
     /// Returns the index of the slot with the same id and type, or -1 when none or the list is
     /// empty.
     /// </summary>
-    int hasSlot(Slot slot){
+    int IndexOfSlot(Slot slot){
         if(_slots.Count <= 0) return -1;
         return _slots.FindIndex(s => s.id == slot.id && s.type == slot.type);
     }

@@ -85,7 +85,7 @@ public class Bullet : MonoBehaviour
     /// </summary>
     public void AddSlot(Slot slot)
     {
-        int index = hasSlot(slot);
+        int index = IndexOfSlot(slot);
         if (index > -1)
         {
             _slots[index] = slot;
@@ -95,7 +95,7 @@ public class Bullet : MonoBehaviour
         }
     }
 
-    int hasSlot(Slot slot)
+    int IndexOfSlot(Slot slot)
     {
         if (_slots.Count > 0)
         {
