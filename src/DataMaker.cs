@@ -58,8 +58,8 @@ public class DataMaker : MonoBehaviour
         card.upgrade_prices = upgradePrices;
         // max_degree is fixed at 21 whatever the array lengths are.
         card.max_degree = 21;
-        card.limit_number = (int) maxNumber;
-        card.price = (int) price;
+        card.limit_number = maxNumber;
+        card.price = price;
         card.order = order;
     }
 }
