@@ -18,9 +18,7 @@ public class DebugLabel : MonoBehaviour
     public static void  AddLabel(string log)
     {
         // Each entry is cut to at most 300 characters.
-        string small =  log.Substring(0, Math.Min(300, log.Length));
-
-        label.text += "\n" + small;
+        label.text += "\n" + log.Substring(0, Math.Min(300, log.Length));
 
     }
 }
