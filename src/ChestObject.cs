@@ -119,7 +119,7 @@ public class ChestObject : MonoBehaviour
             
             // CLOSE: the panel's button either starts unlocking or, when another backpack is
             // already counting down, pays medals to open at once.
-            EventDelegate.Set(_button.onClick,new EventDelegate.Callback((() =>
+            EventDelegate.Set(_button.onClick,(() =>
             {
                 
                 NGUITools.SetActive(_chestPanel.gameObject,true);
@@ -185,7 +185,7 @@ public class ChestObject : MonoBehaviour
                     
                 },IsOpeningAnotherChest); 
 
-            })));
+            }));
         }
         
         else if (_chestObjectType == ChestObjectType.OPENING)
