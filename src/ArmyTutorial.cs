@@ -93,7 +93,7 @@ public partial class ArmyTutorial : MonoBehaviour
 
     void RocketLuncherThink()
     {
-        TankBulletData soldure = new TankBulletData()
+        TankBulletData shot = new TankBulletData()
         {
             x = RotationCalculate().x,
             y = RotationCalculate().y,
@@ -105,14 +105,14 @@ public partial class ArmyTutorial : MonoBehaviour
         {
             id = Guid.NewGuid().ToString(),
             cardId = army.ID,
-            data = JsonConvert.SerializeObject(soldure),
+            data = JsonConvert.SerializeObject(shot),
         };
         army.ShowOnline(bullet.data);
     }
 
     void RpgThink()
     {
-        TankBulletData soldure = new TankBulletData()
+        TankBulletData shot = new TankBulletData()
         {
             x = RotationCalculate().x,
             y = RotationCalculate().y,
@@ -124,7 +124,7 @@ public partial class ArmyTutorial : MonoBehaviour
         {
             id = Guid.NewGuid().ToString(),
             cardId = army.ID,
-            data = JsonConvert.SerializeObject(soldure),
+            data = JsonConvert.SerializeObject(shot),
         };
 
         army.ShowOnline(bullet.data);
@@ -151,7 +151,7 @@ public partial class ArmyTutorial : MonoBehaviour
 
     void SniperThink()
     {
-        TankBulletData soldure = new TankBulletData()
+        TankBulletData shot = new TankBulletData()
         {
             x = RotationCalculate().x,
             y = RotationCalculate().y,
@@ -163,7 +163,7 @@ public partial class ArmyTutorial : MonoBehaviour
         {
             id = Guid.NewGuid().ToString(),
             cardId = army.ID,
-            data = JsonConvert.SerializeObject(soldure),
+            data = JsonConvert.SerializeObject(shot),
         };
 
         army.ShowOnline(bullet.data);
@@ -189,8 +189,8 @@ public partial class ArmyTutorial : MonoBehaviour
     /// </summary>
     void TankDoubleThink()
     {
-        List<TankBulletData> soldures = new List<TankBulletData>();
-        TankBulletData soldure1 = new TankBulletData()
+        List<TankBulletData> shots = new List<TankBulletData>();
+        TankBulletData shot1 = new TankBulletData()
         {
             x = RotationCalculateOffset(10f).x,
             y = RotationCalculateOffset(10f).y,
@@ -198,8 +198,8 @@ public partial class ArmyTutorial : MonoBehaviour
             w = RotationCalculateOffset(10f).w,
             range = RangeCalculate,
         };
-        soldures.Add(soldure1);
-        TankBulletData soldure2 = new TankBulletData()
+        shots.Add(shot1);
+        TankBulletData shot2 = new TankBulletData()
         {
             x = RotationCalculateOffset(-10f).x,
             y = RotationCalculateOffset(-10f).y,
@@ -207,12 +207,12 @@ public partial class ArmyTutorial : MonoBehaviour
             w = RotationCalculateOffset(-10f).w,
             range = RangeCalculate,
         };
-        soldures.Add(soldure2);
+        shots.Add(shot2);
         BulletOnlineData bullet = new BulletOnlineData()
         {
             id = Guid.NewGuid().ToString(),
             cardId = army.ID,
-            data = JsonConvert.SerializeObject(soldures),
+            data = JsonConvert.SerializeObject(shots),
         };
 
         army.ShowOnline(bullet.data);
