@@ -35,7 +35,7 @@ public class CardInfoPanel : MonoBehaviour
         
         // Read before the max-degree check, so upgrade_prices must have an entry even at max
         // degree.
-        var _upgradePrice = userCard.card.upgrade_prices[userCard.degree - 1].price;
+        var upgradePrice = userCard.card.upgrade_prices[userCard.degree - 1].price;
 
         // Below max degree, damages[degree] and healths[degree] exist, so the next-level gain can
         // be shown.
@@ -44,14 +44,14 @@ public class CardInfoPanel : MonoBehaviour
             // The second argument is the increase, e.g. damage 40 -> 55 shows "40" and " + 15".
             _damageLabel.text = string.Format(Localization.Get("damageUpgrade"),userCard.card.damages[userCard.degree - 1].amount," + " + (userCard.card.damages[userCard.degree].amount- userCard.card.damages[userCard.degree - 1].amount));
             _healthLabel.text = string.Format(Localization.Get("healthUpgrade"),userCard.card.healths[userCard.degree - 1].amount," + " + (userCard.card.healths[userCard.degree].amount- userCard.card.healths[userCard.degree - 1].amount));
-            _upgradeCostLabel.text = _upgradePrice.ToString();
+            _upgradeCostLabel.text = upgradePrice.ToString();
 
             NGUITools.SetActive(_upgradeBtn.gameObject,true);
             EventDelegate.Set(_upgradeBtn.onClick,callback);
             
             // The marker needs both enough stars for the price and enough cards; the button itself
             // stays active either way.
-            if (_upgradePrice <= User.Instance.star)
+            if (upgradePrice <= User.Instance.star)
             {
                 if (userCard.number >= userCard.card.upgradeNumber[userCard.degree-1])
                 {

@@ -13,11 +13,11 @@ public class ChestManager : MonoBehaviour
 
     public void Set()
     {
-        var _userChests = User.Instance.chests;
-        for (int i = 0; i < _userChests.Count; i++)
+        var userChests = User.Instance.chests;
+        for (int i = 0; i < userChests.Count; i++)
         {
             // Slots are numbered from 1, so slot 1 goes to element 0 of _chests.
-            _chests[_userChests[i].slot-1].Set(_userChests[i],_chestPanel);
+            _chests[userChests[i].slot-1].Set(userChests[i],_chestPanel);
         }
     }
 }
