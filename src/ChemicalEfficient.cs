@@ -114,8 +114,8 @@ public class ChemicalEfficent : MonoBehaviour
             _particleSystems[0].transform.parent = transform.parent;
             foreach (var part in _particleSystems)
             {
-                var loop = part.main;
-                loop.loop = false;
+                var main = part.main;
+                main.loop = false;
             }
             Destroy(gameObject);
         }
