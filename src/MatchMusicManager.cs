@@ -18,9 +18,7 @@ public class MatchMusicManager : MonoBehaviour
     {
         // Range's int overload excludes the upper bound, so the index always fits the array; an
         // empty array would fail on the next line.
-        int rnd = Random.Range(0, clips.Length);
-
-        clipIndex = rnd;
+        clipIndex = Random.Range(0, clips.Length);
         
         // The clip is only assigned here; Update starts playback on the next frame but first moves
         // on one clip, so the random pick itself is not played.
