@@ -69,7 +69,7 @@ public class MicrowaveBullet : Bullet
                     // one frame and about 16 after five.
                     _damageF *= _damageEtta;
                     // Rounded up, so any fractional damage above zero counts as at least 1.
-                    ChangeDamage((int)Mathf.CeilToInt(_damageF));
+                    ChangeDamage(Mathf.CeilToInt(_damageF));
                     _frame++;
                 }
                 else
