@@ -242,7 +242,7 @@ public class Microwave : Army
                 StartCoroutine(NullLastCol(go));
                 CalculateHealth(bullet, false);
             }
-            else if (go.GetComponent<Bullet>().PlayerType != PlayerType && go.GetComponent<Bullet>().BulletType == 0)
+            else if (go.GetComponent<Bullet>().PlayerType != PlayerType && go.GetComponent<Bullet>().BulletType == BulletType.NORMAL)
             {
                 if (go.name != "TeslaBullet")
                 {
