@@ -92,10 +92,9 @@ public class Microwave : Army
             {
                 base.ShowOnline(data);
 
-                Component b = bullets[0];
-                ColliderManager.SetActiveColider(b.gameObject, true);
-                var a = new TrueSync.TSQuaternion(datas.x, datas.y, datas.z, datas.w);
-                b.GetComponent<MicrowaveBullet>().Direction = a;
+                var bullet = bullets[0];
+                ColliderManager.SetActiveColider(bullet.gameObject, true);
+                bullet.GetComponent<MicrowaveBullet>().Direction = new TrueSync.TSQuaternion(datas.x, datas.y, datas.z, datas.w);
                 MatchManager.CAN_SHOOT = false;
             }));
         }
@@ -122,8 +121,7 @@ public class Microwave : Army
                 {
                     OnAttack();
                     ColliderManager.SetActiveColider(bullet.gameObject, true);
-                    Component b = bullet;
-                    b.GetComponent<MicrowaveBullet>().Direction = quaternion;
+                    bullet.GetComponent<MicrowaveBullet>().Direction = quaternion;
                     MatchManager.CAN_SHOOT = false;
                 };
             }
