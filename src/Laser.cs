@@ -92,9 +92,8 @@ public class Laser : Army
             {
                 base.ShowOnline(data);
                 ColliderManager.SetActiveColider(bullets[0].gameObject, true);
-                var dataRotation = new TSQuaternion(datas.x, datas.y, datas.z, datas.w);
                bullets[0].GetComponent<LaserBullet>().Direction =
-                   dataRotation;
+                   new TSQuaternion(datas.x, datas.y, datas.z, datas.w);
                 // Shooting is blocked once the laser has been fired.
                 MatchManager.CAN_SHOOT = false;
             }));
