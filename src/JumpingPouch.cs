@@ -20,7 +20,7 @@ public class JumpingPouch : MonoBehaviour {
     float _speed;
     [SerializeField]
     float _xRandom;
-    float _xTel;
+    float _xOffset;
 
     bool _run;
     #endregion
@@ -33,10 +33,10 @@ public class JumpingPouch : MonoBehaviour {
         _timer = 0;
         // The curve is changed in place, so the last enable's offset is taken off before the last
         // x key moves to time 1 with a new random offset.
-        float lastValue = _xCurve.keys[_xCurve.length - 1].value - _xTel;
-        _xTel = Random.Range(-_xRandom, _xRandom);
+        float lastValue = _xCurve.keys[_xCurve.length - 1].value - _xOffset;
+        _xOffset = Random.Range(-_xRandom, _xRandom);
         _xCurve.RemoveKey(_xCurve.length - 1);
-        _xCurve.AddKey(1, lastValue + _xTel);
+        _xCurve.AddKey(1, lastValue + _xOffset);
     }
 
     private void Update()
