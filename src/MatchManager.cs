@@ -1260,7 +1260,7 @@ public class MatchManager : MonoBehaviour
 
             opponentColor = GameConstants.RedColor;
 
-            Color defaultRed = new Color(0, 0.3f, 0);
+            Color darkGreen = new Color(0, 0.3f, 0);
 
             playerColor = ColorParse.Parse(PlayerPrefs.GetString("Color"));
 
@@ -1270,7 +1270,7 @@ public class MatchManager : MonoBehaviour
             {
                 playerColor = Color.blue;
             }
-            else if (playerColor == defaultRed)
+            else if (playerColor == darkGreen)
             {
                 playerColor = Color.blue;
             }
@@ -1291,7 +1291,7 @@ public class MatchManager : MonoBehaviour
             {
                 opponentColor = GameConstants.RedColor;
             }
-            else if(playerColor == defaultRed)
+            else if(playerColor == darkGreen)
             {
                 opponentColor = GameConstants.RedColor;
             }
@@ -1440,7 +1440,7 @@ public class MatchManager : MonoBehaviour
 
         opponentColor = GameConstants.RedColor;
 
-        Color defaultRed = new Color(0, 0.3f, 0);
+        Color darkGreen = new Color(0, 0.3f, 0);
 
         // Pure red is swapped for the game's red, and black or dark green for blue. The opponent
         // always gets the other main colour.
@@ -1458,7 +1458,7 @@ public class MatchManager : MonoBehaviour
             playerColor = Color.blue;
             opponentColor = GameConstants.RedColor;
         }
-        else if (playerColor == defaultRed)
+        else if (playerColor == darkGreen)
         {
             playerColor = Color.blue;
             opponentColor = GameConstants.RedColor;
