@@ -1689,9 +1689,9 @@ public class MatchManager : MonoBehaviour
 
         float volume = PlayerPrefs.GetFloat("Sound");
 
-        AudioSource[] audioSource = MatchUIManager.Instance.transform.GetComponentsInChildren<AudioSource>(true);
+        AudioSource[] audioSources = MatchUIManager.Instance.transform.GetComponentsInChildren<AudioSource>(true);
 
-        foreach (AudioSource item in audioSource)
+        foreach (AudioSource item in audioSources)
         {
             // Music is left out, so this setting changes effects only.
             if (item.tag == "Music")
