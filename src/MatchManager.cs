@@ -1195,15 +1195,15 @@ public class MatchManager : MonoBehaviour
             PlayerPrefs.SetString("deck", JsonConvert.SerializeObject(grids));
         }
 
-        var deckStr = JsonConvert.DeserializeObject<List<Server.Deck>>(PlayerPrefs.GetString("deck"));
+        var deck = JsonConvert.DeserializeObject<List<Server.Deck>>(PlayerPrefs.GetString("deck"));
 
-        if (!StrategyManager.CheckDeckAndUserCard(deckStr))
+        if (!StrategyManager.CheckDeckAndUserCard(deck))
         {
-            deckStr = user.grids;
-            PlayerPrefs.SetString("deck", JsonConvert.SerializeObject(deckStr));
+            deck = user.grids;
+            PlayerPrefs.SetString("deck", JsonConvert.SerializeObject(deck));
         }
 
-        AddDeckOffline(teamRGrid.gameObject, PlayerType.Opponent, deckStr);
+        AddDeckOffline(teamRGrid.gameObject, PlayerType.Opponent, deck);
 
         turn = PlayerType.Player;
         Responsive();
