@@ -1191,8 +1191,7 @@ public class MatchManager : MonoBehaviour
         // longer matches the user's cards. The bot side plays this deck.
         if (!PlayerPrefs.HasKey("deck"))
         {
-            var grids = user.grids;
-            PlayerPrefs.SetString("deck", JsonConvert.SerializeObject(grids));
+            PlayerPrefs.SetString("deck", JsonConvert.SerializeObject(user.grids));
         }
 
         var deck = JsonConvert.DeserializeObject<List<Server.Deck>>(PlayerPrefs.GetString("deck"));
