@@ -848,14 +848,12 @@ public class MatchManager : MonoBehaviour
             List<ArmyData> arrayData = new List<ArmyData>();
             for (int i = 0; i < teamLGrid.transform.childCount; i++)
             {
-                ArmyData armyData = teamLGrid.transform.GetChild(i).GetChild(0).GetComponent<Army>().GetData;
-                arrayData.Add(armyData);
+                arrayData.Add(teamLGrid.transform.GetChild(i).GetChild(0).GetComponent<Army>().GetData);
             }
 
             for (int i = 0; i < teamRGrid.transform.childCount; i++)
             {
-                ArmyData armyData = teamRGrid.transform.GetChild(i).GetChild(0).GetComponent<Army>().GetData;
-                arrayData.Add(armyData);
+                arrayData.Add(teamRGrid.transform.GetChild(i).GetChild(0).GetComponent<Army>().GetData);
             }
             // The turn number rides on the first entry, so the hash changes with the turn as well
             // as with the armies. This fails if both grids are empty.
@@ -993,8 +991,7 @@ public class MatchManager : MonoBehaviour
     private void SendGameState()
     {
         GameSyncStruct gameSyncStruct = new GameSyncStruct();
-        List<ArmyData> armiesData = GetGameState;
-        gameSyncStruct.armiesData = armiesData;
+        gameSyncStruct.armiesData = GetGameState;
         gameSyncStruct.playerType = turn;
         gameSyncStruct.turnNumber = TURN_NUMBER;
 
@@ -1226,8 +1223,7 @@ public class MatchManager : MonoBehaviour
     private Server.UserCard GetArmyFromDeck(uint userCardId)
     {
         // Returns null when the user owns no card with this id.
-        var carda = from c in user.cards where c.ID == userCardId select c;
-        return carda.FirstOrDefault();
+        return (from c in user.cards where c.ID == userCardId select c).FirstOrDefault();
     }
 
     public void AddDeckOffline(GameObject parent, PlayerType type, List<Server.Deck> grids)
