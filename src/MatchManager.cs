@@ -610,18 +610,17 @@ public class MatchManager : MonoBehaviour
                     {
                         ScaleDownArmies(turn);
                         selectArmy = true;
-                        Army armySelect = army;
-                        _lastArmySelect = armySelect;
-                        switch (armySelect.DragType)
+                        _lastArmySelect = army;
+                        switch (army.DragType)
                         {
                             case DragType.OTHER:
                                 break;
                             case DragType.DRAGABLE:
-                                armySelect.ShowHelper();
+                                army.ShowHelper();
                                 break;
                             case DragType.POINT:
                                 _cancelTimer = 0f;
-                                armySelect.Select();
+                                army.Select();
                                 // A point unit blocks further drag selection until the turn
                                 // changes.
                                 CAN_SHOOT = false;
@@ -638,18 +637,17 @@ public class MatchManager : MonoBehaviour
                     {
                         ScaleDownArmies(turn);
                         selectArmy = true;
-                        Army armySelect = army;
-                        _lastArmySelect = armySelect;
-                        switch (armySelect.DragType)
+                        _lastArmySelect = army;
+                        switch (army.DragType)
                         {
                             case DragType.OTHER:
                                 break;
                             case DragType.DRAGABLE:
-                                armySelect.ShowHelper();
+                                army.ShowHelper();
                                 break;
                             case DragType.POINT:
                                 _cancelTimer = 0f;
-                                armySelect.Select();
+                                army.Select();
                                 CAN_SHOOT = false;
                                 break;
                             default:
