@@ -1239,12 +1239,12 @@ public class MatchManager : MonoBehaviour
 
         for (int i = 0; i < grids.Count; i++)
         {
-            GameObject army = NGUITools.AddChild(parent, Prefabs.GetArmy(grids[i].CardName));
+            GameObject armyGo = NGUITools.AddChild(parent, Prefabs.GetArmy(grids[i].CardName));
             Server.UserCard userCard = GetArmyFromDeck(grids[i].user_card_id);
-            Army armys = army.transform.GetChild(0).GetComponent<Army>();
-            _armies.Add(armys);
-            armys.Set(userCard, type);
-            army.GetComponent<Snap>().SnapTo(grids[i].x, grids[i].y);
+            Army army = armyGo.transform.GetChild(0).GetComponent<Army>();
+            _armies.Add(army);
+            army.Set(userCard, type);
+            armyGo.GetComponent<Snap>().SnapTo(grids[i].x, grids[i].y);
 
             if (!PlayerPrefs.HasKey("Color"))
             {
@@ -1291,24 +1291,24 @@ public class MatchManager : MonoBehaviour
 
             if (type != PlayerType.Player)
             {
-                opponentArmy.Add(armys);
-                armys.ChangeColor(opponentColor);
+                opponentArmy.Add(army);
+                army.ChangeColor(opponentColor);
             }
             else
             {
-                playerArmy.Add(armys);
-                armys.ChangeColor(playerColor);
+                playerArmy.Add(army);
+                army.ChangeColor(playerColor);
             }
 
-            if (armys.bullets.Length != 0)
+            if (army.bullets.Length != 0)
             {
-                foreach (var item in armys.bullets)
+                foreach (var item in army.bullets)
                 {
                     if (item == null)
                     {
                         continue;
                     }
-                    item.Set(armys.PlayerType, armys.Damage, armys.armyName);
+                    item.Set(army.PlayerType, army.Damage, army.armyName);
                 }
             }
         }
@@ -1386,18 +1386,18 @@ public class MatchManager : MonoBehaviour
 
             for (int i = 0; i < matchData.self.grids.Count; i++)
             {
-                GameObject army = NGUITools.AddChild(parent, Prefabs.GetArmy(matchData.self.grids[i].CardNameByUserCard(matchData.self.cards)));
-                Army armys = army.transform.GetChild(0).GetComponent<Army>();
-                armys.Set(MyUserCard(matchData.self.grids[i], matchData.self.cards), type);
-                _armies.Add(armys);
+                GameObject armyGo = NGUITools.AddChild(parent, Prefabs.GetArmy(matchData.self.grids[i].CardNameByUserCard(matchData.self.cards)));
+                Army army = armyGo.transform.GetChild(0).GetComponent<Army>();
+                army.Set(MyUserCard(matchData.self.grids[i], matchData.self.cards), type);
+                _armies.Add(army);
 
-                armys.sendData = SendData;
-                armys.Snap.SnapTo(matchData.self.grids[i].x, matchData.self.grids[i].y);
+                army.sendData = SendData;
+                army.Snap.SnapTo(matchData.self.grids[i].x, matchData.self.grids[i].y);
 
-                AddColor(armys, type, army);
-                if (!playerArmy.Contains(armys))
+                AddColor(army, type, armyGo);
+                if (!playerArmy.Contains(army))
                 {
-                    playerArmy.Add(armys);
+                    playerArmy.Add(army);
                 }
             }
         }
@@ -1405,18 +1405,18 @@ public class MatchManager : MonoBehaviour
         {
             for (int i = 0; i < matchData.rival.deck.grids.Count; i++)
             {
-                GameObject army = NGUITools.AddChild(parent, Prefabs.GetArmy(MyUserCard(matchData.rival.deck.grids[i], matchData.rival.deck.cards).card.name));
-                Army armys = army.transform.GetChild(0).GetComponent<Army>();
-                armys.Set(MyUserCard(matchData.rival.deck.grids[i], matchData.rival.deck.cards), type);
-                _armies.Add(armys);
-                armys.sendData = SendData;
-                armys.Snap.SnapTo(matchData.rival.deck.grids[i].x, matchData.rival.deck.grids[i].y);
+                GameObject armyGo = NGUITools.AddChild(parent, Prefabs.GetArmy(MyUserCard(matchData.rival.deck.grids[i], matchData.rival.deck.cards).card.name));
+                Army army = armyGo.transform.GetChild(0).GetComponent<Army>();
+                army.Set(MyUserCard(matchData.rival.deck.grids[i], matchData.rival.deck.cards), type);
+                _armies.Add(army);
+                army.sendData = SendData;
+                army.Snap.SnapTo(matchData.rival.deck.grids[i].x, matchData.rival.deck.grids[i].y);
 
-                AddColor(armys, type, army);
+                AddColor(army, type, armyGo);
 
-                if (!opponentArmy.Contains(armys))
+                if (!opponentArmy.Contains(army))
                 {
-                    opponentArmy.Add(armys);
+                    opponentArmy.Add(army);
                 }
             }
         }
