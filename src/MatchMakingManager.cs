@@ -83,13 +83,13 @@ public class MatchMakingManager : MonoBehaviour {
 
     public void CancelRequest(GameObject show, GameObject close) {
 
-        var d = new CancelStruct {
+        var cancelData = new CancelStruct {
             device_id = RequestManager.authenticate(ServerManager.Instance.deviceId, "admin"),
         };
 
         // The socket is closed and the page switched only after the server acknowledges the
         // cancel.
-        RealtimeServerManager.Instance.Send("cancel", d, () => {
+        RealtimeServerManager.Instance.Send("cancel", cancelData, () => {
             UnityThread.executeInFixedUpdate(() => {
                 RealtimeServerManager.Instance.CloseWebSocket();
                 MainMenuUI.MainManager.Instance.BackPage(show, close);
