@@ -24,16 +24,16 @@ public class PreloadManager : MonoBehaviour
 
     public void LoadScene()
     {
-        ServerManager.Instance.GetVersion((s) =>
+        ServerManager.Instance.GetVersion((versionInfo) =>
         {
             // The sticker catalogue that StickerManager maps ids to names with.
-            MainMenuUI.MainManager.STICKERS = s.allStickers;
+            MainMenuUI.MainManager.STICKERS = versionInfo.allStickers;
             // A server-down message takes priority over the version check.
-            if (s.serverDownMessage == null)
+            if (versionInfo.serverDownMessage == null)
             {
                 // The menu loads only when the server version is at most 45, the build number this
                 // client compares against; anything higher asks for an update.
-                if (45 >= s.version)
+                if (45 >= versionInfo.version)
                 {
                     StartCoroutine(LoadYourAsyncScene());
                 }
@@ -44,7 +44,7 @@ public class PreloadManager : MonoBehaviour
             }
             else
             {
-                DialogBox.Instance.ShowServerDown(s.serverDownMessage.message);
+                DialogBox.Instance.ShowServerDown(versionInfo.serverDownMessage.message);
             }       
             
         });
