@@ -1350,8 +1350,8 @@ public class MatchManager : MonoBehaviour
         // a grid at x = 1 moves to x = -1.
         for (int i = 1; i < tsTransforms.Length; i++)
         {
-            FP value = tsTransforms[i].position.x - teamRGrid.trans.position.x;
-            tsTransforms[i].position = new TSVector(teamRGrid.trans.position.x - value, tsTransforms[i].position.y, tsTransforms[i].position.z);
+            FP offsetX = tsTransforms[i].position.x - teamRGrid.trans.position.x;
+            tsTransforms[i].position = new TSVector(teamRGrid.trans.position.x - offsetX, tsTransforms[i].position.y, tsTransforms[i].position.z);
         }
 
         for (int j = 0; j < teamRGrid.transform.childCount; j++)
