@@ -11,7 +11,7 @@ public class Helper : MonoBehaviour
 
     #region fields
     Vector2 mousePos;
-    Vector3 screenPos;
+    Vector3 pointerWorldPos;
     public GameObject helperDegree;
     [SerializeField]
     private GameObject rotateByHelper;
@@ -198,15 +198,15 @@ public class Helper : MonoBehaviour
             if (!_cowboyMode)
             {
                 mousePos = Input.mousePosition;
-                screenPos = Camera.main.ScreenToWorldPoint(new Vector3(mousePos.x, mousePos.y, transform.position.z - Camera.main.transform.position.z));
+                pointerWorldPos = Camera.main.ScreenToWorldPoint(new Vector3(mousePos.x, mousePos.y, transform.position.z - Camera.main.transform.position.z));
                 // Points away from the finger (plus 180 degrees), as in a slingshot.
-                transform.rotation = Quaternion.Euler(0f, 0f, Mathf.Atan2(screenPos.y - transform.position.y, screenPos.x - transform.position.x) * Mathf.Rad2Deg + 180);
+                transform.rotation = Quaternion.Euler(0f, 0f, Mathf.Atan2(pointerWorldPos.y - transform.position.y, pointerWorldPos.x - transform.position.x) * Mathf.Rad2Deg + 180);
                 if (rangGo != null)
                 {
                     // Range grows with finger distance times screen width over 30; the tube radius
                     // is 90% of it, capped at 8.5 in the tutorial.
-                    rangGo.transform.localScale = new Vector3(Vector3.Distance(screenPos, transform.position) * Screen.width / 30f, Vector3.Distance(screenPos, transform.position) * Screen.width / 30f, 0);
-                    tube.radius = Vector3.Distance(screenPos, transform.position) * .9f * Screen.width / 30f;
+                    rangGo.transform.localScale = new Vector3(Vector3.Distance(pointerWorldPos, transform.position) * Screen.width / 30f, Vector3.Distance(pointerWorldPos, transform.position) * Screen.width / 30f, 0);
+                    tube.radius = Vector3.Distance(pointerWorldPos, transform.position) * .9f * Screen.width / 30f;
                     if (_tutorialMode)
                     {
                         tube.radius = Mathf.Min(8.5f, tube.radius);
@@ -219,22 +219,22 @@ public class Helper : MonoBehaviour
                 if (_cowBoyUp)
                 {
                     mousePos = Input.mousePosition;
-                    screenPos = Camera.main.ScreenToWorldPoint(new Vector3(mousePos.x, mousePos.y, transform.position.z - Camera.main.transform.position.z));
-                    float distance = Vector3.Distance(screenPos, transform.position);
+                    pointerWorldPos = Camera.main.ScreenToWorldPoint(new Vector3(mousePos.x, mousePos.y, transform.position.z - Camera.main.transform.position.z));
+                    float distance = Vector3.Distance(pointerWorldPos, transform.position);
                     // Extra tilt is 100 times the squared distance, kept between 5 and 90 degrees;
                     // for example distance 0.5 gives 25.
                     float plus = Mathf.Clamp(distance * distance * 100, 5, 90);
-                    float rotation = Mathf.Atan2(screenPos.y - transform.position.y, screenPos.x - transform.position.x) * Mathf.Rad2Deg + 180 + plus;
+                    float rotation = Mathf.Atan2(pointerWorldPos.y - transform.position.y, pointerWorldPos.x - transform.position.x) * Mathf.Rad2Deg + 180 + plus;
                     transform.rotation = Quaternion.Euler(0f, 0f, rotation);
                 }
                 else
                 {
                     mousePos = Input.mousePosition;
-                    screenPos = Camera.main.ScreenToWorldPoint(new Vector3(mousePos.x, mousePos.y, transform.position.z - Camera.main.transform.position.z));
-                    float distance = Vector3.Distance(screenPos, transform.position);
+                    pointerWorldPos = Camera.main.ScreenToWorldPoint(new Vector3(mousePos.x, mousePos.y, transform.position.z - Camera.main.transform.position.z));
+                    float distance = Vector3.Distance(pointerWorldPos, transform.position);
                     float plus = Mathf.Clamp(distance * distance * 100, 5, 90);
 
-                    transform.rotation = Quaternion.Euler(0f, 0f, Mathf.Atan2(screenPos.y - transform.position.y, screenPos.x - transform.position.x) * Mathf.Rad2Deg + 180 - plus);
+                    transform.rotation = Quaternion.Euler(0f, 0f, Mathf.Atan2(pointerWorldPos.y - transform.position.y, pointerWorldPos.x - transform.position.x) * Mathf.Rad2Deg + 180 - plus);
                 }
 
 

@@ -8,7 +8,7 @@ using UnityEngine;
 public class HelperArmyGiftObject : MonoBehaviour
 {
     private Vector2 mousePos;
-    private Vector3 screenPos;
+    private Vector3 pointerWorldPos;
     [SerializeField] private GameObject rotateByHelper;
     public System.Action onRelease = () => { };
 
@@ -38,11 +38,11 @@ public class HelperArmyGiftObject : MonoBehaviour
         mousePos = Input.mousePosition;
         // The depth passed is the object's distance from the camera, so the pointer is projected
         // onto the object's own plane.
-        screenPos = Camera.main.ScreenToWorldPoint(new Vector3(mousePos.x,mousePos.y,transform.position.z - Camera.main.transform.position.z));
+        pointerWorldPos = Camera.main.ScreenToWorldPoint(new Vector3(mousePos.x,mousePos.y,transform.position.z - Camera.main.transform.position.z));
         
         // Adding 180 degrees makes the object face away from the pointer; a pointer straight to
         // the right gives atan2 = 0 and a rotation of 180.
-        transform.rotation = Quaternion.Euler(0, 0, Mathf.Atan2(screenPos.y - transform.position.y, screenPos.x - transform.position.x)*Mathf.Rad2Deg + 180);
+        transform.rotation = Quaternion.Euler(0, 0, Mathf.Atan2(pointerWorldPos.y - transform.position.y, pointerWorldPos.x - transform.position.x)*Mathf.Rad2Deg + 180);
 
         if (rotateByHelper != null)
         {
