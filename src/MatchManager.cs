@@ -610,18 +610,17 @@ public class MatchManager : MonoBehaviour
                     {
                         ScaleDownArmies(turn);
                         selectArmy = true;
-                        Army armySelect = army;
-                        _lastArmySelect = armySelect;
-                        switch (armySelect.DragType)
+                        _lastArmySelect = army;
+                        switch (army.DragType)
                         {
                             case DragType.OTHER:
                                 break;
                             case DragType.DRAGABLE:
-                                armySelect.ShowHelper();
+                                army.ShowHelper();
                                 break;
                             case DragType.POINT:
                                 _cancelTimer = 0f;
-                                armySelect.Select();
+                                army.Select();
                                 // A point unit blocks further drag selection until the turn
                                 // changes.
                                 CAN_SHOOT = false;
@@ -638,18 +637,17 @@ public class MatchManager : MonoBehaviour
                     {
                         ScaleDownArmies(turn);
                         selectArmy = true;
-                        Army armySelect = army;
-                        _lastArmySelect = armySelect;
-                        switch (armySelect.DragType)
+                        _lastArmySelect = army;
+                        switch (army.DragType)
                         {
                             case DragType.OTHER:
                                 break;
                             case DragType.DRAGABLE:
-                                armySelect.ShowHelper();
+                                army.ShowHelper();
                                 break;
                             case DragType.POINT:
                                 _cancelTimer = 0f;
-                                armySelect.Select();
+                                army.Select();
                                 CAN_SHOOT = false;
                                 break;
                             default:
@@ -848,14 +846,12 @@ public class MatchManager : MonoBehaviour
             List<ArmyData> arrayData = new List<ArmyData>();
             for (int i = 0; i < teamLGrid.transform.childCount; i++)
             {
-                ArmyData armyData = teamLGrid.transform.GetChild(i).GetChild(0).GetComponent<Army>().GetData;
-                arrayData.Add(armyData);
+                arrayData.Add(teamLGrid.transform.GetChild(i).GetChild(0).GetComponent<Army>().GetData);
             }
 
             for (int i = 0; i < teamRGrid.transform.childCount; i++)
             {
-                ArmyData armyData = teamRGrid.transform.GetChild(i).GetChild(0).GetComponent<Army>().GetData;
-                arrayData.Add(armyData);
+                arrayData.Add(teamRGrid.transform.GetChild(i).GetChild(0).GetComponent<Army>().GetData);
             }
             // The turn number rides on the first entry, so the hash changes with the turn as well
             // as with the armies. This fails if both grids are empty.
@@ -993,8 +989,7 @@ public class MatchManager : MonoBehaviour
     private void SendGameState()
     {
         GameSyncStruct gameSyncStruct = new GameSyncStruct();
-        List<ArmyData> armiesData = GetGameState;
-        gameSyncStruct.armiesData = armiesData;
+        gameSyncStruct.armiesData = GetGameState;
         gameSyncStruct.playerType = turn;
         gameSyncStruct.turnNumber = TURN_NUMBER;
 
@@ -1191,19 +1186,18 @@ public class MatchManager : MonoBehaviour
         // longer matches the user's cards. The bot side plays this deck.
         if (!PlayerPrefs.HasKey("deck"))
         {
-            var grids = user.grids;
-            PlayerPrefs.SetString("deck", JsonConvert.SerializeObject(grids));
+            PlayerPrefs.SetString("deck", JsonConvert.SerializeObject(user.grids));
         }
 
-        var deckStr = JsonConvert.DeserializeObject<List<Server.Deck>>(PlayerPrefs.GetString("deck"));
+        var deck = JsonConvert.DeserializeObject<List<Server.Deck>>(PlayerPrefs.GetString("deck"));
 
-        if (!StrategyManager.CheckDeckAndUserCard(deckStr))
+        if (!StrategyManager.CheckDeckAndUserCard(deck))
         {
-            deckStr = user.grids;
-            PlayerPrefs.SetString("deck", JsonConvert.SerializeObject(deckStr));
+            deck = user.grids;
+            PlayerPrefs.SetString("deck", JsonConvert.SerializeObject(deck));
         }
 
-        AddDeckOffline(teamRGrid.gameObject, PlayerType.Opponent, deckStr);
+        AddDeckOffline(teamRGrid.gameObject, PlayerType.Opponent, deck);
 
         turn = PlayerType.Player;
         Responsive();
@@ -1227,8 +1221,7 @@ public class MatchManager : MonoBehaviour
     private Server.UserCard GetArmyFromDeck(uint userCardId)
     {
         // Returns null when the user owns no card with this id.
-        var carda = from c in user.cards where c.ID == userCardId select c;
-        return carda.FirstOrDefault();
+        return (from c in user.cards where c.ID == userCardId select c).FirstOrDefault();
     }
 
     public void AddDeckOffline(GameObject parent, PlayerType type, List<Server.Deck> grids)
@@ -1246,12 +1239,12 @@ public class MatchManager : MonoBehaviour
 
         for (int i = 0; i < grids.Count; i++)
         {
-            GameObject army = NGUITools.AddChild(parent, Prefabs.GetArmy(grids[i].CardName));
+            GameObject armyGo = NGUITools.AddChild(parent, Prefabs.GetArmy(grids[i].CardName));
             Server.UserCard userCard = GetArmyFromDeck(grids[i].user_card_id);
-            Army armys = army.transform.GetChild(0).GetComponent<Army>();
-            _armies.Add(armys);
-            armys.Set(userCard, type);
-            army.GetComponent<Snap>().SnapTo(grids[i].x, grids[i].y);
+            Army army = armyGo.transform.GetChild(0).GetComponent<Army>();
+            _armies.Add(army);
+            army.Set(userCard, type);
+            armyGo.GetComponent<Snap>().SnapTo(grids[i].x, grids[i].y);
 
             if (!PlayerPrefs.HasKey("Color"))
             {
@@ -1260,7 +1253,7 @@ public class MatchManager : MonoBehaviour
 
             opponentColor = GameConstants.RedColor;
 
-            Color defaultRed = new Color(0, 0.3f, 0);
+            Color darkGreen = new Color(0, 0.3f, 0);
 
             playerColor = ColorParse.Parse(PlayerPrefs.GetString("Color"));
 
@@ -1270,7 +1263,7 @@ public class MatchManager : MonoBehaviour
             {
                 playerColor = Color.blue;
             }
-            else if (playerColor == defaultRed)
+            else if (playerColor == darkGreen)
             {
                 playerColor = Color.blue;
             }
@@ -1291,31 +1284,31 @@ public class MatchManager : MonoBehaviour
             {
                 opponentColor = GameConstants.RedColor;
             }
-            else if(playerColor == defaultRed)
+            else if(playerColor == darkGreen)
             {
                 opponentColor = GameConstants.RedColor;
             }
 
             if (type != PlayerType.Player)
             {
-                opponentArmy.Add(armys);
-                armys.ChangeColor(opponentColor);
+                opponentArmy.Add(army);
+                army.ChangeColor(opponentColor);
             }
             else
             {
-                playerArmy.Add(armys);
-                armys.ChangeColor(playerColor);
+                playerArmy.Add(army);
+                army.ChangeColor(playerColor);
             }
 
-            if (armys.bullets.Length != 0)
+            if (army.bullets.Length != 0)
             {
-                foreach (var item in armys.bullets)
+                foreach (var item in army.bullets)
                 {
                     if (item == null)
                     {
                         continue;
                     }
-                    item.Set(armys.PlayerType, armys.Damage, armys.armyName);
+                    item.Set(army.PlayerType, army.Damage, army.armyName);
                 }
             }
         }
@@ -1357,8 +1350,8 @@ public class MatchManager : MonoBehaviour
         // a grid at x = 1 moves to x = -1.
         for (int i = 1; i < tsTransforms.Length; i++)
         {
-            FP value = tsTransforms[i].position.x - teamRGrid.trans.position.x;
-            tsTransforms[i].position = new TSVector(teamRGrid.trans.position.x - value, tsTransforms[i].position.y, tsTransforms[i].position.z);
+            FP offsetX = tsTransforms[i].position.x - teamRGrid.trans.position.x;
+            tsTransforms[i].position = new TSVector(teamRGrid.trans.position.x - offsetX, tsTransforms[i].position.y, tsTransforms[i].position.z);
         }
 
         for (int j = 0; j < teamRGrid.transform.childCount; j++)
@@ -1393,18 +1386,18 @@ public class MatchManager : MonoBehaviour
 
             for (int i = 0; i < matchData.self.grids.Count; i++)
             {
-                GameObject army = NGUITools.AddChild(parent, Prefabs.GetArmy(matchData.self.grids[i].CardNameByUserCard(matchData.self.cards)));
-                Army armys = army.transform.GetChild(0).GetComponent<Army>();
-                armys.Set(MyUserCard(matchData.self.grids[i], matchData.self.cards), type);
-                _armies.Add(armys);
+                GameObject armyGo = NGUITools.AddChild(parent, Prefabs.GetArmy(matchData.self.grids[i].CardNameByUserCard(matchData.self.cards)));
+                Army army = armyGo.transform.GetChild(0).GetComponent<Army>();
+                army.Set(MyUserCard(matchData.self.grids[i], matchData.self.cards), type);
+                _armies.Add(army);
 
-                armys.sendData = SendData;
-                armys.Snap.SnapTo(matchData.self.grids[i].x, matchData.self.grids[i].y);
+                army.sendData = SendData;
+                army.Snap.SnapTo(matchData.self.grids[i].x, matchData.self.grids[i].y);
 
-                AddColor(armys, type, army);
-                if (!playerArmy.Contains(armys))
+                AddColor(army, type, armyGo);
+                if (!playerArmy.Contains(army))
                 {
-                    playerArmy.Add(armys);
+                    playerArmy.Add(army);
                 }
             }
         }
@@ -1412,18 +1405,18 @@ public class MatchManager : MonoBehaviour
         {
             for (int i = 0; i < matchData.rival.deck.grids.Count; i++)
             {
-                GameObject army = NGUITools.AddChild(parent, Prefabs.GetArmy(MyUserCard(matchData.rival.deck.grids[i], matchData.rival.deck.cards).card.name));
-                Army armys = army.transform.GetChild(0).GetComponent<Army>();
-                armys.Set(MyUserCard(matchData.rival.deck.grids[i], matchData.rival.deck.cards), type);
-                _armies.Add(armys);
-                armys.sendData = SendData;
-                armys.Snap.SnapTo(matchData.rival.deck.grids[i].x, matchData.rival.deck.grids[i].y);
+                GameObject armyGo = NGUITools.AddChild(parent, Prefabs.GetArmy(MyUserCard(matchData.rival.deck.grids[i], matchData.rival.deck.cards).card.name));
+                Army army = armyGo.transform.GetChild(0).GetComponent<Army>();
+                army.Set(MyUserCard(matchData.rival.deck.grids[i], matchData.rival.deck.cards), type);
+                _armies.Add(army);
+                army.sendData = SendData;
+                army.Snap.SnapTo(matchData.rival.deck.grids[i].x, matchData.rival.deck.grids[i].y);
 
-                AddColor(armys, type, army);
+                AddColor(army, type, armyGo);
 
-                if (!opponentArmy.Contains(armys))
+                if (!opponentArmy.Contains(army))
                 {
-                    opponentArmy.Add(armys);
+                    opponentArmy.Add(army);
                 }
             }
         }
@@ -1440,7 +1433,7 @@ public class MatchManager : MonoBehaviour
 
         opponentColor = GameConstants.RedColor;
 
-        Color defaultRed = new Color(0, 0.3f, 0);
+        Color darkGreen = new Color(0, 0.3f, 0);
 
         // Pure red is swapped for the game's red, and black or dark green for blue. The opponent
         // always gets the other main colour.
@@ -1458,7 +1451,7 @@ public class MatchManager : MonoBehaviour
             playerColor = Color.blue;
             opponentColor = GameConstants.RedColor;
         }
-        else if (playerColor == defaultRed)
+        else if (playerColor == darkGreen)
         {
             playerColor = Color.blue;
             opponentColor = GameConstants.RedColor;
@@ -1689,9 +1682,9 @@ public class MatchManager : MonoBehaviour
 
         float volume = PlayerPrefs.GetFloat("Sound");
 
-        AudioSource[] audioSource = MatchUIManager.Instance.transform.GetComponentsInChildren<AudioSource>(true);
+        AudioSource[] audioSources = MatchUIManager.Instance.transform.GetComponentsInChildren<AudioSource>(true);
 
-        foreach (AudioSource item in audioSource)
+        foreach (AudioSource item in audioSources)
         {
             // Music is left out, so this setting changes effects only.
             if (item.tag == "Music")
