@@ -45,19 +45,19 @@ public class RobotManager : MonoBehaviour
     private Vector3 RayTarget(Transform origin, Vector3 target, float deg)
     {
         Vector3 other = new Vector3(target.x, target.y);
-        float m = (other.y - origin.position.y) / (other.x - origin.position.x);
-        int a = 0;
+        float slope = (other.y - origin.position.y) / (other.x - origin.position.x);
+        int side = 0;
         if (other.x > origin.position.x)
         {
-            a = 1;
+            side = 1;
         }
         else
         {
-            a = -1;
+            side = -1;
         }
-        Vector3 temp = new Vector3(other.x + 100 * a, other.y + m * 100 * a);
-        float x1 = (float)(Math.Cos(deg * Math.PI / 180) * temp.x - Math.Sin(deg * Math.PI / 180) * temp.y);
-        float y1 = (float)(Math.Sin(deg * Math.PI / 180) * temp.x + Math.Cos(deg * Math.PI / 180) * temp.y);
+        Vector3 farPoint = new Vector3(other.x + 100 * side, other.y + slope * 100 * side);
+        float x1 = (float)(Math.Cos(deg * Math.PI / 180) * farPoint.x - Math.Sin(deg * Math.PI / 180) * farPoint.y);
+        float y1 = (float)(Math.Sin(deg * Math.PI / 180) * farPoint.x + Math.Cos(deg * Math.PI / 180) * farPoint.y);
         return new Vector3(x1, y1);
 
     }
