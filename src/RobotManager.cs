@@ -509,7 +509,7 @@ public class RobotManager : MonoBehaviour
     /// </summary>
     BestScoreStruct LaserScore(Army myArmy, List<Army> myArmies, List<Army> opponentArmies)
     {
-        BestScoreStruct temp = new BestScoreStruct();
+        BestScoreStruct best = new BestScoreStruct();
         
         for (var i = 0; i < opponentArmies.Count; i++)
         {
@@ -562,16 +562,16 @@ public class RobotManager : MonoBehaviour
                     }
                 }
 
-                if (sum > temp.bestScore)
+                if (sum > best.bestScore)
                 {
-                    temp.bestScore = sum;
-                    temp.targetArmy = opponentArmy;
-                    temp.targetPosition = opponentArmy.transform.position;
+                    best.bestScore = sum;
+                    best.targetArmy = opponentArmy;
+                    best.targetPosition = opponentArmy.transform.position;
                 }
             }
         }
 
-        return temp;
+        return best;
     }
 
     void LaserBullet(Army botArmy)
@@ -593,7 +593,7 @@ public class RobotManager : MonoBehaviour
     /// </summary>
     BestScoreStruct FireCrackerScore(Army myArmy, List<Army> myArmies, List<Army> opponentArmies)
     {
-        BestScoreStruct temp = new BestScoreStruct();
+        BestScoreStruct best = new BestScoreStruct();
         // Own colliders are turned off so the rays pass through friendly units and only count
         // enemies.
         foreach (var army in myArmies)
@@ -696,17 +696,17 @@ public class RobotManager : MonoBehaviour
                         }
                     }
 
-                    if (temp.bestScore < sum)
+                    if (best.bestScore < sum)
                     {
-                        temp.bestScore = sum;
-                        temp.targetArmy = opponentArmy;
-                        temp.targetPosition = pos;
+                        best.bestScore = sum;
+                        best.targetArmy = opponentArmy;
+                        best.targetPosition = pos;
                     }
                 }
             }
         }
 
-        return temp;
+        return best;
     }
 
     void FireCrackerBullet(Army botArmy)
@@ -740,7 +740,7 @@ public class RobotManager : MonoBehaviour
     /// </summary>
     BestScoreStruct TeslaScore(Army myArmy, List<Army> myArmies, List<Army> opponentArmies)
     {
-        BestScoreStruct temp = new BestScoreStruct();
+        BestScoreStruct best = new BestScoreStruct();
         for (var i = 0; i < opponentArmies.Count; i++)
         {
             foreach (var army in myArmies)
@@ -773,16 +773,16 @@ public class RobotManager : MonoBehaviour
                     }
                 }
 
-                if (sum > temp.bestScore)
+                if (sum > best.bestScore)
                 {
-                    temp.bestScore = sum;
-                    temp.targetArmy = opponentArmy;
-                    temp.targetPosition = opponentArmy.transform.position;
+                    best.bestScore = sum;
+                    best.targetArmy = opponentArmy;
+                    best.targetPosition = opponentArmy.transform.position;
                 }
             }
         }
 
-        return temp;
+        return best;
     }
 
     void TankBullet(Army botArmy, int bulletCount = 1, int degree = 0)
@@ -805,7 +805,7 @@ public class RobotManager : MonoBehaviour
     /// </summary>
     BestScoreStruct TankScore(Army myArmy, List<Army> myArmies, List<Army> opponentArmies, int bulletCount = 1, int degree = 0)
     {
-        BestScoreStruct temp = new BestScoreStruct();
+        BestScoreStruct best = new BestScoreStruct();
         foreach (var army in myArmies)
         {
             army.GetComponent<BoxCollider>().enabled = false;
@@ -880,17 +880,17 @@ public class RobotManager : MonoBehaviour
                         }
                     }
 
-                    if (temp.bestScore < sum)
+                    if (best.bestScore < sum)
                     {
-                        temp.bestScore = sum;
-                        temp.targetArmy = opponentArmy;
-                        temp.targetPosition = pos;
+                        best.bestScore = sum;
+                        best.targetArmy = opponentArmy;
+                        best.targetPosition = pos;
                     }
                 }
             }
         }
 
-        return temp;
+        return best;
     }
 
     /// <summary>
@@ -1106,7 +1106,7 @@ public class RobotManager : MonoBehaviour
     /// </summary>
     BestScoreStruct DefaultScore(Army myArmy, List<Army> myArmies, List<Army> opponentArmies, int bulletCount = 1, int degree = 0)
     {
-        BestScoreStruct temp = new BestScoreStruct();
+        BestScoreStruct best = new BestScoreStruct();
         foreach (var army in myArmies)
         {
             army.GetComponent<BoxCollider>().enabled = false;
@@ -1159,17 +1159,17 @@ public class RobotManager : MonoBehaviour
                     }
                 }
 
-                if (sum > temp.bestScore)
+                if (sum > best.bestScore)
                 {
-                    temp.bestScore = sum;
-                    temp.targetArmy = minArmy;
-                    temp.targetPosition =
+                    best.bestScore = sum;
+                    best.targetArmy = minArmy;
+                    best.targetPosition =
                         new Vector3(opponentArmy.cols[0].transform.position.x, opponentArmy.cols[0].transform.position.y);
                 }
             }
         }
 
-        return temp;
+        return best;
     }
 
     public void JetBullet(Army botArmy)
@@ -1191,7 +1191,7 @@ public class RobotManager : MonoBehaviour
     /// </summary>
     BestScoreStruct JetScore(Army myArmy, List<Army> myArmies, List<Army> opponentArmies)
     {
-        BestScoreStruct temp = new BestScoreStruct();
+        BestScoreStruct best = new BestScoreStruct();
         foreach (var army in myArmies)
         {
             army.GetComponent<BoxCollider>().enabled = false;
@@ -1211,24 +1211,24 @@ public class RobotManager : MonoBehaviour
                         sum = EstimateScore(myArmy, army);
                     TSVector mm = new TSVector(opponentArmy.transform.position.x, opponentArmy.transform.position.y,
                         opponentArmy.transform.position.z);
-                    if (temp.bestScore < sum)
+                    if (best.bestScore < sum)
                     {
-                        temp.bestScore = sum;
-                        temp.targetArmy = opponentArmy;
-                        temp.targetPosition = new Vector3((float) mm.x, (float) mm.y, (float) mm.z);
+                        best.bestScore = sum;
+                        best.targetArmy = opponentArmy;
+                        best.targetPosition = new Vector3((float) mm.x, (float) mm.y, (float) mm.z);
                     }
                 }
 
-                if (temp.bestScore < sum)
+                if (best.bestScore < sum)
                 {
-                    temp.bestScore = sum;
-                    temp.targetArmy = opponentArmy;
-                    temp.targetPosition = opponentArmy.transform.position;
+                    best.bestScore = sum;
+                    best.targetArmy = opponentArmy;
+                    best.targetPosition = opponentArmy.transform.position;
                 }
             }
         }
 
-        return temp;
+        return best;
     }
 
     public void DoctorBullet(Army botArmy)
@@ -1251,7 +1251,7 @@ public class RobotManager : MonoBehaviour
     /// </summary>
     BestScoreStruct DoctorScore(Army myArmy, List<Army> myArmies, List<Army> opponentArmies)
     {
-        BestScoreStruct temp = new BestScoreStruct();
+        BestScoreStruct best = new BestScoreStruct();
         foreach (var army in myArmies)
         {
             if (army.ArmyType == ArmyType.HUMAN)
@@ -1278,10 +1278,10 @@ public class RobotManager : MonoBehaviour
                 }
             }
 
-            if (sum > temp.bestScore)
+            if (sum > best.bestScore)
             {
-                temp.bestScore = sum;
-                temp.targetArmy = opponentArmy;
+                best.bestScore = sum;
+                best.targetArmy = opponentArmy;
                 float offset = 0;
                 if (myArmy.transform.position.y - opponentArmy.transform.position.y > 0)
                 {
@@ -1292,14 +1292,14 @@ public class RobotManager : MonoBehaviour
                     offset = .02f;
                 }
 
-                temp.targetPosition = new Vector3(
+                best.targetPosition = new Vector3(
                     opponentArmy.cols[0].transform.position.x + offset -
                     (myArmy.bullets[0].transform.parent.transform.position.x - myArmy.transform.position.x),
                     opponentArmy.cols[0].transform.position.y + offset);
             }
         }
 
-        return temp;
+        return best;
     }
 
     public void EngineerBullet(Army botArmy)
@@ -1322,7 +1322,7 @@ public class RobotManager : MonoBehaviour
     /// </summary>
     BestScoreStruct EngineerScore(Army myArmy, List<Army> myArmies, List<Army> opponentArmies)
     {
-        BestScoreStruct temp = new BestScoreStruct();
+        BestScoreStruct best = new BestScoreStruct();
         foreach (var army in myArmies)
         {
             if (army.Dead == false || army.Health > 0)
@@ -1342,15 +1342,15 @@ public class RobotManager : MonoBehaviour
                 sum = EstimateScore(myArmy, mArmy);
             }
 
-            if (sum > temp.bestScore)
+            if (sum > best.bestScore)
             {
-                temp.bestScore = sum;
-                temp.targetArmy = mArmy;
-                temp.targetPosition = mArmy.transform.position;
+                best.bestScore = sum;
+                best.targetArmy = mArmy;
+                best.targetPosition = mArmy.transform.position;
             }
         }
 
-        return temp;
+        return best;
     }
 
     public void TerroristBullet(Army botArmy)
@@ -1371,7 +1371,7 @@ public class RobotManager : MonoBehaviour
     /// </summary>
     BestScoreStruct TerroristScore(Army myArmy, List<Army> myArmies, List<Army> opponentArmies)
     {
-        BestScoreStruct temp = new BestScoreStruct();
+        BestScoreStruct best = new BestScoreStruct();
         foreach (var army in myArmies)
         {
             army.GetComponent<BoxCollider>().enabled = false;
@@ -1383,16 +1383,16 @@ public class RobotManager : MonoBehaviour
             if (opponentArmy.Dead == false && opponentArmy.Health > 0)
             {
                 sum = EstimateScore(myArmy, opponentArmy);
-                if (sum > temp.bestScore)
+                if (sum > best.bestScore)
                 {
-                    temp.bestScore = sum;
-                    temp.targetArmy = opponentArmy;
-                    temp.targetPosition = opponentArmy.transform.position;
+                    best.bestScore = sum;
+                    best.targetArmy = opponentArmy;
+                    best.targetPosition = opponentArmy.transform.position;
                 }
             }
         }
 
-        return temp;
+        return best;
     }
 
     public void SniperBullet(Army botArmy)
@@ -1413,7 +1413,7 @@ public class RobotManager : MonoBehaviour
     /// </summary>
     BestScoreStruct SniperScore(Army myArmy, List<Army> myArmies, List<Army> opponentArmies)
     {
-        BestScoreStruct temp = new BestScoreStruct();
+        BestScoreStruct best = new BestScoreStruct();
         foreach (var army in myArmies)
         {
             army.GetComponent<BoxCollider>().enabled = false;
@@ -1432,16 +1432,16 @@ public class RobotManager : MonoBehaviour
                     sum = EstimateScore(myArmy, hit.collider.GetComponent<Army>());
                 }
 
-                if (sum > temp.bestScore)
+                if (sum > best.bestScore)
                 {
-                    temp.bestScore = sum;
-                    temp.targetArmy = opponentArmy;
-                    temp.targetPosition = opponentArmy.transform.position;
+                    best.bestScore = sum;
+                    best.targetArmy = opponentArmy;
+                    best.targetPosition = opponentArmy.transform.position;
                 }
             }
         }
 
-        return temp;
+        return best;
     }
 
 
@@ -1464,7 +1464,7 @@ public class RobotManager : MonoBehaviour
     /// </summary>
     BestScoreStruct RPGScore(Army myArmy, List<Army> myArmies, List<Army> opponentArmies)
     {
-        BestScoreStruct temp = new BestScoreStruct();
+        BestScoreStruct best = new BestScoreStruct();
         foreach (var army in myArmies)
         {
             army.GetComponent<BoxCollider>().enabled = false;
@@ -1484,27 +1484,27 @@ public class RobotManager : MonoBehaviour
                     if (army == null || army.ArmyClass != ArmyClass.TRAP)
                     {
                         sum = EstimateScore(myArmy, opponentArmy);
-                        if (sum > temp.bestScore)
+                        if (sum > best.bestScore)
                         {
-                            temp.bestScore = sum;
-                            temp.targetArmy = opponentArmy;
-                            temp.targetPosition = opponentArmy.transform.position;
+                            best.bestScore = sum;
+                            best.targetArmy = opponentArmy;
+                            best.targetPosition = opponentArmy.transform.position;
                         }
                     }
                 }
                 else {
                     sum = EstimateScore(myArmy, opponentArmy);
-                    if (sum > temp.bestScore)
+                    if (sum > best.bestScore)
                     {
-                        temp.bestScore = sum;
-                        temp.targetArmy = opponentArmy;
-                        temp.targetPosition = opponentArmy.transform.position;
+                        best.bestScore = sum;
+                        best.targetArmy = opponentArmy;
+                        best.targetPosition = opponentArmy.transform.position;
                     }
                 }
             }
         }
 
-        return temp;
+        return best;
     }
 
     public void AnyShootBullet(Army botArmy)
@@ -1526,7 +1526,7 @@ public class RobotManager : MonoBehaviour
     /// </summary>
     private BestScoreStruct AnyShootScore(Army myArmy, List<Army> myArmies, List<Army> opponentArmies)
     {
-        BestScoreStruct temp = new BestScoreStruct();
+        BestScoreStruct best = new BestScoreStruct();
         foreach (var army in myArmies)
         {
             army.GetComponent<BoxCollider>().enabled = false;
@@ -1584,17 +1584,17 @@ public class RobotManager : MonoBehaviour
                         }
                     }
 
-                    if (temp.bestScore < sum)
+                    if (best.bestScore < sum)
                     {
-                        temp.bestScore = sum;
-                        temp.targetArmy = opponentArmy;
-                        temp.targetPosition = pos;
+                        best.bestScore = sum;
+                        best.targetArmy = opponentArmy;
+                        best.targetPosition = pos;
                     }
                 }
             }
         }
 
-        return temp;
+        return best;
     }
     #region THINK
     public void SubmarineThink()
