@@ -543,14 +543,14 @@ public class RobotManager : MonoBehaviour
                             // shooter is on, with the slope sign flipped. Combined with moving the
                             // origin to the hit unit, this turns the ray back in the other
                             // direction.
-                            float m = (target.y - origin.position.y) / (target.x - origin.position.x);
+                            float slope = (target.y - origin.position.y) / (target.x - origin.position.x);
                             float x1 = 100;
                             if (origin.transform.position.x < target.x)
                             {
                                 x1 = -100;
                             }
 
-                            float y1 = -m * (x1);
+                            float y1 = -slope * (x1);
                             origin = hitArmy.transform;
                             target = new Vector3(origin.position.x + x1, origin.position.y + y1);
                             sum += EstimateScore(myArmy, hitArmy);
@@ -855,14 +855,14 @@ public class RobotManager : MonoBehaviour
                             b = 1;
                         }
 
-                        float m = opponentArmy.transform.position.x + a * (float) Math.Sqrt(2) * .13f / 2 -
+                        float dx = opponentArmy.transform.position.x + a * (float) Math.Sqrt(2) * .13f / 2 -
                                   myArmy.transform.position.x;
-                        float n = opponentArmy.transform.position.y + b * (float) Math.Sqrt(2) * .13f / 2 -
+                        float dy = opponentArmy.transform.position.y + b * (float) Math.Sqrt(2) * .13f / 2 -
                                   myArmy.transform.position.y;
-                        float x1 = (float) (Math.Cos(k * degree * Math.PI / 180) * m -
-                                            Math.Sin(k * degree * Math.PI / 180) * n) + myArmy.transform.position.x;
-                        float y1 = (float) (Math.Sin(k * degree * Math.PI / 180) * m +
-                                            Math.Cos(k * degree * Math.PI / 180) * n) + myArmy.transform.position.y;
+                        float x1 = (float) (Math.Cos(k * degree * Math.PI / 180) * dx -
+                                            Math.Sin(k * degree * Math.PI / 180) * dy) + myArmy.transform.position.x;
+                        float y1 = (float) (Math.Sin(k * degree * Math.PI / 180) * dx +
+                                            Math.Cos(k * degree * Math.PI / 180) * dy) + myArmy.transform.position.y;
             
                         pos = new Vector3(x1, y1);
                         ActiveArmies(opponentArmies);
