@@ -1263,12 +1263,12 @@ public class RobotManager : MonoBehaviour
         for (int i = 0; i < myArmies.Count; i++)
         {
             int sum = 0;
-            Army opponentArmy = myArmies[i];
+            Army allyArmy = myArmies[i];
             RaycastHit hit;
             if (Physics.Linecast(
                 myArmy.bullets[0].transform.parent.transform
                     .position,
-                opponentArmy.transform.position,
+                allyArmy.transform.position,
                 out hit))
             {
                 Army army = hit.collider.GetComponent<Army>();
@@ -1281,21 +1281,21 @@ public class RobotManager : MonoBehaviour
             if (sum > best.bestScore)
             {
                 best.bestScore = sum;
-                best.targetArmy = opponentArmy;
+                best.targetArmy = allyArmy;
                 float offset = 0;
-                if (myArmy.transform.position.y - opponentArmy.transform.position.y > 0)
+                if (myArmy.transform.position.y - allyArmy.transform.position.y > 0)
                 {
                     offset = -.02f;
                 }
-                else if (myArmy.transform.position.y - opponentArmy.transform.position.y < 0)
+                else if (myArmy.transform.position.y - allyArmy.transform.position.y < 0)
                 {
                     offset = .02f;
                 }
 
                 best.targetPosition = new Vector3(
-                    opponentArmy.cols[0].transform.position.x + offset -
+                    allyArmy.cols[0].transform.position.x + offset -
                     (myArmy.bullets[0].transform.parent.transform.position.x - myArmy.transform.position.x),
-                    opponentArmy.cols[0].transform.position.y + offset);
+                    allyArmy.cols[0].transform.position.y + offset);
             }
         }
 
