@@ -914,26 +914,26 @@ public class RobotManager : MonoBehaviour
     /// </summary>
     int EstimateScore(Army bot, Army player)
     {
-        int num = 0;
+        int liveTargetCount = 0;
         // Counts the live opponent units that are not traps. The terrorist rule below uses this
         // count.
         if (bot.PlayerType == PlayerType.Opponent)
         {
-            foreach (var i in _playerArmies)
+            foreach (var army in _playerArmies)
             {
-                if (!i.Dead && i.ArmyClass != ArmyClass.TRAP)
+                if (!army.Dead && army.ArmyClass != ArmyClass.TRAP)
                 {
-                    num++;
+                    liveTargetCount++;
                 }
             }
         }
         else
         {
-            foreach (var i in _botArmies)
+            foreach (var army in _botArmies)
             {
-                if (!i.Dead && i.ArmyClass != ArmyClass.TRAP)
+                if (!army.Dead && army.ArmyClass != ArmyClass.TRAP)
                 {
-                    num++;
+                    liveTargetCount++;
                 }
             }
         }
@@ -964,7 +964,7 @@ public class RobotManager : MonoBehaviour
         {
             // When only one opponent unit remains, the value falls to a third. This uses integer
             // division, so Damage 10 gives 3 × weight + 3.
-            if (num == 1)
+            if (liveTargetCount == 1)
                 return bot.Damage / 3 * ArmyWeights(player) + bot.Damage / 3;
             return bot.Damage * ArmyWeights(player) + bot.Damage;
         }
