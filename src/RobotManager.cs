@@ -1209,13 +1209,13 @@ public class RobotManager : MonoBehaviour
                     Army army = hit.collider.GetComponent<Army>();
                     if (army != null)
                         sum = EstimateScore(myArmy, army);
-                    TSVector mm = new TSVector(opponentArmy.transform.position.x, opponentArmy.transform.position.y,
+                    TSVector tsPosition = new TSVector(opponentArmy.transform.position.x, opponentArmy.transform.position.y,
                         opponentArmy.transform.position.z);
                     if (best.bestScore < sum)
                     {
                         best.bestScore = sum;
                         best.targetArmy = opponentArmy;
-                        best.targetPosition = new Vector3((float) mm.x, (float) mm.y, (float) mm.z);
+                        best.targetPosition = new Vector3((float) tsPosition.x, (float) tsPosition.y, (float) tsPosition.z);
                     }
                 }
 
