@@ -868,14 +868,14 @@ public class RobotManager : MonoBehaviour
                         ActiveArmies(opponentArmies);
 
                         //ارتش هایی که درمعرض حمله هستن در آرایه بولت ایمپکت اضافه میشن
-                        Collider[] col = Physics.OverlapSphere(new Vector3(x1, y1), .13f);
+                        Collider[] colliders = Physics.OverlapSphere(new Vector3(x1, y1), .13f);
                         Armyex.Clear();
-                        foreach (var army in col)
+                        foreach (var hitCollider in colliders)
                         {
-                            if (army.GetComponent<Army>() && !army.GetComponent<Army>().Dead)
+                            if (hitCollider.GetComponent<Army>() && !hitCollider.GetComponent<Army>().Dead)
                             {
-                                Armyex.Add(army.GetComponent<Army>().armyName);
-                                sum += EstimateScore(myArmy, army.GetComponent<Army>());
+                                Armyex.Add(hitCollider.GetComponent<Army>().armyName);
+                                sum += EstimateScore(myArmy, hitCollider.GetComponent<Army>());
                             }
                         }
                     }
@@ -1573,14 +1573,14 @@ public class RobotManager : MonoBehaviour
                         opponentArmy.transform.position.y + b * (float) Math.Sqrt(2) * .17f / 2);
                     ActiveArmies(opponentArmies);
 
-                    Collider[] col = Physics.OverlapSphere(
+                    Collider[] colliders = Physics.OverlapSphere(
                         new Vector3(opponentArmy.transform.position.x + a * (float) Math.Sqrt(2) * .17f / 2,
                             opponentArmy.transform.position.y + b * (float) Math.Sqrt(2) * .17f / 2), .17f);
-                    foreach (var army in col)
+                    foreach (var hitCollider in colliders)
                     {
-                        if (army.GetComponent<Army>() && !army.GetComponent<Army>().Dead)
+                        if (hitCollider.GetComponent<Army>() && !hitCollider.GetComponent<Army>().Dead)
                         {
-                            sum += EstimateScore(myArmy, army.GetComponent<Army>());
+                            sum += EstimateScore(myArmy, hitCollider.GetComponent<Army>());
                         }
                     }
 
