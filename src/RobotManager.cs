@@ -819,7 +819,7 @@ public class RobotManager : MonoBehaviour
                 // Opponent colliders are turned off, then turned back on before each overlap test.
                 // The overlap sphere only finds enabled colliders.
                 DeactiveArmies(opponentArmies);
-                List<string> Armyex = new List<string>();
+                List<string> hitArmyNames = new List<string>();
                 for (int j = 0; j < 5; j++)
                 {
                     int sum = 0;
@@ -869,12 +869,12 @@ public class RobotManager : MonoBehaviour
 
                         //ارتش هایی که درمعرض حمله هستن در آرایه بولت ایمپکت اضافه میشن
                         Collider[] colliders = Physics.OverlapSphere(new Vector3(x1, y1), .13f);
-                        Armyex.Clear();
+                        hitArmyNames.Clear();
                         foreach (var hitCollider in colliders)
                         {
                             if (hitCollider.GetComponent<Army>() && !hitCollider.GetComponent<Army>().Dead)
                             {
-                                Armyex.Add(hitCollider.GetComponent<Army>().armyName);
+                                hitArmyNames.Add(hitCollider.GetComponent<Army>().armyName);
                                 sum += EstimateScore(myArmy, hitCollider.GetComponent<Army>());
                             }
                         }
