@@ -2225,18 +2225,16 @@ public class RobotManager : MonoBehaviour
     /// </summary>
     Quaternion RotationCalculate(int telorence)
     {
-        var result = Quaternion.Euler(0, 0, Mathf.Atan2((_selectedArmy.bullets[0].transform.parent.transform.position.y - _bulletPosition.y),
+        return Quaternion.Euler(0, 0, Mathf.Atan2((_selectedArmy.bullets[0].transform.parent.transform.position.y - _bulletPosition.y),
             (_selectedArmy.bullets[0].transform.parent.transform.position.x - (_bulletPosition.x))) * Mathf.Rad2Deg + 180 + telorence);
-        return result;
     }
 
         Quaternion RotationCalculateAircraftCarrier(int telorence)
         {
             // The horizontal term is the muzzle x minus 0, so this angle uses only the target's y
             // and does not depend on the target's x.
-            var result = Quaternion.Euler(0, 0, Mathf.Atan2((_selectedArmy.bullets[0].transform.parent.transform.position.y - _bulletPosition.y),
+            return Quaternion.Euler(0, 0, Mathf.Atan2((_selectedArmy.bullets[0].transform.parent.transform.position.y - _bulletPosition.y),
                 (_selectedArmy.bullets[0].transform.parent.transform.position.x - (0))) * Mathf.Rad2Deg + 180 + telorence);
-            return result;
         }
 
     /// <summary>
@@ -2252,10 +2250,9 @@ public class RobotManager : MonoBehaviour
     /// </summary>
     Quaternion RotationCalculateOffset(float degreeOffset, int telorence)
     {
-        var result = Quaternion.Euler(0, 0, Mathf.Atan2((_selectedArmy.transform.position.y - _bulletPosition.y),
+        return Quaternion.Euler(0, 0, Mathf.Atan2((_selectedArmy.transform.position.y - _bulletPosition.y),
                          (_selectedArmy.transform.position.x - (_bulletPosition.x))) * Mathf.Rad2Deg + 180 +
                                            degreeOffset + telorence);
-        return result;
     }
 
     /// <summary>
