@@ -207,13 +207,13 @@ public class Soldure : Army
                 endQuaternions.Add(new Quaternion((float)data[1].x, (float)data[1].y, (float)data[1].z, (float)data[1].w));
             }
             float elapsedTime = 0f;
-            var etta = 1;
+            var sign = 1;
             float rotate = 0;
             // In rotate mode the angle is mirrored: a 180 degree offset, with the z angle negated.
             if (rotateMode)
             {
                 rotate = 180;
-                etta = -1;
+                sign = -1;
             }
             // A random offset of plus or minus 20 degrees around the base angle makes the preview
             // wobble before it settles.
@@ -227,11 +227,11 @@ public class Soldure : Army
                     {
                         // The Lerp factor elapsedTime/duration rises to 1, so the rotation reaches
                         // the jittered angle by the end of the first phase.
-                        helper[i].transform.rotation = Quaternion.Lerp(helper[i].transform.rotation, Quaternion.Euler(new Vector3(transform.rotation.eulerAngles.x, transform.rotation.eulerAngles.y, random + (etta * endQuaternion.eulerAngles.z))), elapsedTime / GameConstants.ElapsedTimeFake1);
+                        helper[i].transform.rotation = Quaternion.Lerp(helper[i].transform.rotation, Quaternion.Euler(new Vector3(transform.rotation.eulerAngles.x, transform.rotation.eulerAngles.y, random + (sign * endQuaternion.eulerAngles.z))), elapsedTime / GameConstants.ElapsedTimeFake1);
                     }
                     else
                     {
-                        helper[i].transform.rotation = Quaternion.Lerp(helper[i].transform.rotation, Quaternion.Euler(new Vector3(transform.rotation.eulerAngles.x, transform.rotation.eulerAngles.y, random + (etta * endQuaternions[i].eulerAngles.z))), elapsedTime / GameConstants.ElapsedTimeFake1);
+                        helper[i].transform.rotation = Quaternion.Lerp(helper[i].transform.rotation, Quaternion.Euler(new Vector3(transform.rotation.eulerAngles.x, transform.rotation.eulerAngles.y, random + (sign * endQuaternions[i].eulerAngles.z))), elapsedTime / GameConstants.ElapsedTimeFake1);
                     }
                 }
                 yield return new WaitForEndOfFrame();
@@ -245,11 +245,11 @@ public class Soldure : Army
                     if (!_cowBoy)
                     {
                         // The second phase drops the random offset and settles on the exact aim.
-                        helper[i].transform.rotation = Quaternion.Lerp(helper[i].transform.rotation, Quaternion.Euler(new Vector3(transform.rotation.eulerAngles.x, transform.rotation.eulerAngles.y, rotate + (etta * endQuaternion.eulerAngles.z))), elapsedTime2 / GameConstants.ElapsedTimeFake2);
+                        helper[i].transform.rotation = Quaternion.Lerp(helper[i].transform.rotation, Quaternion.Euler(new Vector3(transform.rotation.eulerAngles.x, transform.rotation.eulerAngles.y, rotate + (sign * endQuaternion.eulerAngles.z))), elapsedTime2 / GameConstants.ElapsedTimeFake2);
                     }
                     else
                     {
-                        helper[i].transform.rotation = Quaternion.Lerp(helper[i].transform.rotation, Quaternion.Euler(new Vector3(transform.rotation.eulerAngles.x, transform.rotation.eulerAngles.y, rotate + (etta * endQuaternions[i].eulerAngles.z))), elapsedTime2 / GameConstants.ElapsedTimeFake2);
+                        helper[i].transform.rotation = Quaternion.Lerp(helper[i].transform.rotation, Quaternion.Euler(new Vector3(transform.rotation.eulerAngles.x, transform.rotation.eulerAngles.y, rotate + (sign * endQuaternions[i].eulerAngles.z))), elapsedTime2 / GameConstants.ElapsedTimeFake2);
                     }
                 }
                 yield return new WaitForEndOfFrame();

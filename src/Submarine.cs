@@ -67,14 +67,14 @@ public class Submarine : Army {
             // rotation in the screen plane.
             endQuaternion = new Quaternion((float)data.x, (float)data.y, (float)data.z, (float)data.w);
             float elapsedTime = 0;
-            int etta = 1;
+            int sign = 1;
             float rotate = 0f;
             // In rotated mode the angle is mirrored: it starts at 180 and the sent angle is
             // subtracted, e.g. sent z 30 aims at 150.
             if (rotateMode)
             {
                 rotate = 180f;
-                etta = -1;
+                sign = -1;
             }
             // The first phase swings toward an offset of up to 20 degrees either side so the aim
             // looks searched for, and the second phase settles on the exact angle.
@@ -84,14 +84,14 @@ public class Submarine : Army {
                 elapsedTime += Time.deltaTime;
                 // The lerp starts from the current rotation each frame and its t grows toward 1,
                 // so the motion eases out and reaches the target when the loop ends.
-                helper.transform.rotation = UnityEngine.Quaternion.Lerp(helper.transform.rotation, UnityEngine.Quaternion.Euler(new Vector3(transform.rotation.eulerAngles.x, transform.rotation.eulerAngles.y, random + etta * endQuaternion.eulerAngles.z)), elapsedTime / GameConstants.ElapsedTimeFake1);
+                helper.transform.rotation = UnityEngine.Quaternion.Lerp(helper.transform.rotation, UnityEngine.Quaternion.Euler(new Vector3(transform.rotation.eulerAngles.x, transform.rotation.eulerAngles.y, random + sign * endQuaternion.eulerAngles.z)), elapsedTime / GameConstants.ElapsedTimeFake1);
                 yield return new WaitForEndOfFrame();
             }
             float elapsedTime2 = 0;
             while (elapsedTime2 < GameConstants.ElapsedTimeFake2)
             {
                 elapsedTime2 += Time.deltaTime;
-                helper.transform.rotation = UnityEngine.Quaternion.Lerp(helper.transform.rotation, UnityEngine.Quaternion.Euler(new Vector3(transform.rotation.eulerAngles.x, transform.rotation.eulerAngles.y, rotate + etta * endQuaternion.eulerAngles.z)), elapsedTime2 / GameConstants.ElapsedTimeFake2);
+                helper.transform.rotation = UnityEngine.Quaternion.Lerp(helper.transform.rotation, UnityEngine.Quaternion.Euler(new Vector3(transform.rotation.eulerAngles.x, transform.rotation.eulerAngles.y, rotate + sign * endQuaternion.eulerAngles.z)), elapsedTime2 / GameConstants.ElapsedTimeFake2);
                 yield return new WaitForEndOfFrame();
             }
             yield return new WaitForSeconds(GameConstants.ElapsedTimeFake3);

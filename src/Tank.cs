@@ -41,18 +41,18 @@ public class Tank : Army {
             // 0.5.
             float tubeRange = (float)data.range * 5f - 0.5f;
             float elapsedTime = 0;
-            int etta = 1;
+            int sign = 1;
             float rotate = 0f;
             if (rotateMode)
             {
                 rotate = 180f;
-                etta = -1;
+                sign = -1;
             }
             float random = UnityEngine.Random.Range(rotate - 20, rotate + 20);
             while (elapsedTime < GameConstants.ElapsedTimeFake1)
             {
                 elapsedTime += Time.deltaTime;
-                helper.transform.rotation = UnityEngine.Quaternion.Lerp(helper.transform.rotation, UnityEngine.Quaternion.Euler(new Vector3(transform.rotation.eulerAngles.x, transform.rotation.eulerAngles.y, random + etta * endQuaternion.eulerAngles.z)), elapsedTime / GameConstants.ElapsedTimeFake1);
+                helper.transform.rotation = UnityEngine.Quaternion.Lerp(helper.transform.rotation, UnityEngine.Quaternion.Euler(new Vector3(transform.rotation.eulerAngles.x, transform.rotation.eulerAngles.y, random + sign * endQuaternion.eulerAngles.z)), elapsedTime / GameConstants.ElapsedTimeFake1);
                 // The first phase grows the radius from 0 linearly; the second eases the rest of
                 // the way to the final value.
                 var tubeRadius = Mathf.Lerp(0f, tubeRange, elapsedTime / GameConstants.ElapsedTimeFake1);
@@ -63,7 +63,7 @@ public class Tank : Army {
             while (elapsedTime2 < GameConstants.ElapsedTimeFake2)
             {
                 elapsedTime2 += Time.deltaTime;
-                helper.transform.rotation = UnityEngine.Quaternion.Lerp(helper.transform.rotation, UnityEngine.Quaternion.Euler(new Vector3(transform.rotation.eulerAngles.x, transform.rotation.eulerAngles.y, rotate + etta * endQuaternion.eulerAngles.z)), elapsedTime2 / GameConstants.ElapsedTimeFake2);
+                helper.transform.rotation = UnityEngine.Quaternion.Lerp(helper.transform.rotation, UnityEngine.Quaternion.Euler(new Vector3(transform.rotation.eulerAngles.x, transform.rotation.eulerAngles.y, rotate + sign * endQuaternion.eulerAngles.z)), elapsedTime2 / GameConstants.ElapsedTimeFake2);
                 // Starts from the current radius, so the second phase carries on from wherever the
                 // first one stopped.
                 var tubeRadius = Mathf.Lerp(helper.Tube.radius, tubeRange, elapsedTime2 / GameConstants.ElapsedTimeFake2);

@@ -54,13 +54,13 @@ public class TankTwo : Army {
                 (firstQuaternion.z + secondQuaternion.z) / 2,
                 (firstQuaternion.w + secondQuaternion.w) / 2);
 
-            int etta = 1;
+            int sign = 1;
             float elapsedTime = 0;
             float rotate = 0f;
             if (rotateMode)
             {
                 rotate = 180f;
-                etta = -1;
+                sign = -1;
             }
             float random = UnityEngine.Random.Range(rotate - 20, rotate + 20);
             // Only the first entry's range sets the tube, and only the first helper's tube grows,
@@ -69,8 +69,8 @@ public class TankTwo : Army {
             while (elapsedTime < GameConstants.ElapsedTimeFake1)
             {
                 elapsedTime += Time.deltaTime;
-                helper.transform.rotation = UnityEngine.Quaternion.Lerp(helper.transform.rotation, UnityEngine.Quaternion.Euler(new Vector3(transform.rotation.eulerAngles.x, transform.rotation.eulerAngles.y, random + etta * endQuaternion.eulerAngles.z)), elapsedTime / GameConstants.ElapsedTimeFake1);
-                helper2.transform.rotation = UnityEngine.Quaternion.Lerp(helper2.transform.rotation, UnityEngine.Quaternion.Euler(new Vector3(transform.rotation.eulerAngles.x, transform.rotation.eulerAngles.y, random + etta * endQuaternion.eulerAngles.z)), elapsedTime / GameConstants.ElapsedTimeFake1);
+                helper.transform.rotation = UnityEngine.Quaternion.Lerp(helper.transform.rotation, UnityEngine.Quaternion.Euler(new Vector3(transform.rotation.eulerAngles.x, transform.rotation.eulerAngles.y, random + sign * endQuaternion.eulerAngles.z)), elapsedTime / GameConstants.ElapsedTimeFake1);
+                helper2.transform.rotation = UnityEngine.Quaternion.Lerp(helper2.transform.rotation, UnityEngine.Quaternion.Euler(new Vector3(transform.rotation.eulerAngles.x, transform.rotation.eulerAngles.y, random + sign * endQuaternion.eulerAngles.z)), elapsedTime / GameConstants.ElapsedTimeFake1);
                 var tubeRadius = Mathf.Lerp(0f, tubeRange, elapsedTime / GameConstants.ElapsedTimeFake1);
                 helper.Tube.radius = tubeRadius;
                 yield return new WaitForEndOfFrame();
@@ -80,8 +80,8 @@ public class TankTwo : Army {
             while (elapsedTime2 < GameConstants.ElapsedTimeFake2)
             {
                 elapsedTime2 += Time.deltaTime;
-                helper.transform.rotation = UnityEngine.Quaternion.Lerp(helper.transform.rotation, UnityEngine.Quaternion.Euler(new Vector3(transform.rotation.eulerAngles.x, transform.rotation.eulerAngles.y, rotate + etta * endQuaternion.eulerAngles.z)), elapsedTime2 / GameConstants.ElapsedTimeFake2);
-                helper2.transform.rotation = UnityEngine.Quaternion.Lerp(helper2.transform.rotation, UnityEngine.Quaternion.Euler(new Vector3(transform.rotation.eulerAngles.x, transform.rotation.eulerAngles.y, rotate + etta * endQuaternion.eulerAngles.z)), elapsedTime2 / GameConstants.ElapsedTimeFake2);
+                helper.transform.rotation = UnityEngine.Quaternion.Lerp(helper.transform.rotation, UnityEngine.Quaternion.Euler(new Vector3(transform.rotation.eulerAngles.x, transform.rotation.eulerAngles.y, rotate + sign * endQuaternion.eulerAngles.z)), elapsedTime2 / GameConstants.ElapsedTimeFake2);
+                helper2.transform.rotation = UnityEngine.Quaternion.Lerp(helper2.transform.rotation, UnityEngine.Quaternion.Euler(new Vector3(transform.rotation.eulerAngles.x, transform.rotation.eulerAngles.y, rotate + sign * endQuaternion.eulerAngles.z)), elapsedTime2 / GameConstants.ElapsedTimeFake2);
                 yield return new WaitForEndOfFrame();
             }
             yield return new WaitForSeconds(GameConstants.ElapsedTimeFake3);

@@ -90,14 +90,14 @@ public class TowerElectric : Army
             NGUITools.SetActive(this.helper.gameObject, true);
             endQuaternion = new Quaternion((float)data.x, (float)data.y, (float)data.z, (float)data.w);
             var elapsedTime = 0f;
-            var etta = 1;
+            var sign = 1;
             float rotate = 0;
             // In rotate mode the angle is mirrored: base 180 and the received z angle taken
             // negatively.
             if (rotateMode)
             {
                 rotate = 180;
-                etta = -1;
+                sign = -1;
             }
             // The first sweep aims up to 20 degrees off target, then the second sweep settles on
             // the exact angle.
@@ -105,14 +105,14 @@ public class TowerElectric : Army
             while (elapsedTime < GameConstants.ElapsedTimeFake1)
             {
                 elapsedTime += Time.deltaTime;
-                helper.transform.rotation = Quaternion.Lerp(helper.transform.rotation, Quaternion.Euler(new Vector3(transform.rotation.eulerAngles.x, transform.rotation.eulerAngles.y, (random + (etta * endQuaternion.eulerAngles.z)))), elapsedTime / GameConstants.ElapsedTimeFake1);
+                helper.transform.rotation = Quaternion.Lerp(helper.transform.rotation, Quaternion.Euler(new Vector3(transform.rotation.eulerAngles.x, transform.rotation.eulerAngles.y, (random + (sign * endQuaternion.eulerAngles.z)))), elapsedTime / GameConstants.ElapsedTimeFake1);
                 yield return new WaitForEndOfFrame();
             }
             var elapsedTime2 = 0f;
             while (elapsedTime2 < GameConstants.ElapsedTimeFake2)
             {
                 elapsedTime2 += Time.deltaTime;
-                helper.transform.rotation = Quaternion.Lerp(helper.transform.rotation, Quaternion.Euler(new Vector3(transform.rotation.eulerAngles.x, transform.rotation.eulerAngles.y, rotate + (etta * endQuaternion.eulerAngles.z))), elapsedTime2 / GameConstants.ElapsedTimeFake2);
+                helper.transform.rotation = Quaternion.Lerp(helper.transform.rotation, Quaternion.Euler(new Vector3(transform.rotation.eulerAngles.x, transform.rotation.eulerAngles.y, rotate + (sign * endQuaternion.eulerAngles.z))), elapsedTime2 / GameConstants.ElapsedTimeFake2);
                 yield return new WaitForEndOfFrame();
             }
             yield return new WaitForSeconds(GameConstants.ElapsedTimeFake3);
