@@ -124,7 +124,7 @@ public class Tank : Army {
             helper.gameObject.SetActive(true);
             helper.onReleaseByRange = (quaternion, range) =>
             {
-                TankBulletData soldureData = new TankBulletData()
+                TankBulletData tankData = new TankBulletData()
                 {
                     x = quaternion.x,
                     y = quaternion.y,
@@ -136,7 +136,7 @@ public class Tank : Army {
                 {
                     id = System.Guid.NewGuid().ToString(),
                     cardId = ID,
-                    data = JsonConvert.SerializeObject(soldureData)
+                    data = JsonConvert.SerializeObject(tankData)
                 };
                 sendData(data);
             };
