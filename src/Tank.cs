@@ -55,8 +55,7 @@ public class Tank : Army {
                 helper.transform.rotation = UnityEngine.Quaternion.Lerp(helper.transform.rotation, UnityEngine.Quaternion.Euler(new Vector3(transform.rotation.eulerAngles.x, transform.rotation.eulerAngles.y, random + sign * endQuaternion.eulerAngles.z)), elapsedTime / GameConstants.ElapsedTimeFake1);
                 // The first phase grows the radius from 0 linearly; the second eases the rest of
                 // the way to the final value.
-                var tubeRadius = Mathf.Lerp(0f, tubeRange, elapsedTime / GameConstants.ElapsedTimeFake1);
-                helper.Tube.radius = tubeRadius;
+                helper.Tube.radius = Mathf.Lerp(0f, tubeRange, elapsedTime / GameConstants.ElapsedTimeFake1);
                 yield return new WaitForEndOfFrame();
             }
             float elapsedTime2 = 0;
@@ -66,8 +65,7 @@ public class Tank : Army {
                 helper.transform.rotation = UnityEngine.Quaternion.Lerp(helper.transform.rotation, UnityEngine.Quaternion.Euler(new Vector3(transform.rotation.eulerAngles.x, transform.rotation.eulerAngles.y, rotate + sign * endQuaternion.eulerAngles.z)), elapsedTime2 / GameConstants.ElapsedTimeFake2);
                 // Starts from the current radius, so the second phase carries on from wherever the
                 // first one stopped.
-                var tubeRadius = Mathf.Lerp(helper.Tube.radius, tubeRange, elapsedTime2 / GameConstants.ElapsedTimeFake2);
-                helper.Tube.radius = tubeRadius;
+                helper.Tube.radius = Mathf.Lerp(helper.Tube.radius, tubeRange, elapsedTime2 / GameConstants.ElapsedTimeFake2);
                 yield return new WaitForEndOfFrame();
             }
             yield return new WaitForSeconds(GameConstants.ElapsedTimeFake3);
