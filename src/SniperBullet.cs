@@ -86,26 +86,26 @@ public class SniperBullet : Bullet
 
                 if (gameObject.activeSelf && bulletAnim != null)
                 {
-                    // a is the fraction of Rang covered so far, 0 at launch and about 1 at the
+                    // progress is the fraction of Rang covered so far, 0 at launch and about 1 at the
                     // end; it divides by Rang, so Rang must not be zero.
-                    float a = (float) TrueSync.FP.Abs(TrueSync.TSVector.Distance(trans.position, firstPos) / Rang);
-                    float b = animationCurve.Evaluate(a);
-                    b *= (float) Rang / 2f;
+                    float progress = (float) TrueSync.FP.Abs(TrueSync.TSVector.Distance(trans.position, firstPos) / Rang);
+                    float height = animationCurve.Evaluate(progress);
+                    height *= (float) Rang / 2f;
                     // The arc height is the curve value scaled by half of Rang, clamped to 0..5,
                     // then doubled, so at most 10 units.
-                    b = Mathf.Clamp(b, 0f, 5f) * 2f;
+                    height = Mathf.Clamp(height, 0f, 5f) * 2f;
                     if (right)
                     {
-                        b = -1 * b;
+                        height = -1 * height;
                         // The sprite tilt sweeps 74 degrees over the flight: from 37 to -37 on the
                         // left side, mirrored by 180 degrees on the right side.
-                        bulletAnim.transform.localRotation = Quaternion.Euler(new Vector3(0, 0,143 +a*74+180));
+                        bulletAnim.transform.localRotation = Quaternion.Euler(new Vector3(0, 0,143 +progress*74+180));
                     }
                     else
                     {
-                        bulletAnim.transform.localRotation = Quaternion.Euler(new Vector3(0, 0,37 -a*74));
+                        bulletAnim.transform.localRotation = Quaternion.Euler(new Vector3(0, 0,37 -progress*74));
                     }
-                    bulletAnim.transform.localPosition = new Vector3(bulletAnim.transform.localPosition.x, b,
+                    bulletAnim.transform.localPosition = new Vector3(bulletAnim.transform.localPosition.x, height,
                         bulletAnim.transform.localPosition.z);
 
                 }

@@ -100,8 +100,8 @@ public class TankBullet : Bullet
                 {
                     // Fraction of the range travelled, e.g. 3 units out of Rang 10 gives 0.3,
                     // which feeds the arc curve and the tilt.
-                    float rang = (float)FP.Abs(TSVector.Distance(trans.position, firstPos)/Rang);
-                    float y = animationCurve.Evaluate(rang);
+                    float progress = (float)FP.Abs(TSVector.Distance(trans.position, firstPos)/Rang);
+                    float y = animationCurve.Evaluate(progress);
                     y *= (float)Rang/ 2f;
                     // Height is curve value times half the range, capped at 5 and then doubled, so
                     // the sprite never rises above 10 units.
@@ -111,11 +111,11 @@ public class TankBullet : Bullet
                         y = -1f * y;
                         // The tilt sweeps 74 degrees across the flight, 37 down to -37 for left
                         // shots, and is mirrored by the extra 180 for right shots.
-                        bulletAnim.transform.localRotation = Quaternion.Euler(new Vector3(0, 0, 143f + rang * 74f + 180f));
+                        bulletAnim.transform.localRotation = Quaternion.Euler(new Vector3(0, 0, 143f + progress * 74f + 180f));
                     }
                     else
                     {
-                        bulletAnim.transform.localRotation = Quaternion.Euler(new Vector3(0, 0, 37f - rang * 74f));
+                        bulletAnim.transform.localRotation = Quaternion.Euler(new Vector3(0, 0, 37f - progress * 74f));
                     }
                     bulletAnim.transform.localPosition = new Vector3(bulletAnim.transform.localPosition.x, y, bulletAnim.transform.localPosition.z);
                 }
