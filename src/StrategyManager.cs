@@ -145,25 +145,25 @@ public class StrategyManager : MonoBehaviour {
             armyObject.GetComponent<DragAndDropCard>().onDragEnd = (pos) => {
 
                 bool setted = false;
-                foreach (ArmyStrategyObject leftcardity in leftTeam) {
+                foreach (ArmyStrategyObject leftCard in leftTeam) {
                     // A drop counts as landing on a slot when it falls within 0.1 world units of
                     // that slot on both axes.
-                    if (Mathf.Abs(leftcardity.transform.position.x - pos.x) < 0.1f &&
-                        Mathf.Abs(leftcardity.transform.position.y - pos.y) < 0.1f) {
+                    if (Mathf.Abs(leftCard.transform.position.x - pos.x) < 0.1f &&
+                        Mathf.Abs(leftCard.transform.position.y - pos.y) < 0.1f) {
                         // A non-Trench card swaps with any slot; a Trench card can only swap into
                         // a slot whose DragAndDropSnap reports EmptyUpNow.
                         if (!armyObject.armyStrategyObject.isTrench) {
-                            UserCard c = leftcardity.Card;
-                            leftcardity.Set(armyObject.Card);
+                            UserCard c = leftCard.Card;
+                            leftCard.Set(armyObject.Card);
                             setted = true;
                             armyObject.Set(c, false);
                             armyObject.armyStrategyObject.Set(c);
                             if (GameConstants.TutorialMode) {
                                 TutorialsManager.Instance.NextTutorial();
                             }
-                        } else if (leftcardity.GetComponent<DragAndDropSnap>().EmptyUpNow) {
-                            UserCard c = leftcardity.Card;
-                            leftcardity.Set(armyObject.Card);
+                        } else if (leftCard.GetComponent<DragAndDropSnap>().EmptyUpNow) {
+                            UserCard c = leftCard.Card;
+                            leftCard.Set(armyObject.Card);
                             setted = true;
                             armyObject.Set(c, false);
                             armyObject.armyStrategyObject.Set(c);
