@@ -47,17 +47,17 @@ public class TowerElectric : Army
         {
             for (int y = (_mySnap.y - 1); y < (_mySnap.y + 2); ++y)
             {
-                Army armyClone = _myGrid.GetArmy(x, y);
+                Army army = _myGrid.GetArmy(x, y);
                 // Support classes, Tesla and Terrorist never get a slot, and neither does the
                 // tower itself.
-                if (armyClone != null && armyClone != this && armyClone.ArmyClass != ArmyClass.DOCTOR && armyClone.ArmyClass != ArmyClass.CHEMICAL
-                    && armyClone.ArmyClass != ArmyClass.HEADSHOOTER && armyClone.ArmyClass != ArmyClass.ENGINEER && armyClone.ArmyClass != ArmyClass.TESLA
-                    && armyClone.ArmyClass != ArmyClass.TERRORIST)
+                if (army != null && army != this && army.ArmyClass != ArmyClass.DOCTOR && army.ArmyClass != ArmyClass.CHEMICAL
+                    && army.ArmyClass != ArmyClass.HEADSHOOTER && army.ArmyClass != ArmyClass.ENGINEER && army.ArmyClass != ArmyClass.TESLA
+                    && army.ArmyClass != ArmyClass.TERRORIST)
                 {
                     // Boost is half the tower damage, a quarter for machine gun and volley;
                     // integer division, e.g. Damage 10 gives 5 or 2.
                     int amount = Damage / 2;
-                    if (armyClone.ArmyClass == ArmyClass.MACHINE_GUN || armyClone.ArmyClass == ArmyClass.VOLLEY)
+                    if (army.ArmyClass == ArmyClass.MACHINE_GUN || army.ArmyClass == ArmyClass.VOLLEY)
                     {
                         amount = Damage / 4;
                     }
@@ -67,11 +67,11 @@ public class TowerElectric : Army
                         type = SlotType.TESLA,
                         amount = amount
                     };
-                    armyClone.AddSlot(slotClone);
+                    army.AddSlot(slotClone);
 
                     GameObject pc = Prefabs.GetParticle("towerElectric");
-                    GameObject pscClone = NGUITools.AddChild(armyClone.gameObject, pc);
-                    pscClone.GetComponent<SlotParticle>().Set(this, armyClone, 0);
+                    GameObject pscClone = NGUITools.AddChild(army.gameObject, pc);
+                    pscClone.GetComponent<SlotParticle>().Set(this, army, 0);
                 }
             }
         }
@@ -230,17 +230,17 @@ public class TowerElectric : Army
         {
             for (int y = (_mySnap.y - 1); y < (_mySnap.y + 2); ++y)
             {
-                Army armyClone = _myGrid.GetArmy(x, y);
-                if (armyClone != null && armyClone != this && armyClone.ArmyClass != ArmyClass.DOCTOR && armyClone.ArmyClass != ArmyClass.CHEMICAL
-                    && armyClone.ArmyClass != ArmyClass.HEADSHOOTER && armyClone.ArmyClass != ArmyClass.ENGINEER && armyClone.ArmyClass != ArmyClass.TESLA
-                    && armyClone.ArmyClass != ArmyClass.TERRORIST)
+                Army army = _myGrid.GetArmy(x, y);
+                if (army != null && army != this && army.ArmyClass != ArmyClass.DOCTOR && army.ArmyClass != ArmyClass.CHEMICAL
+                    && army.ArmyClass != ArmyClass.HEADSHOOTER && army.ArmyClass != ArmyClass.ENGINEER && army.ArmyClass != ArmyClass.TESLA
+                    && army.ArmyClass != ArmyClass.TERRORIST)
                 {
                     // Matches by tower ID, so only this tower's boost is removed; other towers'
                     // slots stay.
-                    int index = armyClone.Slots.FindIndex(t => t.id == ID);
+                    int index = army.Slots.FindIndex(t => t.id == ID);
                     if (index > -1)
                     {
-                        armyClone.Slots.RemoveAt(index);
+                        army.Slots.RemoveAt(index);
                     }
                 }
             }
