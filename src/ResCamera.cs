@@ -18,10 +18,10 @@ public class ResCamera : MonoBehaviour
     {
         get
         {
-            float width = Screen.width *1.0f / Screen.height * 1.0f;
+            float aspect = Screen.width *1.0f / Screen.height * 1.0f;
             // Quadratic in aspect ratio, rounded up to two decimals: aspect 1 gives
             // ceil(169.64)/100 = 1.70.
-            return Mathf.CeilToInt((0.4522f * width * width - 2.152f * width + 3.3964f)*100)/100.0f;
+            return Mathf.CeilToInt((0.4522f * aspect * aspect - 2.152f * aspect + 3.3964f)*100)/100.0f;
         }
     }
 }
