@@ -14,11 +14,11 @@ public class TeslaBullet : MonoBehaviour
     void Update()
     {
         // The sum of the two ends halved gives the midpoint, where the beam is centred.
-        var xCord = startPos.position + endPos.position;
+        var endsSum = startPos.position + endPos.position;
 
         var distance = Vector3.Distance(startPos.position, endPos.position);
 
-        transform.position = new Vector3(xCord.x / 2, xCord.y / 2, transform.position.z);
+        transform.position = new Vector3(endsSum.x / 2, endsSum.y / 2, transform.position.z);
         transform.localRotation = Quaternion.Euler(0.0f, 0.0f, Mathf.Atan2(endPos.position.y - startPos.position.y,
             endPos.position.x - startPos.position.x) * Mathf.Rad2Deg);
         // Sprite width is 5.5 times the world distance to fill the gap between the ends.
