@@ -134,7 +134,7 @@ public class UnixTimeStamp : MonoBehaviour {
 		 var  fSeconds = sec % 60;
 		
 		 // The minutes are not capped at 59, so 3600 gives "60:00".
-		 string timer = string.Format("{0:D2}:{1:D2}", (int)fMinutes, (int)fSeconds);
+		 string timer = string.Format("{0:D2}:{1:D2}", (int)fMinutes, fSeconds);
 		 return timer;
 	 }
 }
