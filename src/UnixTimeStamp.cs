@@ -128,13 +128,13 @@ public class UnixTimeStamp : MonoBehaviour {
 	 
 	 public static string MatchTimeFormat(int sec)
 	 {
-		 var  fMinutes = sec / (float) 60;
+		 var  minutes = sec / (float) 60;
 		 // The seconds are what is left over the whole minutes: 125 gives 2.0833 minutes and 5
 		 // seconds, so the result is "02:05".
-		 var  fSeconds = sec % 60;
+		 var  seconds = sec % 60;
 		
 		 // The minutes are not capped at 59, so 3600 gives "60:00".
-		 string timer = string.Format("{0:D2}:{1:D2}", (int)fMinutes, fSeconds);
+		 string timer = string.Format("{0:D2}:{1:D2}", (int)minutes, seconds);
 		 return timer;
 	 }
 }
