@@ -18,7 +18,7 @@ public class RemainigTimeObject : MonoBehaviour
     {
         // The bar assumes a 15-second turn, so 7.5 gives 0.5. Values above 15 are left to the
         // progress bar.
-        progressBar.value = time / 15.0f;
+        progressBar.value = time / GameConstants.PlayerTime;
         if(label!=null)
             label.text = string.Format(Localization.Get("remainingTime"),(int)time);
     }
