@@ -103,10 +103,10 @@ public class Terrorist : Army
         this.helper.gameObject.SetActive(true);
         GameObject bombClone = Instantiate(bomb);
         bombClone.GetComponent<Bomb>().exploreGo.Set(PlayerType, Damage, armyName);
-        TerroristData bData = JsonConvert.DeserializeObject<TerroristData>(data);
+        TerroristData terroristData = JsonConvert.DeserializeObject<TerroristData>(data);
         // Same slot rule as the local plant: first slot if empty, else the second.
-        bombClone.transform.SetParent(MatchManager.GetArmy(bData.attackId).bombPositions[0].childCount > 0 ?
-            MatchManager.GetArmy(bData.attackId).bombPositions[1] : MatchManager.GetArmy(bData.attackId).bombPositions[0]);
+        bombClone.transform.SetParent(MatchManager.GetArmy(terroristData.attackId).bombPositions[0].childCount > 0 ?
+            MatchManager.GetArmy(terroristData.attackId).bombPositions[1] : MatchManager.GetArmy(terroristData.attackId).bombPositions[0]);
         // The explode turn is taken from the receiving side's turn counter, not sent with the
         // move.
         bombClone.GetComponent<Bomb>().ExporeTurn = MatchManager.CHANGE_TURN_NUMBER + 4;

@@ -133,13 +133,13 @@ public class TowerElectric : Army
     {
         if (DragType == DragType.DRAGABLE)
         {
-            SoldureBulletData bData = JsonConvert.DeserializeObject<SoldureBulletData>(data);
-            StartCoroutine(ShowFakeHelper(bData, () =>
+            SoldureBulletData bulletData = JsonConvert.DeserializeObject<SoldureBulletData>(data);
+            StartCoroutine(ShowFakeHelper(bulletData, () =>
             {
                 base.ShowOnline(data);
                 Bullet bulletClone = bullets[0];
                 ColliderManager.SetActiveColider(bulletClone.gameObject, true);
-                TrueSync.TSQuaternion quaternion = new TrueSync.TSQuaternion(bData.x, bData.y, bData.z, bData.w);
+                TrueSync.TSQuaternion quaternion = new TrueSync.TSQuaternion(bulletData.x, bulletData.y, bulletData.z, bulletData.w);
                 bulletClone.GetComponent<SoldureBullet>().Direction = quaternion;
                 // Set after the shot starts, so no further shot can be taken until it is set back.
                 MatchManager.CAN_SHOOT = false;
@@ -182,7 +182,7 @@ public class TowerElectric : Army
                 helper.onRelease = new Action<TrueSync.TSQuaternion>((quaternion) =>
                 {
 
-                    SoldureBulletData cData = new SoldureBulletData()
+                    SoldureBulletData bulletData = new SoldureBulletData()
                     {
                         x = quaternion.x,
                         y = quaternion.y,
@@ -193,7 +193,7 @@ public class TowerElectric : Army
                     {
                         id = Guid.NewGuid().ToString(),
                         cardId = ID,
-                        data = JsonConvert.SerializeObject(cData)
+                        data = JsonConvert.SerializeObject(bulletData)
                     };
                     sendData(bulletOnlineData);
                 });
