@@ -140,20 +140,20 @@ public class Terrorist : Army
         {
             return;
         }
-        Bullet bulletClone = go.GetComponent<Bullet>();
+        Bullet bullet = go.GetComponent<Bullet>();
         // AMPOOL bullets still go on to the checks below when this unit is dead; any other bullet
         // on a dead unit is ignored.
-        if (Dead && bulletClone.BulletDamageType != BulletDamageType.AMPOOL)
+        if (Dead && bullet.BulletDamageType != BulletDamageType.AMPOOL)
         {
             return;
         }
         if (go.GetComponent<Bullet>() != null)
         {
-            if (bulletClone.BulletDamageType == BulletDamageType.ENGIN && ArmyType == ArmyType.VEHICLE && bulletClone.PlayerType == PlayerType)
+            if (bullet.BulletDamageType == BulletDamageType.ENGIN && ArmyType == ArmyType.VEHICLE && bullet.PlayerType == PlayerType)
             {
-                this.CalculateHealth(bulletClone, false);
+                this.CalculateHealth(bullet, false);
             }
-            if (bulletClone.BulletDamageType == BulletDamageType.AMPOOL)
+            if (bullet.BulletDamageType == BulletDamageType.AMPOOL)
             {
                 // AMPOOL damage applies only to soldier units; the bullet is always restarted
                 // first.
@@ -167,10 +167,10 @@ public class Terrorist : Army
                         switch (colName)
                         {
                             case "head":
-                                this.CalculateHealth(bulletClone, true);
+                                this.CalculateHealth(bullet, true);
                                 break;
                             case "body":
-                                this.CalculateHealth(bulletClone, false);
+                                this.CalculateHealth(bullet, false);
                                 break;
                         }
                     }
@@ -186,7 +186,7 @@ public class Terrorist : Army
                     this.RunTeslaAnimation();
                     lasCol = go;
                     StartCoroutine(NullLastCol(go));
-                    this.CalculateHealth(bulletClone, false);
+                    this.CalculateHealth(bullet, false);
                 }
                 if (go.GetComponent<Bullet>().PlayerType != PlayerType && go.GetComponent<Bullet>().BulletType == BulletType.NORMAL)
                 {
@@ -210,10 +210,10 @@ public class Terrorist : Army
                         switch (colName)
                         {
                             case "head":
-                                this.CalculateHealth(bulletClone, true);
+                                this.CalculateHealth(bullet, true);
                                 break;
                             case "body":
-                                this.CalculateHealth(bulletClone, false);
+                                this.CalculateHealth(bullet, false);
                                 break;
                         }
                     }
@@ -222,14 +222,14 @@ public class Terrorist : Army
                 {
                     if (go.name == "Explore")
                     {
-                        bulletClone = go.GetComponent<Bullet>();
+                        bullet = go.GetComponent<Bullet>();
                         // Explosion damage needs lasCol empty, so no other bullet can have hit in
                         // the last half second.
                         if (lasCol == null)
                         {
                             lasCol = go;
                             StartCoroutine(NullLastCol(go));
-                            this.CalculateHealth(bulletClone, false);
+                            this.CalculateHealth(bullet, false);
                         }
                     }
                 }

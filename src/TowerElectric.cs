@@ -137,10 +137,10 @@ public class TowerElectric : Army
             StartCoroutine(ShowFakeHelper(bulletData, () =>
             {
                 base.ShowOnline(data);
-                Bullet bulletClone = bullets[0];
-                ColliderManager.SetActiveColider(bulletClone.gameObject, true);
+                Bullet bullet = bullets[0];
+                ColliderManager.SetActiveColider(bullet.gameObject, true);
                 TrueSync.TSQuaternion quaternion = new TrueSync.TSQuaternion(bulletData.x, bulletData.y, bulletData.z, bulletData.w);
-                bulletClone.GetComponent<SoldureBullet>().Direction = quaternion;
+                bullet.GetComponent<SoldureBullet>().Direction = quaternion;
                 // Set after the shot starts, so no further shot can be taken until it is set back.
                 MatchManager.CAN_SHOOT = false;
             }));
@@ -163,20 +163,20 @@ public class TowerElectric : Army
             {
                 this.helper.gameObject.SetActive(true);
 
-                Bullet bulletClone = bullets[0];
+                Bullet bullet = bullets[0];
                 // Offline, releasing the helper fires at once in the chosen direction.
                 helper.onRelease = new Action<TrueSync.TSQuaternion>((quaternion) =>
                 {
                     OnAttack();
-                    ColliderManager.SetActiveColider(bulletClone.gameObject, true);
-                    bulletClone.GetComponent<SoldureBullet>().Direction = quaternion;
+                    ColliderManager.SetActiveColider(bullet.gameObject, true);
+                    bullet.GetComponent<SoldureBullet>().Direction = quaternion;
                     MatchManager.CAN_SHOOT = false;
                 });
             }
             else
             {
                 this.helper.gameObject.SetActive(true);
-                var bulletClone = bullets[0];
+                var bullet = bullets[0];
                 // Online, release only sends the rotation; the shot is fired from ShowOnline when
                 // the move comes back.
                 helper.onRelease = new Action<TrueSync.TSQuaternion>((quaternion) =>
@@ -254,21 +254,21 @@ public class TowerElectric : Army
         }
         if (go.GetComponent<Bullet>() != null)
         {
-            Bullet bulletClone = go.GetComponent<Bullet>();
-            if (bulletClone.BulletDamageType == BulletDamageType.ENGIN && ArmyType == ArmyType.VEHICLE && bulletClone.PlayerType == PlayerType)
+            Bullet bullet = go.GetComponent<Bullet>();
+            if (bullet.BulletDamageType == BulletDamageType.ENGIN && ArmyType == ArmyType.VEHICLE && bullet.PlayerType == PlayerType)
             {
-                this.CalculateHealth(bulletClone, false);
+                this.CalculateHealth(bullet, false);
             }
             // A friendly TeslaBullet damages this tower unless its object is named "Tesla".
-            if (bulletClone.PlayerType == PlayerType && (go.name == "TeslaBullet" && name != "Tesla") && lasCol != go)
+            if (bullet.PlayerType == PlayerType && (go.name == "TeslaBullet" && name != "Tesla") && lasCol != go)
             {
                 NGUITools.SetActive(teslaAnim, true);
                 this.RunTeslaAnimation();
                 lasCol = go;
                 StartCoroutine(NullLastCol(go));
-                this.CalculateHealth(bulletClone, false);
+                this.CalculateHealth(bullet, false);
             }
-            if (bulletClone.PlayerType != PlayerType && bulletClone.BulletType == BulletType.NORMAL)
+            if (bullet.PlayerType != PlayerType && bullet.BulletType == BulletType.NORMAL)
             {
                 if (go.name != "TeslaBullet")
                 {
@@ -286,10 +286,10 @@ public class TowerElectric : Army
                     switch (colName)
                     {
                         case "head":
-                            this.CalculateHealth(bulletClone, true);
+                            this.CalculateHealth(bullet, true);
                             break;
                         case "body":
-                            this.CalculateHealth(bulletClone, false);
+                            this.CalculateHealth(bullet, false);
                             break;
                     }
                 }
@@ -300,12 +300,12 @@ public class TowerElectric : Army
                 // second.
                 if (go.name == "Explore")
                 {
-                    bulletClone = go.GetComponent<Bullet>();
+                    bullet = go.GetComponent<Bullet>();
                     if (lasCol == null)
                     {
                         lasCol = go;
                         StartCoroutine(NullLastCol(go));
-                        this.CalculateHealth(bulletClone, false);
+                        this.CalculateHealth(bullet, false);
                     }
                 }
             }

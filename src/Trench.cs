@@ -24,43 +24,43 @@ public class Trench : Army
         }
         if (go.GetComponent<Bullet>() != null)
         {
-            Bullet bulletClone = go.GetComponent<Bullet>();
+            Bullet bullet = go.GetComponent<Bullet>();
             // AMPOOL bullets never affect a trench.
-            if (bulletClone.BulletDamageType == BulletDamageType.AMPOOL)
+            if (bullet.BulletDamageType == BulletDamageType.AMPOOL)
             {
                 return;
             }
-            if (bulletClone.BulletDamageType == BulletDamageType.ENGIN && ArmyType == ArmyType.VEHICLE && bulletClone.PlayerType == PlayerType)
+            if (bullet.BulletDamageType == BulletDamageType.ENGIN && ArmyType == ArmyType.VEHICLE && bullet.PlayerType == PlayerType)
             {
-                this.CalculateHealth(bulletClone, false);
+                this.CalculateHealth(bullet, false);
             }
             if (go.GetComponent<Bullet>().PlayerType == PlayerType && (go.name == "TeslaBullet") && lasCol != go)
             {
                 lasCol = go;
                 StartCoroutine(NullLastCol(go));
-                this.CalculateHealth(bulletClone, false);
+                this.CalculateHealth(bullet, false);
                 NGUITools.SetActive(teslaAnim, true);
             }
             // Enemy bullets are stopped here unless their type is IGNORE_TRENCH; endable bullets
             // run OnEnd, the rest are restarted.
             if (go.GetComponent<Bullet>().PlayerType != PlayerType && go.GetComponent<Bullet>().BulletType != BulletType.IGNORE_TRENCH)
             {
-                bulletClone = go.GetComponent<Bullet>();
+                bullet = go.GetComponent<Bullet>();
 
                 if (go.name == "TeslaBullet")
                 {
                     NGUITools.SetActive(teslaAnim, true);
                 }
-                if (!bulletClone.Endable)
+                if (!bullet.Endable)
                 {
-                    bulletClone.Restart();
+                    bullet.Restart();
                 }
                 else
                 {
-                    bulletClone.OnEnd();
+                    bullet.OnEnd();
                 }
                 // Bullets in explosion mode are stopped but deal no damage here.
-                if (lasCol != go && !bulletClone.ExplotionMode)
+                if (lasCol != go && !bullet.ExplotionMode)
                 {
                     if (lasCol != null)
                     {
@@ -70,14 +70,14 @@ public class Trench : Army
                         {
                             lasCol = go;
                             StartCoroutine(NullLastCol(go));
-                            this.CalculateHealth(bulletClone, false);
+                            this.CalculateHealth(bullet, false);
                         }
                     }
                     else
                     {
                         lasCol = go;
                         StartCoroutine(NullLastCol(go));
-                        this.CalculateHealth(bulletClone, false);
+                        this.CalculateHealth(bullet, false);
                     }
 
                 }
@@ -87,12 +87,12 @@ public class Trench : Army
             {
                 if (go.name == "Explore")
                 {
-                    bulletClone = go.GetComponent<Bullet>();
+                    bullet = go.GetComponent<Bullet>();
                     if (lasCol != go)
                     {
                         lasCol = go;
                         StartCoroutine(NullLastCol(go));
-                        this.CalculateHealth(bulletClone, false);
+                        this.CalculateHealth(bullet, false);
                     }
                 }
             }
