@@ -61,16 +61,16 @@ public class TowerElectric : Army
                     {
                         amount = Damage / 4;
                     }
-                    Slot slotClone = new Slot()
+                    Slot slot = new Slot()
                     {
                         id = ID,
                         type = SlotType.TESLA,
                         amount = amount
                     };
-                    army.AddSlot(slotClone);
+                    army.AddSlot(slot);
 
-                    GameObject pc = Prefabs.GetParticle("towerElectric");
-                    GameObject pscClone = NGUITools.AddChild(army.gameObject, pc);
+                    GameObject particlePrefab = Prefabs.GetParticle("towerElectric");
+                    GameObject pscClone = NGUITools.AddChild(army.gameObject, particlePrefab);
                     pscClone.GetComponent<SlotParticle>().Set(this, army, 0);
                 }
             }
