@@ -45,19 +45,19 @@ public class RobotManager : MonoBehaviour
     private Vector3 RayTarget(Transform origin, Vector3 target, float deg)
     {
         Vector3 other = new Vector3(target.x, target.y);
-        float m = (other.y - origin.position.y) / (other.x - origin.position.x);
-        int a = 0;
+        float slope = (other.y - origin.position.y) / (other.x - origin.position.x);
+        int side = 0;
         if (other.x > origin.position.x)
         {
-            a = 1;
+            side = 1;
         }
         else
         {
-            a = -1;
+            side = -1;
         }
-        Vector3 temp = new Vector3(other.x + 100 * a, other.y + m * 100 * a);
-        float x1 = (float)(Math.Cos(deg * Math.PI / 180) * temp.x - Math.Sin(deg * Math.PI / 180) * temp.y);
-        float y1 = (float)(Math.Sin(deg * Math.PI / 180) * temp.x + Math.Cos(deg * Math.PI / 180) * temp.y);
+        Vector3 farPoint = new Vector3(other.x + 100 * side, other.y + slope * 100 * side);
+        float x1 = (float)(Math.Cos(deg * Math.PI / 180) * farPoint.x - Math.Sin(deg * Math.PI / 180) * farPoint.y);
+        float y1 = (float)(Math.Sin(deg * Math.PI / 180) * farPoint.x + Math.Cos(deg * Math.PI / 180) * farPoint.y);
         return new Vector3(x1, y1);
 
     }
@@ -509,7 +509,7 @@ public class RobotManager : MonoBehaviour
     /// </summary>
     BestScoreStruct LaserScore(Army myArmy, List<Army> myArmies, List<Army> opponentArmies)
     {
-        BestScoreStruct temp = new BestScoreStruct();
+        BestScoreStruct best = new BestScoreStruct();
         
         for (var i = 0; i < opponentArmies.Count; i++)
         {
@@ -543,14 +543,14 @@ public class RobotManager : MonoBehaviour
                             // shooter is on, with the slope sign flipped. Combined with moving the
                             // origin to the hit unit, this turns the ray back in the other
                             // direction.
-                            float m = (target.y - origin.position.y) / (target.x - origin.position.x);
+                            float slope = (target.y - origin.position.y) / (target.x - origin.position.x);
                             float x1 = 100;
                             if (origin.transform.position.x < target.x)
                             {
                                 x1 = -100;
                             }
 
-                            float y1 = -m * (x1);
+                            float y1 = -slope * (x1);
                             origin = hitArmy.transform;
                             target = new Vector3(origin.position.x + x1, origin.position.y + y1);
                             sum += EstimateScore(myArmy, hitArmy);
@@ -562,16 +562,16 @@ public class RobotManager : MonoBehaviour
                     }
                 }
 
-                if (sum > temp.bestScore)
+                if (sum > best.bestScore)
                 {
-                    temp.bestScore = sum;
-                    temp.targetArmy = opponentArmy;
-                    temp.targetPosition = opponentArmy.transform.position;
+                    best.bestScore = sum;
+                    best.targetArmy = opponentArmy;
+                    best.targetPosition = opponentArmy.transform.position;
                 }
             }
         }
 
-        return temp;
+        return best;
     }
 
     void LaserBullet(Army botArmy)
@@ -593,7 +593,7 @@ public class RobotManager : MonoBehaviour
     /// </summary>
     BestScoreStruct FireCrackerScore(Army myArmy, List<Army> myArmies, List<Army> opponentArmies)
     {
-        BestScoreStruct temp = new BestScoreStruct();
+        BestScoreStruct best = new BestScoreStruct();
         // Own colliders are turned off so the rays pass through friendly units and only count
         // enemies.
         foreach (var army in myArmies)
@@ -696,17 +696,17 @@ public class RobotManager : MonoBehaviour
                         }
                     }
 
-                    if (temp.bestScore < sum)
+                    if (best.bestScore < sum)
                     {
-                        temp.bestScore = sum;
-                        temp.targetArmy = opponentArmy;
-                        temp.targetPosition = pos;
+                        best.bestScore = sum;
+                        best.targetArmy = opponentArmy;
+                        best.targetPosition = pos;
                     }
                 }
             }
         }
 
-        return temp;
+        return best;
     }
 
     void FireCrackerBullet(Army botArmy)
@@ -740,7 +740,7 @@ public class RobotManager : MonoBehaviour
     /// </summary>
     BestScoreStruct TeslaScore(Army myArmy, List<Army> myArmies, List<Army> opponentArmies)
     {
-        BestScoreStruct temp = new BestScoreStruct();
+        BestScoreStruct best = new BestScoreStruct();
         for (var i = 0; i < opponentArmies.Count; i++)
         {
             foreach (var army in myArmies)
@@ -773,16 +773,16 @@ public class RobotManager : MonoBehaviour
                     }
                 }
 
-                if (sum > temp.bestScore)
+                if (sum > best.bestScore)
                 {
-                    temp.bestScore = sum;
-                    temp.targetArmy = opponentArmy;
-                    temp.targetPosition = opponentArmy.transform.position;
+                    best.bestScore = sum;
+                    best.targetArmy = opponentArmy;
+                    best.targetPosition = opponentArmy.transform.position;
                 }
             }
         }
 
-        return temp;
+        return best;
     }
 
     void TankBullet(Army botArmy, int bulletCount = 1, int degree = 0)
@@ -805,7 +805,7 @@ public class RobotManager : MonoBehaviour
     /// </summary>
     BestScoreStruct TankScore(Army myArmy, List<Army> myArmies, List<Army> opponentArmies, int bulletCount = 1, int degree = 0)
     {
-        BestScoreStruct temp = new BestScoreStruct();
+        BestScoreStruct best = new BestScoreStruct();
         foreach (var army in myArmies)
         {
             army.GetComponent<BoxCollider>().enabled = false;
@@ -819,7 +819,7 @@ public class RobotManager : MonoBehaviour
                 // Opponent colliders are turned off, then turned back on before each overlap test.
                 // The overlap sphere only finds enabled colliders.
                 DeactiveArmies(opponentArmies);
-                List<string> Armyex = new List<string>();
+                List<string> hitArmyNames = new List<string>();
                 for (int j = 0; j < 5; j++)
                 {
                     int sum = 0;
@@ -855,42 +855,42 @@ public class RobotManager : MonoBehaviour
                             b = 1;
                         }
 
-                        float m = opponentArmy.transform.position.x + a * (float) Math.Sqrt(2) * .13f / 2 -
+                        float dx = opponentArmy.transform.position.x + a * (float) Math.Sqrt(2) * .13f / 2 -
                                   myArmy.transform.position.x;
-                        float n = opponentArmy.transform.position.y + b * (float) Math.Sqrt(2) * .13f / 2 -
+                        float dy = opponentArmy.transform.position.y + b * (float) Math.Sqrt(2) * .13f / 2 -
                                   myArmy.transform.position.y;
-                        float x1 = (float) (Math.Cos(k * degree * Math.PI / 180) * m -
-                                            Math.Sin(k * degree * Math.PI / 180) * n) + myArmy.transform.position.x;
-                        float y1 = (float) (Math.Sin(k * degree * Math.PI / 180) * m +
-                                            Math.Cos(k * degree * Math.PI / 180) * n) + myArmy.transform.position.y;
+                        float x1 = (float) (Math.Cos(k * degree * Math.PI / 180) * dx -
+                                            Math.Sin(k * degree * Math.PI / 180) * dy) + myArmy.transform.position.x;
+                        float y1 = (float) (Math.Sin(k * degree * Math.PI / 180) * dx +
+                                            Math.Cos(k * degree * Math.PI / 180) * dy) + myArmy.transform.position.y;
             
                         pos = new Vector3(x1, y1);
                         ActiveArmies(opponentArmies);
 
                         //ارتش هایی که درمعرض حمله هستن در آرایه بولت ایمپکت اضافه میشن
-                        Collider[] col = Physics.OverlapSphere(new Vector3(x1, y1), .13f);
-                        Armyex.Clear();
-                        foreach (var army in col)
+                        Collider[] colliders = Physics.OverlapSphere(new Vector3(x1, y1), .13f);
+                        hitArmyNames.Clear();
+                        foreach (var hitCollider in colliders)
                         {
-                            if (army.GetComponent<Army>() && !army.GetComponent<Army>().Dead)
+                            if (hitCollider.GetComponent<Army>() && !hitCollider.GetComponent<Army>().Dead)
                             {
-                                Armyex.Add(army.GetComponent<Army>().armyName);
-                                sum += EstimateScore(myArmy, army.GetComponent<Army>());
+                                hitArmyNames.Add(hitCollider.GetComponent<Army>().armyName);
+                                sum += EstimateScore(myArmy, hitCollider.GetComponent<Army>());
                             }
                         }
                     }
 
-                    if (temp.bestScore < sum)
+                    if (best.bestScore < sum)
                     {
-                        temp.bestScore = sum;
-                        temp.targetArmy = opponentArmy;
-                        temp.targetPosition = pos;
+                        best.bestScore = sum;
+                        best.targetArmy = opponentArmy;
+                        best.targetPosition = pos;
                     }
                 }
             }
         }
 
-        return temp;
+        return best;
     }
 
     /// <summary>
@@ -914,26 +914,26 @@ public class RobotManager : MonoBehaviour
     /// </summary>
     int EstimateScore(Army bot, Army player)
     {
-        int num = 0;
+        int liveTargetCount = 0;
         // Counts the live opponent units that are not traps. The terrorist rule below uses this
         // count.
         if (bot.PlayerType == PlayerType.Opponent)
         {
-            foreach (var i in _playerArmies)
+            foreach (var army in _playerArmies)
             {
-                if (!i.Dead && i.ArmyClass != ArmyClass.TRAP)
+                if (!army.Dead && army.ArmyClass != ArmyClass.TRAP)
                 {
-                    num++;
+                    liveTargetCount++;
                 }
             }
         }
         else
         {
-            foreach (var i in _botArmies)
+            foreach (var army in _botArmies)
             {
-                if (!i.Dead && i.ArmyClass != ArmyClass.TRAP)
+                if (!army.Dead && army.ArmyClass != ArmyClass.TRAP)
                 {
-                    num++;
+                    liveTargetCount++;
                 }
             }
         }
@@ -964,7 +964,7 @@ public class RobotManager : MonoBehaviour
         {
             // When only one opponent unit remains, the value falls to a third. This uses integer
             // division, so Damage 10 gives 3 × weight + 3.
-            if (num == 1)
+            if (liveTargetCount == 1)
                 return bot.Damage / 3 * ArmyWeights(player) + bot.Damage / 3;
             return bot.Damage * ArmyWeights(player) + bot.Damage;
         }
@@ -1106,7 +1106,7 @@ public class RobotManager : MonoBehaviour
     /// </summary>
     BestScoreStruct DefaultScore(Army myArmy, List<Army> myArmies, List<Army> opponentArmies, int bulletCount = 1, int degree = 0)
     {
-        BestScoreStruct temp = new BestScoreStruct();
+        BestScoreStruct best = new BestScoreStruct();
         foreach (var army in myArmies)
         {
             army.GetComponent<BoxCollider>().enabled = false;
@@ -1159,17 +1159,17 @@ public class RobotManager : MonoBehaviour
                     }
                 }
 
-                if (sum > temp.bestScore)
+                if (sum > best.bestScore)
                 {
-                    temp.bestScore = sum;
-                    temp.targetArmy = minArmy;
-                    temp.targetPosition =
+                    best.bestScore = sum;
+                    best.targetArmy = minArmy;
+                    best.targetPosition =
                         new Vector3(opponentArmy.cols[0].transform.position.x, opponentArmy.cols[0].transform.position.y);
                 }
             }
         }
 
-        return temp;
+        return best;
     }
 
     public void JetBullet(Army botArmy)
@@ -1191,7 +1191,7 @@ public class RobotManager : MonoBehaviour
     /// </summary>
     BestScoreStruct JetScore(Army myArmy, List<Army> myArmies, List<Army> opponentArmies)
     {
-        BestScoreStruct temp = new BestScoreStruct();
+        BestScoreStruct best = new BestScoreStruct();
         foreach (var army in myArmies)
         {
             army.GetComponent<BoxCollider>().enabled = false;
@@ -1209,26 +1209,26 @@ public class RobotManager : MonoBehaviour
                     Army army = hit.collider.GetComponent<Army>();
                     if (army != null)
                         sum = EstimateScore(myArmy, army);
-                    TSVector mm = new TSVector(opponentArmy.transform.position.x, opponentArmy.transform.position.y,
+                    TSVector tsPosition = new TSVector(opponentArmy.transform.position.x, opponentArmy.transform.position.y,
                         opponentArmy.transform.position.z);
-                    if (temp.bestScore < sum)
+                    if (best.bestScore < sum)
                     {
-                        temp.bestScore = sum;
-                        temp.targetArmy = opponentArmy;
-                        temp.targetPosition = new Vector3((float) mm.x, (float) mm.y, (float) mm.z);
+                        best.bestScore = sum;
+                        best.targetArmy = opponentArmy;
+                        best.targetPosition = new Vector3((float) tsPosition.x, (float) tsPosition.y, (float) tsPosition.z);
                     }
                 }
 
-                if (temp.bestScore < sum)
+                if (best.bestScore < sum)
                 {
-                    temp.bestScore = sum;
-                    temp.targetArmy = opponentArmy;
-                    temp.targetPosition = opponentArmy.transform.position;
+                    best.bestScore = sum;
+                    best.targetArmy = opponentArmy;
+                    best.targetPosition = opponentArmy.transform.position;
                 }
             }
         }
 
-        return temp;
+        return best;
     }
 
     public void DoctorBullet(Army botArmy)
@@ -1251,7 +1251,7 @@ public class RobotManager : MonoBehaviour
     /// </summary>
     BestScoreStruct DoctorScore(Army myArmy, List<Army> myArmies, List<Army> opponentArmies)
     {
-        BestScoreStruct temp = new BestScoreStruct();
+        BestScoreStruct best = new BestScoreStruct();
         foreach (var army in myArmies)
         {
             if (army.ArmyType == ArmyType.HUMAN)
@@ -1263,12 +1263,12 @@ public class RobotManager : MonoBehaviour
         for (int i = 0; i < myArmies.Count; i++)
         {
             int sum = 0;
-            Army opponentArmy = myArmies[i];
+            Army allyArmy = myArmies[i];
             RaycastHit hit;
             if (Physics.Linecast(
                 myArmy.bullets[0].transform.parent.transform
                     .position,
-                opponentArmy.transform.position,
+                allyArmy.transform.position,
                 out hit))
             {
                 Army army = hit.collider.GetComponent<Army>();
@@ -1278,28 +1278,28 @@ public class RobotManager : MonoBehaviour
                 }
             }
 
-            if (sum > temp.bestScore)
+            if (sum > best.bestScore)
             {
-                temp.bestScore = sum;
-                temp.targetArmy = opponentArmy;
+                best.bestScore = sum;
+                best.targetArmy = allyArmy;
                 float offset = 0;
-                if (myArmy.transform.position.y - opponentArmy.transform.position.y > 0)
+                if (myArmy.transform.position.y - allyArmy.transform.position.y > 0)
                 {
                     offset = -.02f;
                 }
-                else if (myArmy.transform.position.y - opponentArmy.transform.position.y < 0)
+                else if (myArmy.transform.position.y - allyArmy.transform.position.y < 0)
                 {
                     offset = .02f;
                 }
 
-                temp.targetPosition = new Vector3(
-                    opponentArmy.cols[0].transform.position.x + offset -
+                best.targetPosition = new Vector3(
+                    allyArmy.cols[0].transform.position.x + offset -
                     (myArmy.bullets[0].transform.parent.transform.position.x - myArmy.transform.position.x),
-                    opponentArmy.cols[0].transform.position.y + offset);
+                    allyArmy.cols[0].transform.position.y + offset);
             }
         }
 
-        return temp;
+        return best;
     }
 
     public void EngineerBullet(Army botArmy)
@@ -1322,7 +1322,7 @@ public class RobotManager : MonoBehaviour
     /// </summary>
     BestScoreStruct EngineerScore(Army myArmy, List<Army> myArmies, List<Army> opponentArmies)
     {
-        BestScoreStruct temp = new BestScoreStruct();
+        BestScoreStruct best = new BestScoreStruct();
         foreach (var army in myArmies)
         {
             if (army.Dead == false || army.Health > 0)
@@ -1342,15 +1342,15 @@ public class RobotManager : MonoBehaviour
                 sum = EstimateScore(myArmy, mArmy);
             }
 
-            if (sum > temp.bestScore)
+            if (sum > best.bestScore)
             {
-                temp.bestScore = sum;
-                temp.targetArmy = mArmy;
-                temp.targetPosition = mArmy.transform.position;
+                best.bestScore = sum;
+                best.targetArmy = mArmy;
+                best.targetPosition = mArmy.transform.position;
             }
         }
 
-        return temp;
+        return best;
     }
 
     public void TerroristBullet(Army botArmy)
@@ -1371,7 +1371,7 @@ public class RobotManager : MonoBehaviour
     /// </summary>
     BestScoreStruct TerroristScore(Army myArmy, List<Army> myArmies, List<Army> opponentArmies)
     {
-        BestScoreStruct temp = new BestScoreStruct();
+        BestScoreStruct best = new BestScoreStruct();
         foreach (var army in myArmies)
         {
             army.GetComponent<BoxCollider>().enabled = false;
@@ -1383,16 +1383,16 @@ public class RobotManager : MonoBehaviour
             if (opponentArmy.Dead == false && opponentArmy.Health > 0)
             {
                 sum = EstimateScore(myArmy, opponentArmy);
-                if (sum > temp.bestScore)
+                if (sum > best.bestScore)
                 {
-                    temp.bestScore = sum;
-                    temp.targetArmy = opponentArmy;
-                    temp.targetPosition = opponentArmy.transform.position;
+                    best.bestScore = sum;
+                    best.targetArmy = opponentArmy;
+                    best.targetPosition = opponentArmy.transform.position;
                 }
             }
         }
 
-        return temp;
+        return best;
     }
 
     public void SniperBullet(Army botArmy)
@@ -1413,7 +1413,7 @@ public class RobotManager : MonoBehaviour
     /// </summary>
     BestScoreStruct SniperScore(Army myArmy, List<Army> myArmies, List<Army> opponentArmies)
     {
-        BestScoreStruct temp = new BestScoreStruct();
+        BestScoreStruct best = new BestScoreStruct();
         foreach (var army in myArmies)
         {
             army.GetComponent<BoxCollider>().enabled = false;
@@ -1432,16 +1432,16 @@ public class RobotManager : MonoBehaviour
                     sum = EstimateScore(myArmy, hit.collider.GetComponent<Army>());
                 }
 
-                if (sum > temp.bestScore)
+                if (sum > best.bestScore)
                 {
-                    temp.bestScore = sum;
-                    temp.targetArmy = opponentArmy;
-                    temp.targetPosition = opponentArmy.transform.position;
+                    best.bestScore = sum;
+                    best.targetArmy = opponentArmy;
+                    best.targetPosition = opponentArmy.transform.position;
                 }
             }
         }
 
-        return temp;
+        return best;
     }
 
 
@@ -1464,7 +1464,7 @@ public class RobotManager : MonoBehaviour
     /// </summary>
     BestScoreStruct RPGScore(Army myArmy, List<Army> myArmies, List<Army> opponentArmies)
     {
-        BestScoreStruct temp = new BestScoreStruct();
+        BestScoreStruct best = new BestScoreStruct();
         foreach (var army in myArmies)
         {
             army.GetComponent<BoxCollider>().enabled = false;
@@ -1484,27 +1484,27 @@ public class RobotManager : MonoBehaviour
                     if (army == null || army.ArmyClass != ArmyClass.TRAP)
                     {
                         sum = EstimateScore(myArmy, opponentArmy);
-                        if (sum > temp.bestScore)
+                        if (sum > best.bestScore)
                         {
-                            temp.bestScore = sum;
-                            temp.targetArmy = opponentArmy;
-                            temp.targetPosition = opponentArmy.transform.position;
+                            best.bestScore = sum;
+                            best.targetArmy = opponentArmy;
+                            best.targetPosition = opponentArmy.transform.position;
                         }
                     }
                 }
                 else {
                     sum = EstimateScore(myArmy, opponentArmy);
-                    if (sum > temp.bestScore)
+                    if (sum > best.bestScore)
                     {
-                        temp.bestScore = sum;
-                        temp.targetArmy = opponentArmy;
-                        temp.targetPosition = opponentArmy.transform.position;
+                        best.bestScore = sum;
+                        best.targetArmy = opponentArmy;
+                        best.targetPosition = opponentArmy.transform.position;
                     }
                 }
             }
         }
 
-        return temp;
+        return best;
     }
 
     public void AnyShootBullet(Army botArmy)
@@ -1526,7 +1526,7 @@ public class RobotManager : MonoBehaviour
     /// </summary>
     private BestScoreStruct AnyShootScore(Army myArmy, List<Army> myArmies, List<Army> opponentArmies)
     {
-        BestScoreStruct temp = new BestScoreStruct();
+        BestScoreStruct best = new BestScoreStruct();
         foreach (var army in myArmies)
         {
             army.GetComponent<BoxCollider>().enabled = false;
@@ -1573,28 +1573,28 @@ public class RobotManager : MonoBehaviour
                         opponentArmy.transform.position.y + b * (float) Math.Sqrt(2) * .17f / 2);
                     ActiveArmies(opponentArmies);
 
-                    Collider[] col = Physics.OverlapSphere(
+                    Collider[] colliders = Physics.OverlapSphere(
                         new Vector3(opponentArmy.transform.position.x + a * (float) Math.Sqrt(2) * .17f / 2,
                             opponentArmy.transform.position.y + b * (float) Math.Sqrt(2) * .17f / 2), .17f);
-                    foreach (var army in col)
+                    foreach (var hitCollider in colliders)
                     {
-                        if (army.GetComponent<Army>() && !army.GetComponent<Army>().Dead)
+                        if (hitCollider.GetComponent<Army>() && !hitCollider.GetComponent<Army>().Dead)
                         {
-                            sum += EstimateScore(myArmy, army.GetComponent<Army>());
+                            sum += EstimateScore(myArmy, hitCollider.GetComponent<Army>());
                         }
                     }
 
-                    if (temp.bestScore < sum)
+                    if (best.bestScore < sum)
                     {
-                        temp.bestScore = sum;
-                        temp.targetArmy = opponentArmy;
-                        temp.targetPosition = pos;
+                        best.bestScore = sum;
+                        best.targetArmy = opponentArmy;
+                        best.targetPosition = pos;
                     }
                 }
             }
         }
 
-        return temp;
+        return best;
     }
     #region THINK
     public void SubmarineThink()
@@ -2225,18 +2225,16 @@ public class RobotManager : MonoBehaviour
     /// </summary>
     Quaternion RotationCalculate(int telorence)
     {
-        var result = Quaternion.Euler(0, 0, Mathf.Atan2((_selectedArmy.bullets[0].transform.parent.transform.position.y - _bulletPosition.y),
+        return Quaternion.Euler(0, 0, Mathf.Atan2((_selectedArmy.bullets[0].transform.parent.transform.position.y - _bulletPosition.y),
             (_selectedArmy.bullets[0].transform.parent.transform.position.x - (_bulletPosition.x))) * Mathf.Rad2Deg + 180 + telorence);
-        return result;
     }
 
         Quaternion RotationCalculateAircraftCarrier(int telorence)
         {
             // The horizontal term is the muzzle x minus 0, so this angle uses only the target's y
             // and does not depend on the target's x.
-            var result = Quaternion.Euler(0, 0, Mathf.Atan2((_selectedArmy.bullets[0].transform.parent.transform.position.y - _bulletPosition.y),
+            return Quaternion.Euler(0, 0, Mathf.Atan2((_selectedArmy.bullets[0].transform.parent.transform.position.y - _bulletPosition.y),
                 (_selectedArmy.bullets[0].transform.parent.transform.position.x - (0))) * Mathf.Rad2Deg + 180 + telorence);
-            return result;
         }
 
     /// <summary>
@@ -2252,10 +2250,9 @@ public class RobotManager : MonoBehaviour
     /// </summary>
     Quaternion RotationCalculateOffset(float degreeOffset, int telorence)
     {
-        var result = Quaternion.Euler(0, 0, Mathf.Atan2((_selectedArmy.transform.position.y - _bulletPosition.y),
+        return Quaternion.Euler(0, 0, Mathf.Atan2((_selectedArmy.transform.position.y - _bulletPosition.y),
                          (_selectedArmy.transform.position.x - (_bulletPosition.x))) * Mathf.Rad2Deg + 180 +
                                            degreeOffset + telorence);
-        return result;
     }
 
     /// <summary>

@@ -47,31 +47,31 @@ public class TowerElectric : Army
         {
             for (int y = (_mySnap.y - 1); y < (_mySnap.y + 2); ++y)
             {
-                Army armyClone = _myGrid.GetArmy(x, y);
+                Army army = _myGrid.GetArmy(x, y);
                 // Support classes, Tesla and Terrorist never get a slot, and neither does the
                 // tower itself.
-                if (armyClone != null && armyClone != this && armyClone.ArmyClass != ArmyClass.DOCTOR && armyClone.ArmyClass != ArmyClass.CHEMICAL
-                    && armyClone.ArmyClass != ArmyClass.HEADSHOOTER && armyClone.ArmyClass != ArmyClass.ENGINEER && armyClone.ArmyClass != ArmyClass.TESLA
-                    && armyClone.ArmyClass != ArmyClass.TERRORIST)
+                if (army != null && army != this && army.ArmyClass != ArmyClass.DOCTOR && army.ArmyClass != ArmyClass.CHEMICAL
+                    && army.ArmyClass != ArmyClass.HEADSHOOTER && army.ArmyClass != ArmyClass.ENGINEER && army.ArmyClass != ArmyClass.TESLA
+                    && army.ArmyClass != ArmyClass.TERRORIST)
                 {
                     // Boost is half the tower damage, a quarter for machine gun and volley;
                     // integer division, e.g. Damage 10 gives 5 or 2.
                     int amount = Damage / 2;
-                    if (armyClone.ArmyClass == ArmyClass.MACHINE_GUN || armyClone.ArmyClass == ArmyClass.VOLLEY)
+                    if (army.ArmyClass == ArmyClass.MACHINE_GUN || army.ArmyClass == ArmyClass.VOLLEY)
                     {
                         amount = Damage / 4;
                     }
-                    Slot slotClone = new Slot()
+                    Slot slot = new Slot()
                     {
                         id = ID,
                         type = SlotType.TESLA,
                         amount = amount
                     };
-                    armyClone.AddSlot(slotClone);
+                    army.AddSlot(slot);
 
-                    GameObject pc = Prefabs.GetParticle("towerElectric");
-                    GameObject pscClone = NGUITools.AddChild(armyClone.gameObject, pc);
-                    pscClone.GetComponent<SlotParticle>().Set(this, armyClone, 0);
+                    GameObject particlePrefab = Prefabs.GetParticle("towerElectric");
+                    GameObject pscClone = NGUITools.AddChild(army.gameObject, particlePrefab);
+                    pscClone.GetComponent<SlotParticle>().Set(this, army, 0);
                 }
             }
         }
@@ -90,14 +90,14 @@ public class TowerElectric : Army
             NGUITools.SetActive(this.helper.gameObject, true);
             endQuaternion = new Quaternion((float)data.x, (float)data.y, (float)data.z, (float)data.w);
             var elapsedTime = 0f;
-            var etta = 1;
+            var sign = 1;
             float rotate = 0;
             // In rotate mode the angle is mirrored: base 180 and the received z angle taken
             // negatively.
             if (rotateMode)
             {
                 rotate = 180;
-                etta = -1;
+                sign = -1;
             }
             // The first sweep aims up to 20 degrees off target, then the second sweep settles on
             // the exact angle.
@@ -105,14 +105,14 @@ public class TowerElectric : Army
             while (elapsedTime < GameConstants.ElapsedTimeFake1)
             {
                 elapsedTime += Time.deltaTime;
-                helper.transform.rotation = Quaternion.Lerp(helper.transform.rotation, Quaternion.Euler(new Vector3(transform.rotation.eulerAngles.x, transform.rotation.eulerAngles.y, (random + (etta * endQuaternion.eulerAngles.z)))), elapsedTime / GameConstants.ElapsedTimeFake1);
+                helper.transform.rotation = Quaternion.Lerp(helper.transform.rotation, Quaternion.Euler(new Vector3(transform.rotation.eulerAngles.x, transform.rotation.eulerAngles.y, (random + (sign * endQuaternion.eulerAngles.z)))), elapsedTime / GameConstants.ElapsedTimeFake1);
                 yield return new WaitForEndOfFrame();
             }
             var elapsedTime2 = 0f;
             while (elapsedTime2 < GameConstants.ElapsedTimeFake2)
             {
                 elapsedTime2 += Time.deltaTime;
-                helper.transform.rotation = Quaternion.Lerp(helper.transform.rotation, Quaternion.Euler(new Vector3(transform.rotation.eulerAngles.x, transform.rotation.eulerAngles.y, rotate + (etta * endQuaternion.eulerAngles.z))), elapsedTime2 / GameConstants.ElapsedTimeFake2);
+                helper.transform.rotation = Quaternion.Lerp(helper.transform.rotation, Quaternion.Euler(new Vector3(transform.rotation.eulerAngles.x, transform.rotation.eulerAngles.y, rotate + (sign * endQuaternion.eulerAngles.z))), elapsedTime2 / GameConstants.ElapsedTimeFake2);
                 yield return new WaitForEndOfFrame();
             }
             yield return new WaitForSeconds(GameConstants.ElapsedTimeFake3);
@@ -133,14 +133,14 @@ public class TowerElectric : Army
     {
         if (DragType == DragType.DRAGABLE)
         {
-            SoldureBulletData bData = JsonConvert.DeserializeObject<SoldureBulletData>(data);
-            StartCoroutine(ShowFakeHelper(bData, () =>
+            SoldureBulletData bulletData = JsonConvert.DeserializeObject<SoldureBulletData>(data);
+            StartCoroutine(ShowFakeHelper(bulletData, () =>
             {
                 base.ShowOnline(data);
-                Bullet bulletClone = bullets[0];
-                ColliderManager.SetActiveColider(bulletClone.gameObject, true);
-                TrueSync.TSQuaternion quaternion = new TrueSync.TSQuaternion(bData.x, bData.y, bData.z, bData.w);
-                bulletClone.GetComponent<SoldureBullet>().Direction = quaternion;
+                Bullet bullet = bullets[0];
+                ColliderManager.SetActiveColider(bullet.gameObject, true);
+                TrueSync.TSQuaternion quaternion = new TrueSync.TSQuaternion(bulletData.x, bulletData.y, bulletData.z, bulletData.w);
+                bullet.GetComponent<SoldureBullet>().Direction = quaternion;
                 // Set after the shot starts, so no further shot can be taken until it is set back.
                 MatchManager.CAN_SHOOT = false;
             }));
@@ -163,26 +163,26 @@ public class TowerElectric : Army
             {
                 this.helper.gameObject.SetActive(true);
 
-                Bullet bulletClone = bullets[0];
+                Bullet bullet = bullets[0];
                 // Offline, releasing the helper fires at once in the chosen direction.
                 helper.onRelease = new Action<TrueSync.TSQuaternion>((quaternion) =>
                 {
                     OnAttack();
-                    ColliderManager.SetActiveColider(bulletClone.gameObject, true);
-                    bulletClone.GetComponent<SoldureBullet>().Direction = quaternion;
+                    ColliderManager.SetActiveColider(bullet.gameObject, true);
+                    bullet.GetComponent<SoldureBullet>().Direction = quaternion;
                     MatchManager.CAN_SHOOT = false;
                 });
             }
             else
             {
                 this.helper.gameObject.SetActive(true);
-                var bulletClone = bullets[0];
+                var bullet = bullets[0];
                 // Online, release only sends the rotation; the shot is fired from ShowOnline when
                 // the move comes back.
                 helper.onRelease = new Action<TrueSync.TSQuaternion>((quaternion) =>
                 {
 
-                    SoldureBulletData cData = new SoldureBulletData()
+                    SoldureBulletData bulletData = new SoldureBulletData()
                     {
                         x = quaternion.x,
                         y = quaternion.y,
@@ -193,7 +193,7 @@ public class TowerElectric : Army
                     {
                         id = Guid.NewGuid().ToString(),
                         cardId = ID,
-                        data = JsonConvert.SerializeObject(cData)
+                        data = JsonConvert.SerializeObject(bulletData)
                     };
                     sendData(bulletOnlineData);
                 });
@@ -230,17 +230,17 @@ public class TowerElectric : Army
         {
             for (int y = (_mySnap.y - 1); y < (_mySnap.y + 2); ++y)
             {
-                Army armyClone = _myGrid.GetArmy(x, y);
-                if (armyClone != null && armyClone != this && armyClone.ArmyClass != ArmyClass.DOCTOR && armyClone.ArmyClass != ArmyClass.CHEMICAL
-                    && armyClone.ArmyClass != ArmyClass.HEADSHOOTER && armyClone.ArmyClass != ArmyClass.ENGINEER && armyClone.ArmyClass != ArmyClass.TESLA
-                    && armyClone.ArmyClass != ArmyClass.TERRORIST)
+                Army army = _myGrid.GetArmy(x, y);
+                if (army != null && army != this && army.ArmyClass != ArmyClass.DOCTOR && army.ArmyClass != ArmyClass.CHEMICAL
+                    && army.ArmyClass != ArmyClass.HEADSHOOTER && army.ArmyClass != ArmyClass.ENGINEER && army.ArmyClass != ArmyClass.TESLA
+                    && army.ArmyClass != ArmyClass.TERRORIST)
                 {
                     // Matches by tower ID, so only this tower's boost is removed; other towers'
                     // slots stay.
-                    int index = armyClone.Slots.FindIndex(t => t.id == ID);
+                    int index = army.Slots.FindIndex(t => t.id == ID);
                     if (index > -1)
                     {
-                        armyClone.Slots.RemoveAt(index);
+                        army.Slots.RemoveAt(index);
                     }
                 }
             }
@@ -254,21 +254,21 @@ public class TowerElectric : Army
         }
         if (go.GetComponent<Bullet>() != null)
         {
-            Bullet bulletClone = go.GetComponent<Bullet>();
-            if (bulletClone.BulletDamageType == BulletDamageType.ENGIN && ArmyType == ArmyType.VEHICLE && bulletClone.PlayerType == PlayerType)
+            Bullet bullet = go.GetComponent<Bullet>();
+            if (bullet.BulletDamageType == BulletDamageType.ENGIN && ArmyType == ArmyType.VEHICLE && bullet.PlayerType == PlayerType)
             {
-                this.CalculateHealth(bulletClone, false);
+                this.CalculateHealth(bullet, false);
             }
             // A friendly TeslaBullet damages this tower unless its object is named "Tesla".
-            if (bulletClone.PlayerType == PlayerType && (go.name == "TeslaBullet" && name != "Tesla") && lasCol != go)
+            if (bullet.PlayerType == PlayerType && (go.name == "TeslaBullet" && name != "Tesla") && lasCol != go)
             {
                 NGUITools.SetActive(teslaAnim, true);
                 this.RunTeslaAnimation();
                 lasCol = go;
                 StartCoroutine(NullLastCol(go));
-                this.CalculateHealth(bulletClone, false);
+                this.CalculateHealth(bullet, false);
             }
-            if (bulletClone.PlayerType != PlayerType && bulletClone.BulletType == BulletType.NORMAL)
+            if (bullet.PlayerType != PlayerType && bullet.BulletType == BulletType.NORMAL)
             {
                 if (go.name != "TeslaBullet")
                 {
@@ -286,10 +286,10 @@ public class TowerElectric : Army
                     switch (colName)
                     {
                         case "head":
-                            this.CalculateHealth(bulletClone, true);
+                            this.CalculateHealth(bullet, true);
                             break;
                         case "body":
-                            this.CalculateHealth(bulletClone, false);
+                            this.CalculateHealth(bullet, false);
                             break;
                     }
                 }
@@ -300,12 +300,12 @@ public class TowerElectric : Army
                 // second.
                 if (go.name == "Explore")
                 {
-                    bulletClone = go.GetComponent<Bullet>();
+                    bullet = go.GetComponent<Bullet>();
                     if (lasCol == null)
                     {
                         lasCol = go;
                         StartCoroutine(NullLastCol(go));
-                        this.CalculateHealth(bulletClone, false);
+                        this.CalculateHealth(bullet, false);
                     }
                 }
             }
