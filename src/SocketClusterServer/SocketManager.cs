@@ -11,7 +11,7 @@ namespace SocketClusterServer
     /// Singleton kept across scene loads; it owns the socket, per-request timeouts and the silence
     /// watchdog.
     /// </summary>
-    public class SocketManager : MonoBehaviour, ScClient.IBasicListener
+    public class SocketManager : MonoBehaviour, ScClient.BasicListener
     {
         public static SocketManager instance;
 
@@ -263,7 +263,7 @@ namespace SocketClusterServer
                     }
                 });
         }
-        #region IBasicListener implementation
+        #region BasicListener implementation
         public void OnAuthentication(ScClient.Socket socket, bool status)
         {
             Debuger("OnAuthentication");

@@ -22,7 +22,7 @@ namespace ScClient
         readonly Dictionary<string, Listener> _listeners = new Dictionary<string, Listener>();
         readonly Dictionary<long, KeyValuePair<string, Ackcall>> _acks = new Dictionary<long, KeyValuePair<string, Ackcall>>();
         readonly Dictionary<string, Channel> _channels = new Dictionary<string, Channel>();
-        IBasicListener _basicListener;
+        BasicListener _basicListener;
         ReconnectStrategy _strategy;
         ClientWebSocket _ws;
         bool _opened;
@@ -38,7 +38,7 @@ namespace ScClient
             _url = url;
         }
 
-        public void SetListerner(IBasicListener listener)
+        public void SetListerner(BasicListener listener)
         {
             _basicListener = listener;
         }

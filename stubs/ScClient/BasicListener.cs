@@ -1,9 +1,9 @@
-// Stand-in for ScClient.IBasicListener (SocketCluster .NET client): connection events of a Socket.
+// Stand-in for ScClient.BasicListener (SocketCluster .NET client): connection events of a Socket.
 using SuperSocket.ClientEngine;
 
 namespace ScClient
 {
-    public interface IBasicListener
+    public interface BasicListener
     {
         void OnConnected(Socket socket);
 
