@@ -30,8 +30,8 @@ namespace SocketClusterServer
         Action<string> onSocketError = (x) => { print("Socket error: " + x); };
         Action<SocketMessage> onSocketMessage = (x) => { };
         float life = 0;
-        Timer timer1;
-        Timer timer2;
+        Timer snapshotTimer;
+        Timer checkTimer;
         private void Awake()
         {
             if (instance == null)
@@ -124,31 +124,31 @@ namespace SocketClusterServer
         public void CheckVisibility()
         {
             life = 0;
-            if (timer1 != null)
+            if (snapshotTimer != null)
             {
-                timer1.Dispose();
+                snapshotTimer.Dispose();
             }
-            if (timer2 != null)
+            if (checkTimer != null)
             {
-                timer2.Dispose();
+                checkTimer.Dispose();
             }
             new Thread(new ThreadStart(
                 ()=> 
                 {
                     // Timers run on thread-pool threads and read life without locking.
-                    timer1 = new Timer((e1) =>
+                    snapshotTimer = new Timer((state) =>
                     {
                         float lastLife = life;
-                        timer2 = new Timer((e2) =>
+                        checkTimer = new Timer((snapshot) =>
                         {
                             // The snapshot arrives as the timer state, boxed as float, so the cast
                             // unboxes it exactly.
-                            if (life == (float)e2)
+                            if (life == (float)snapshot)
                             {
                                 Close();
-                                timer1.Dispose();
+                                snapshotTimer.Dispose();
                             }
-                            timer2.Dispose();
+                            checkTimer.Dispose();
                         }, lastLife, TimeSpan.FromSeconds(20), TimeSpan.FromSeconds(20));
                     }, null, TimeSpan.FromSeconds(23), TimeSpan.FromSeconds(23));
                 }
