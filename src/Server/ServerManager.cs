@@ -628,8 +628,8 @@ namespace Server
 				switch (statusCode)
 				{
 					case 200:
-						List<Product> cards = JsonConvert.DeserializeObject<List<Product>>(data);
-						onSucceed(cards);
+						List<Product> products = JsonConvert.DeserializeObject<List<Product>>(data);
+						onSucceed(products);
 						break;
 				}
 			}, "", "");
@@ -1033,8 +1033,8 @@ namespace Server
 				switch (statusCode)
 				{
 					case 200:
-						List<Achievement> scenarios = JsonConvert.DeserializeObject<List<Achievement>>(data);
-						onSucceed(scenarios);
+						List<Achievement> achievements = JsonConvert.DeserializeObject<List<Achievement>>(data);
+						onSucceed(achievements);
 						break;
 				}
 			}, "", "");
