@@ -182,7 +182,7 @@ namespace Server
 		{
 			string uri = serverUri + "/user/achievement/claim";
 
-			ClaimStruct result = new ClaimStruct
+			ClaimStruct claimStruct = new ClaimStruct
 			{
 				key = key
 			};
@@ -205,7 +205,7 @@ namespace Server
 					case 422:
 						break;
 				}
-			}, deviceId, JsonConvert.SerializeObject(result));
+			}, deviceId, JsonConvert.SerializeObject(claimStruct));
 		}
 
 		struct ChestStruct
