@@ -176,9 +176,9 @@ namespace Server
             OnUserUpdated();
         }
 
-        public void BuyCard(uint cardId, PurchaseNewCardResult newStar)
+        public void BuyCard(uint cardId, PurchaseNewCardResult result)
         {
-            star = newStar.star;
+            star = result.star;
             var newCard = new UserCard();
 
             newCard.degree = 1;
