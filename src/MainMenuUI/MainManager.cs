@@ -146,16 +146,16 @@ namespace MainMenuUI
                 User.Instance = user;
                 // Only neighbouring entries are compared, so a repeated achievement key is removed
                 // only when it sits right after an entry with the same key. After a removal, the
-                // next item shifts into position count and is compared with the same entry again.
+                // next item shifts into position next and is compared with the same entry again.
                 for (int i = 0; i < User.Instance.achievements.Count; i++)
                 {
-                    int count = i + 1;
-                    if (count < User.Instance.achievements.Count)
+                    int next = i + 1;
+                    if (next < User.Instance.achievements.Count)
                     {
                         if (User.Instance.achievements[i].achievement.key ==
-                            User.Instance.achievements[count].achievement.key)
+                            User.Instance.achievements[next].achievement.key)
                         {
-                            User.Instance.achievements.RemoveAt(count);
+                            User.Instance.achievements.RemoveAt(next);
                             i--;
                         }
                     }
