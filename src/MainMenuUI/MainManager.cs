@@ -46,7 +46,7 @@ namespace MainMenuUI
         [SerializeField] private UILabel _rankLabel;
         [SerializeField] private UILabel trophyLabel;
 
-        private float time;
+        private float loadingProgress;
         [SerializeField] private UIProgressBar loadingBar;
         [SerializeField] private GameObject loadingBarParticle;
         [SerializeField] private GameObject _loadingCompeleteSFX;
@@ -745,12 +745,12 @@ namespace MainMenuUI
             {
                 // The bar fills at a random speed of one to one third of real time. It stops at
                 // 0.99 so it never looks complete before loading ends and the bar is hidden.
-                if (time < 0.99f)
-                    time += Time.deltaTime / UnityEngine.Random.Range(1, 4);
+                if (loadingProgress < 0.99f)
+                    loadingProgress += Time.deltaTime / UnityEngine.Random.Range(1, 4);
                 else
-                    time = 0.99f;
+                    loadingProgress = 0.99f;
 
-                loadingBar.value = time;
+                loadingBar.value = loadingProgress;
             }
         }
 
