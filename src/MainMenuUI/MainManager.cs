@@ -358,11 +358,11 @@ namespace MainMenuUI
 
             loading = false;
             NotebookEvents.Run();
-            Action a = () => { NGUITools.SetActive(firstPage, true); };
+            Action showFirstPage = () => { NGUITools.SetActive(firstPage, true); };
             NGUITools.SetActive(loadingBar.gameObject, false);
             NGUITools.SetActive(loadingBarParticle, false);
             NGUITools.SetActive(firstLoadingGo, false);
-            NotebookEvents.SetPage(a, PageType.START);
+            NotebookEvents.SetPage(showFirstPage, PageType.START);
             CHANGE_PAGE(firstPage.name);
             UpdateCurrency();
             TaplighCheck();
