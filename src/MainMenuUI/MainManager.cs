@@ -617,15 +617,15 @@ namespace MainMenuUI
                 if (User.Instance.star > PlayerPrefs.GetInt("lastStar"))
                 {
                     _starLabel.text = PlayerPrefs.GetInt("lastStar").ToString();
-                    int num = User.Instance.star - PlayerPrefs.GetInt("lastStar");
+                    int gain = User.Instance.star - PlayerPrefs.GetInt("lastStar");
                     
                     _starCurrencyAnimation.StartAnimation(1, User.Instance.star,
                         () => { _starLabel.text = User.Instance.star.ToString(); });
 
-                    ParticleSystem.EmissionModule e = _starGameParticle.emission;
+                    ParticleSystem.EmissionModule emission = _starGameParticle.emission;
                     // The particle rate equals the gain, capped at 50. A gain from 100 to 130
                     // emits 30 per second, and a gain from 100 to 400 emits 50.
-                    e.rateOverTime = Math.Min(num, 50);
+                    emission.rateOverTime = Math.Min(gain, 50);
                     _starGameParticle.gameObject.SetActive(true);
                 
                     PlayerPrefs.SetInt("lastStar", User.Instance.star);
@@ -640,14 +640,14 @@ namespace MainMenuUI
                 if (User.Instance.medal > PlayerPrefs.GetInt("lastMedal"))
                 {
                     _medalLabel.text = PlayerPrefs.GetInt("lastMedal").ToString();
-                    int num = User.Instance.medal - PlayerPrefs.GetInt("lastMedal");
+                    int gain = User.Instance.medal - PlayerPrefs.GetInt("lastMedal");
                     
                     _medalCurrencyAnimation.StartAnimation(1, User.Instance.medal,
                         () => { _medalLabel.text = User.Instance.medal.ToString(); });
 
                     // The medal gain reuses the star particle system.
-                    ParticleSystem.EmissionModule e = _starGameParticle.emission;
-                    e.rateOverTime = Math.Min(num, 50);
+                    ParticleSystem.EmissionModule emission = _starGameParticle.emission;
+                    emission.rateOverTime = Math.Min(gain, 50);
                     _starGameParticle.gameObject.SetActive(true);
                    
                     PlayerPrefs.SetInt("lastMedal", User.Instance.medal);
@@ -664,13 +664,13 @@ namespace MainMenuUI
                     _warChestCountLabel.text = PlayerPrefs.GetInt("lastWarChest").ToString();
                     // War chests are shown capped at 10. For example, 14 chests against a stored 3
                     // gives a gain of 7, and 10 is stored as the new last value.
-                    int num = Mathf.Min(User.Instance.warChest, 10) - PlayerPrefs.GetInt("lastWarChest"); 
+                    int gain = Mathf.Min(User.Instance.warChest, 10) - PlayerPrefs.GetInt("lastWarChest"); 
                     
                     _warChestCurrencyAnimation.StartAnimation(1, User.Instance.warChest,
                         () => { _warChestCountLabel.text = Mathf.Min(User.Instance.warChest, 10).ToString(); });
 
-                    ParticleSystem.EmissionModule e = _warChestParticle.emission;
-                    e.rateOverTime = Math.Min(num, 50);
+                    ParticleSystem.EmissionModule emission = _warChestParticle.emission;
+                    emission.rateOverTime = Math.Min(gain, 50);
                     _warChestParticle.gameObject.SetActive(true);
                     
                     PlayerPrefs.SetInt("lastWarChest", Mathf.Min(User.Instance.warChest, 10));
