@@ -151,12 +151,12 @@ namespace MainMenuUI
             changeLanguageToggle.Value = Localization.language;
             changeLanguageToggle.Set(delegate
             {
-                int arreyCount = Localization.knownLanguages.Length - 1;
-                int last = arreyIndex(Localization.knownLanguages, Localization.language);
+                int lastIndex = Localization.knownLanguages.Length - 1;
+                int currentIndex = arreyIndex(Localization.knownLanguages, Localization.language);
                 int newIndex;
-                if (last < arreyCount)
+                if (currentIndex < lastIndex)
                 {
-                    newIndex = last + 1;
+                    newIndex = currentIndex + 1;
                 }
                 else
                 {
@@ -258,11 +258,11 @@ namespace MainMenuUI
                     return Color.black;
             }
         }
-        int arreyIndex(string[] obj, string objRef)
+        int arreyIndex(string[] array, string value)
         {
-            for (int i = 0; i < obj.Length; i++)
+            for (int i = 0; i < array.Length; i++)
             {
-                if (obj[i] == objRef)
+                if (array[i] == value)
                     return i;
             }
             return -1;
