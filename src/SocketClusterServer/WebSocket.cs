@@ -59,12 +59,12 @@ namespace SocketClusterServer
             {
                 // Incoming server messages are rewrapped into the same action/data JSON shape that
                 // Send accepts.
-                RealtimeServerManager.MessageStruct m = new RealtimeServerManager.MessageStruct
+                RealtimeServerManager.MessageStruct wrapped = new RealtimeServerManager.MessageStruct
                 {
                     action = message.eventName,
                     data = message.data
                 };
-                OnMessage.Invoke(this, JsonConvert.SerializeObject(m));
+                OnMessage.Invoke(this, JsonConvert.SerializeObject(wrapped));
             });
         }
 
