@@ -46,7 +46,7 @@ namespace MainMenuUI
         [SerializeField] private UILabel _rankLabel;
         [SerializeField] private UILabel trophyLabel;
 
-        private float time;
+        private float loadingProgress;
         [SerializeField] private UIProgressBar loadingBar;
         [SerializeField] private GameObject loadingBarParticle;
         [SerializeField] private GameObject _loadingCompeleteSFX;
@@ -146,16 +146,16 @@ namespace MainMenuUI
                 User.Instance = user;
                 // Only neighbouring entries are compared, so a repeated achievement key is removed
                 // only when it sits right after an entry with the same key. After a removal, the
-                // next item shifts into position count and is compared with the same entry again.
+                // next item shifts into position next and is compared with the same entry again.
                 for (int i = 0; i < User.Instance.achievements.Count; i++)
                 {
-                    int count = i + 1;
-                    if (count < User.Instance.achievements.Count)
+                    int next = i + 1;
+                    if (next < User.Instance.achievements.Count)
                     {
                         if (User.Instance.achievements[i].achievement.key ==
-                            User.Instance.achievements[count].achievement.key)
+                            User.Instance.achievements[next].achievement.key)
                         {
-                            User.Instance.achievements.RemoveAt(count);
+                            User.Instance.achievements.RemoveAt(next);
                             i--;
                         }
                     }
@@ -358,11 +358,11 @@ namespace MainMenuUI
 
             loading = false;
             NotebookEvents.Run();
-            Action a = () => { NGUITools.SetActive(firstPage, true); };
+            Action showFirstPage = () => { NGUITools.SetActive(firstPage, true); };
             NGUITools.SetActive(loadingBar.gameObject, false);
             NGUITools.SetActive(loadingBarParticle, false);
             NGUITools.SetActive(firstLoadingGo, false);
-            NotebookEvents.SetPage(a, PageType.START);
+            NotebookEvents.SetPage(showFirstPage, PageType.START);
             CHANGE_PAGE(firstPage.name);
             UpdateCurrency();
             TaplighCheck();
@@ -617,15 +617,15 @@ namespace MainMenuUI
                 if (User.Instance.star > PlayerPrefs.GetInt("lastStar"))
                 {
                     _starLabel.text = PlayerPrefs.GetInt("lastStar").ToString();
-                    int num = User.Instance.star - PlayerPrefs.GetInt("lastStar");
+                    int gain = User.Instance.star - PlayerPrefs.GetInt("lastStar");
                     
                     _starCurrencyAnimation.StartAnimation(1, User.Instance.star,
                         () => { _starLabel.text = User.Instance.star.ToString(); });
 
-                    ParticleSystem.EmissionModule e = _starGameParticle.emission;
+                    ParticleSystem.EmissionModule emission = _starGameParticle.emission;
                     // The particle rate equals the gain, capped at 50. A gain from 100 to 130
                     // emits 30 per second, and a gain from 100 to 400 emits 50.
-                    e.rateOverTime = Math.Min(num, 50);
+                    emission.rateOverTime = Math.Min(gain, 50);
                     _starGameParticle.gameObject.SetActive(true);
                 
                     PlayerPrefs.SetInt("lastStar", User.Instance.star);
@@ -640,14 +640,14 @@ namespace MainMenuUI
                 if (User.Instance.medal > PlayerPrefs.GetInt("lastMedal"))
                 {
                     _medalLabel.text = PlayerPrefs.GetInt("lastMedal").ToString();
-                    int num = User.Instance.medal - PlayerPrefs.GetInt("lastMedal");
+                    int gain = User.Instance.medal - PlayerPrefs.GetInt("lastMedal");
                     
                     _medalCurrencyAnimation.StartAnimation(1, User.Instance.medal,
                         () => { _medalLabel.text = User.Instance.medal.ToString(); });
 
                     // The medal gain reuses the star particle system.
-                    ParticleSystem.EmissionModule e = _starGameParticle.emission;
-                    e.rateOverTime = Math.Min(num, 50);
+                    ParticleSystem.EmissionModule emission = _starGameParticle.emission;
+                    emission.rateOverTime = Math.Min(gain, 50);
                     _starGameParticle.gameObject.SetActive(true);
                    
                     PlayerPrefs.SetInt("lastMedal", User.Instance.medal);
@@ -664,13 +664,13 @@ namespace MainMenuUI
                     _warChestCountLabel.text = PlayerPrefs.GetInt("lastWarChest").ToString();
                     // War chests are shown capped at 10. For example, 14 chests against a stored 3
                     // gives a gain of 7, and 10 is stored as the new last value.
-                    int num = Mathf.Min(User.Instance.warChest, 10) - PlayerPrefs.GetInt("lastWarChest"); 
+                    int gain = Mathf.Min(User.Instance.warChest, 10) - PlayerPrefs.GetInt("lastWarChest"); 
                     
                     _warChestCurrencyAnimation.StartAnimation(1, User.Instance.warChest,
                         () => { _warChestCountLabel.text = Mathf.Min(User.Instance.warChest, 10).ToString(); });
 
-                    ParticleSystem.EmissionModule e = _warChestParticle.emission;
-                    e.rateOverTime = Math.Min(num, 50);
+                    ParticleSystem.EmissionModule emission = _warChestParticle.emission;
+                    emission.rateOverTime = Math.Min(gain, 50);
                     _warChestParticle.gameObject.SetActive(true);
                     
                     PlayerPrefs.SetInt("lastWarChest", Mathf.Min(User.Instance.warChest, 10));
@@ -745,12 +745,12 @@ namespace MainMenuUI
             {
                 // The bar fills at a random speed of one to one third of real time. It stops at
                 // 0.99 so it never looks complete before loading ends and the bar is hidden.
-                if (time < 0.99f)
-                    time += Time.deltaTime / UnityEngine.Random.Range(1, 4);
+                if (loadingProgress < 0.99f)
+                    loadingProgress += Time.deltaTime / UnityEngine.Random.Range(1, 4);
                 else
-                    time = 0.99f;
+                    loadingProgress = 0.99f;
 
-                loadingBar.value = time;
+                loadingBar.value = loadingProgress;
             }
         }
 
