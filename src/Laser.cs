@@ -33,15 +33,15 @@ public class Laser : Army
            endQuaternion = new Quaternion((float)data.x,(float)data.y,(float)data.z,(float)data.w);
                     float elapsedTime= 0;
 
-                    int etta = 1;
+                    int sign = 1;
                     
                     float rotate = 0;
                     // In rotate mode the aim is turned by 180 degrees and the angle is mirrored
-                    // with etta -1.
+                    // with sign -1.
                     if (rotateMode)
                     {
                         rotate = 180f;
-                        etta = -1;
+                        sign = -1;
                     }
                     
           // The first sweep goes to a random point within 20 degrees of the base angle, then the
@@ -53,7 +53,7 @@ public class Laser : Army
                         elapsedTime += Time.deltaTime;
                         // The lerp factor grows with elapsed time over the span and reaches 1 at
                         // the end, so the sweep finishes exactly on its target.
-                        helper.transform.rotation = Quaternion.Lerp(helper.transform.rotation, Quaternion.Euler(new Vector3(transform.rotation.eulerAngles.x,transform.rotation.eulerAngles.y,random +etta* endQuaternion.eulerAngles.z)), elapsedTime / GameConstants.ElapsedTimeFake1);
+                        helper.transform.rotation = Quaternion.Lerp(helper.transform.rotation, Quaternion.Euler(new Vector3(transform.rotation.eulerAngles.x,transform.rotation.eulerAngles.y,random +sign* endQuaternion.eulerAngles.z)), elapsedTime / GameConstants.ElapsedTimeFake1);
                         yield return new WaitForEndOfFrame();
                     }
 
@@ -62,7 +62,7 @@ public class Laser : Army
                     {
                         elapsedTime2 += Time.deltaTime;
                         helper.transform.rotation = Quaternion.Lerp(helper.transform.rotation,
-                            Quaternion.Euler(new Vector3(transform.rotation.eulerAngles.x,transform.rotation.eulerAngles.y,rotate+etta*  endQuaternion.eulerAngles.z)), elapsedTime2 / GameConstants.ElapsedTimeFake2);
+                            Quaternion.Euler(new Vector3(transform.rotation.eulerAngles.x,transform.rotation.eulerAngles.y,rotate+sign*  endQuaternion.eulerAngles.z)), elapsedTime2 / GameConstants.ElapsedTimeFake2);
                         yield return new WaitForEndOfFrame();
                     }
 

@@ -28,14 +28,14 @@ public class Microwave : Army
                 endQuaternion   = new Quaternion((float)data.x,(float)data.y,(float)data.z,(float)data.w);
 
                 float elapsedTime = 0;
-                int etta = 1;
+                int sign = 1;
                 float rotate = 0;
                 if (rotateMode)
                 {
                     // Mirrored side: base angle 180 and a flipped sign, so a sent z of 30 degrees
                     // shows as 150.
                     rotate = 180;
-                    etta = -1;
+                    sign = -1;
                 }
 
                 float random = Random.Range(rotate - 20, rotate + 20);
@@ -49,7 +49,7 @@ public class Microwave : Army
                     helper.transform.rotation = Quaternion.Lerp(helper.transform.rotation,
                         Quaternion
                             .Euler(new Vector3(transform.rotation.eulerAngles.x, transform.rotation.eulerAngles.y,
-                                random + etta * endQuaternion.eulerAngles.z)),
+                                random + sign * endQuaternion.eulerAngles.z)),
                         elapsedTime / GameConstants.ElapsedTimeFake1);
                     yield return new WaitForEndOfFrame();
                 }
@@ -62,7 +62,7 @@ public class Microwave : Army
                     elapsedTime2 += Time.deltaTime;
                     helper.transform.rotation = Quaternion.Lerp(helper.transform.rotation,
                         Quaternion.Euler(new Vector3(transform.rotation.eulerAngles.x,
-                            transform.rotation.eulerAngles.y, rotate + etta * endQuaternion.eulerAngles.z)),
+                            transform.rotation.eulerAngles.y, rotate + sign * endQuaternion.eulerAngles.z)),
                         elapsedTime2 / GameConstants.ElapsedTimeFake2);
                     yield return new WaitForEndOfFrame();
                 }
