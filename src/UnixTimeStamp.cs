@@ -40,27 +40,21 @@ public class UnixTimeStamp : MonoBehaviour {
 				 if (sec >= 86400)
 				 {
 					 // From one day on, the days come first: 86400 gives "01:00:00:00", 90061 "01:01:01:01".
-					 string timer = string.Format("{0:D2}:{1:D2}:{2:D2}:{3:D2}", time.Days, time.Hours,
+					 return string.Format("{0:D2}:{1:D2}:{2:D2}:{3:D2}", time.Days, time.Hours,
 						 time.Minutes, time.Seconds);
-				
-					 return timer;
 				 }
 
 				 else
 				 {
-					 string timer = string.Format("{0:D2}:{1:D2}:{2:D2}", time.Hours,
+					 return string.Format("{0:D2}:{1:D2}:{2:D2}", time.Hours,
 						 time.Minutes, time.Seconds);
-				
-					 return timer;
 				 }
 
 			 }
       
 			 else
 			 {
-				 string timer = string.Format("{0:D2}:{1:D2}:{2:D2}", time.Hours, time.Minutes,  time.Seconds);
-			
-				 return timer;
+				 return string.Format("{0:D2}:{1:D2}:{2:D2}", time.Hours, time.Minutes,  time.Seconds);
 			 }
           
 		 }
@@ -68,12 +62,8 @@ public class UnixTimeStamp : MonoBehaviour {
 		 {
 			 // Every branch below a day gives HH:mm:ss, so 59 gives "00:00:59". Days are dropped
 			 // only when there are none to show.
-			 string timer = string.Format("{0:D2}:{1:D2}:{2:D2}", time.Hours,
+			 return string.Format("{0:D2}:{1:D2}:{2:D2}", time.Hours,
 				 time.Minutes, time.Seconds);
-			
-       
-
-			 return timer; 
 		 }
 	 }
 	 
@@ -88,41 +78,28 @@ public class UnixTimeStamp : MonoBehaviour {
 			 {
 				 if (sec >= 86400)
 				 {
-					 string timer = string.Format("{0:D2}:{1:D2}:{2:D2}:{3:D2}", time.Days, time.Hours,
+					 return string.Format("{0:D2}:{1:D2}:{2:D2}:{3:D2}", time.Days, time.Hours,
 						 time.Minutes, time.Seconds);
-				
-
-					 return timer;
 				 }
 
 				 else
 				 {
-					 string timer = string.Format("{0:D2}:{1:D2}:{2:D2}", time.Hours,
+					 return string.Format("{0:D2}:{1:D2}:{2:D2}", time.Hours,
 						 time.Minutes, time.Seconds);
-					
-
-					 return timer;
 				 }
 
 			 }
       
 			 else
 			 {
-				 string timer = string.Format("{0:D2}:{1:D2}:{2:D2}", time.Hours, time.Minutes,  time.Seconds);
-			
-
-				 return timer;
+				 return string.Format("{0:D2}:{1:D2}:{2:D2}", time.Hours, time.Minutes,  time.Seconds);
 			 }
           
 		 }
 		 else
 		 {
-			 string timer = string.Format("{0:D2}:{1:D2}:{2:D2}", time.Hours,
+			 return string.Format("{0:D2}:{1:D2}:{2:D2}", time.Hours,
 				 time.Minutes, time.Seconds);
-        
-   
-
-			 return timer; 
 		 }
      }
 	 
@@ -134,7 +111,6 @@ public class UnixTimeStamp : MonoBehaviour {
 		 var  seconds = sec % 60;
 		
 		 // The minutes are not capped at 59, so 3600 gives "60:00".
-		 string timer = string.Format("{0:D2}:{1:D2}", (int)minutes, seconds);
-		 return timer;
+		 return string.Format("{0:D2}:{1:D2}", (int)minutes, seconds);
 	 }
 }
