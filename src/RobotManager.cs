@@ -610,35 +610,35 @@ public class RobotManager : MonoBehaviour
                 {
                     int sum = 0;
                     Vector3 pos = opponentArmy.transform.position;
-                    int a = 0;
-                    int b = 0;
+                    int signX = 0;
+                    int signY = 0;
                     switch (j)
                     {
                         case 0:
-                            a = 0;
-                            b = 0;
+                            signX = 0;
+                            signY = 0;
                             break;
                         case 1:
-                            a = 1;
-                            b = -1;
+                            signX = 1;
+                            signY = -1;
                             break;
                         case 2:
-                            a = -1;
-                            b = 1;
+                            signX = -1;
+                            signY = 1;
                             break;
                         case 3:
-                            a = -1;
-                            b = -1;
+                            signX = -1;
+                            signY = -1;
                             break;
                         case 4:
-                            a = 1;
-                            b = 1;
+                            signX = 1;
+                            signY = 1;
                             break;
                     }
 
                     pos = new Vector3(
-                        opponentArmy.transform.position.x + a * (float) Math.Sqrt(2) * .17f / 2,
-                        opponentArmy.transform.position.y + b * (float) Math.Sqrt(2) * .17f / 2);
+                        opponentArmy.transform.position.x + signX * (float) Math.Sqrt(2) * .17f / 2,
+                        opponentArmy.transform.position.y + signY * (float) Math.Sqrt(2) * .17f / 2);
                     ActiveArmies(opponentArmies);
                     for (int k = 0; k < 8; k++)
                     {
@@ -681,10 +681,10 @@ public class RobotManager : MonoBehaviour
                         }
 
                         // Each ray starts one unit away from the shooter in its direction, plus
-                        // the aim-point offset a, b. This keeps the ray from starting inside the
-                        // shooter's own collider.
-                        Vector3 origin = new Vector3(myArmy.transform.position.x + a + x,
-                            myArmy.transform.position.y + b + y);
+                        // the aim-point offset signX, signY. This keeps the ray from starting
+                        // inside the shooter's own collider.
+                        Vector3 origin = new Vector3(myArmy.transform.position.x + signX + x,
+                            myArmy.transform.position.y + signY + y);
                         RaycastHit hit;
                         if (Physics.Linecast(origin,
                             new Vector3(origin.x + x * 20, origin.y + y * 20),
@@ -827,37 +827,37 @@ public class RobotManager : MonoBehaviour
 
                     for (int k = 0; k < bulletCount; k++)
                     {
-                        int a = 0;
-                        int b = 0;
+                        int signX = 0;
+                        int signY = 0;
                         if (j == 0)
                         {
-                            a = 0;
-                            b = 0;
+                            signX = 0;
+                            signY = 0;
                         }
                         else if (j == 1)
                         {
-                            a = 1;
-                            b = -1;
+                            signX = 1;
+                            signY = -1;
                         }
                         else if (j == 2)
                         {
-                            a = -1;
-                            b = 1;
+                            signX = -1;
+                            signY = 1;
                         }
                         else if (j == 3)
                         {
-                            a = -1;
-                            b = -1;
+                            signX = -1;
+                            signY = -1;
                         }
                         else if (j == 4)
                         {
-                            a = 1;
-                            b = 1;
+                            signX = 1;
+                            signY = 1;
                         }
 
-                        float dx = opponentArmy.transform.position.x + a * (float) Math.Sqrt(2) * .13f / 2 -
+                        float dx = opponentArmy.transform.position.x + signX * (float) Math.Sqrt(2) * .13f / 2 -
                                   myArmy.transform.position.x;
-                        float dy = opponentArmy.transform.position.y + b * (float) Math.Sqrt(2) * .13f / 2 -
+                        float dy = opponentArmy.transform.position.y + signY * (float) Math.Sqrt(2) * .13f / 2 -
                                   myArmy.transform.position.y;
                         float x1 = (float) (Math.Cos(k * degree * Math.PI / 180) * dx -
                                             Math.Sin(k * degree * Math.PI / 180) * dy) + myArmy.transform.position.x;
@@ -1541,41 +1541,41 @@ public class RobotManager : MonoBehaviour
                 {
                     int sum = 0;
                     Vector3 pos = opponentArmy.transform.position;
-                    int a = 0;
-                    int b = 0;
+                    int signX = 0;
+                    int signY = 0;
                     if (j == 0)
                     {
-                        a = 0;
-                        b = 0;
+                        signX = 0;
+                        signY = 0;
                     }
                     else if (j == 1)
                     {
-                        a = 1;
-                        b = -1;
+                        signX = 1;
+                        signY = -1;
                     }
                     else if (j == 2)
                     {
-                        a = -1;
-                        b = 1;
+                        signX = -1;
+                        signY = 1;
                     }
                     else if (j == 3)
                     {
-                        a = -1;
-                        b = -1;
+                        signX = -1;
+                        signY = -1;
                     }
                     else if (j == 4)
                     {
-                        a = 1;
-                        b = 1;
+                        signX = 1;
+                        signY = 1;
                     }
 
-                    pos = new Vector3(opponentArmy.transform.position.x + a * (float) Math.Sqrt(2) * .17f / 2,
-                        opponentArmy.transform.position.y + b * (float) Math.Sqrt(2) * .17f / 2);
+                    pos = new Vector3(opponentArmy.transform.position.x + signX * (float) Math.Sqrt(2) * .17f / 2,
+                        opponentArmy.transform.position.y + signY * (float) Math.Sqrt(2) * .17f / 2);
                     ActiveArmies(opponentArmies);
 
                     Collider[] colliders = Physics.OverlapSphere(
-                        new Vector3(opponentArmy.transform.position.x + a * (float) Math.Sqrt(2) * .17f / 2,
-                            opponentArmy.transform.position.y + b * (float) Math.Sqrt(2) * .17f / 2), .17f);
+                        new Vector3(opponentArmy.transform.position.x + signX * (float) Math.Sqrt(2) * .17f / 2,
+                            opponentArmy.transform.position.y + signY * (float) Math.Sqrt(2) * .17f / 2), .17f);
                     foreach (var hitCollider in colliders)
                     {
                         if (hitCollider.GetComponent<Army>() && !hitCollider.GetComponent<Army>().Dead)
