@@ -146,7 +146,7 @@ namespace MainMenuUI
                 User.Instance = user;
                 // Only neighbouring entries are compared, so a repeated achievement key is removed
                 // only when it sits right after an entry with the same key. After a removal, the
-                // next item shifts into position next and is compared with the same entry again.
+                // following item moves into that place and is compared with the same entry again.
                 for (int i = 0; i < User.Instance.achievements.Count; i++)
                 {
                     int next = i + 1;
